@@ -7,6 +7,19 @@ using ChemiJson;
 /// </summary>
 public class BuffManager
 {
+    // buffData.m_iConsumeType 값.
+    public class ConsumeType
+    {
+        public const int Condition = 1;
+    }
+
+    // buffData.m_iConsumeAccrueType 값.
+    public class ConsumeAccrueType
+    {
+        public const int Accrue = 2;
+        public const int Lock = 3;
+    }
+
     public enum Type
     {
         HpPlus = 1,

@@ -914,7 +914,7 @@ public class Character : UnitBase
     /// sorting. Fixed-update movement is paused until the walk finishes, then the game-over flow
     /// runs.
     /// </summary>
-    public void MoveEnd(bool isEnd)
+    public void MoveEnd(bool isEnd = true)
     {
         m_pPlayScene.m_isFixedUpdate = false;
         Sequence mySequence = DOTween.Sequence();

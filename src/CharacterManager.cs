@@ -5,6 +5,40 @@ using UnityEngine;
 
 public class CharacterManager
 {
+    // CharacterBaseData.m_iGrade 값.
+    public enum Grade
+    {
+        Mutation = 1,
+        Facility = 2,
+    }
+
+    // character/remove 요청 타입.
+    public enum Type
+    {
+        Outside = 4,    // 구출된 인원 제거
+    }
+
+    public enum SexType
+    {
+        Female = 2,
+    }
+
+    public enum SkinTone
+    {
+        Caucasian = 1,
+        Asian = 2,
+        African = 3,
+    }
+
+    // RoomsData.m_iRelationAbilityType 값.
+    public enum AbilityType
+    {
+        CON = 1,
+        DEX = 2,
+        STR = 3,
+        LUCK = 4,
+    }
+
     public class CharacterGenData
     {
         public int m_iId;
@@ -217,6 +251,16 @@ public class CharacterManager
 
     public class CharacterOwn
     {
+        public enum ExploreWaitType
+        {
+            None = 0,
+        }
+
+        public enum Grade
+        {
+            Citizen = 2,
+        }
+
         public int                          m_iId;
         public CharacterBaseData            m_pData;
         public int                          m_iExploreWaitType;
@@ -373,7 +417,7 @@ public class CharacterManager
             return dest;
         }
 
-        public void IncreaseDesireCondition(DesireType eDesireType, int iDesireRefId)
+        public void IncreaseDesireCondition(DesireType eDesireType, int iDesireRefId = 0)
         {
             // A desire id of 0 means no active desire, so nothing is counted.
             if (m_iDesireId == 0) return;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using DC;
 
 public class InvasionScene_WebRequest : MonoBehaviour
 {

@@ -8,6 +8,39 @@ public class ItemManager
     #region 변수.
     private static ItemManager m_pInst = null;
 
+    /** 아이템 타입. ItemData.m_iType 값.*/
+    public enum Type
+    {
+        Material = 1,       // 재료
+        Suit = 2,           // 옷
+        Mask = 3,           // 마스크
+        Bot = 4,            // 로봇
+        ProductPrint = 5,   // 제작 도면
+        Potion = 6,
+        Box = 7,
+    }
+
+    /** 아이템 타입 (도감 표시용).*/
+    public enum ItemType
+    {
+        Material = 1,
+        Clothing = 2,
+        Mask = 3,
+        Bot = 4,
+    }
+
+    /** 아이템 등급. ItemData.m_iGrade 값.*/
+    public enum Grade
+    {
+        Rare = 2,   // 희귀
+        Uniq = 3,   // 고유
+    }
+
+    public const int eTYPE_ITEM_MATERIAL = (int)Type.Material;
+    public const int eTYPE_ITEM_SUIT = (int)Type.Suit;
+    public const int eTYPE_ITEM_MASK = (int)Type.Mask;
+    public const int eTYPE_ITEM_BOT = (int)Type.Bot;
+
     /// <summary>
     /// Table of all item definitions, searched by id in GetItemData.
     /// </summary>

@@ -69,7 +69,7 @@ public class ItemObj : MonoBehaviour
 			{
 				m_pItemImg.SetSprite("Equip_Mask_" + itemData.m_strResName);
 			}
-			else if(itemData.m_iType == (int)ItemManager.Type.Bottom)
+			else if(itemData.m_iType == (int)ItemManager.Type.Bot)
 			{
 				m_pItemImg.SetSprite("Equip_Bot_" + itemData.m_strResName);
 			}

@@ -78,6 +78,13 @@ public class LobbyScene_CharacterUnit : MonoBehaviour
         ElevatorEntry,
     }
 
+    // m_iBattleStep 값. 1: 게이트로 달려가는 중.
+    public enum BattleStep
+    {
+        eGOTO_TARGET = 2,   // 게이트 도착, 공격중
+        eEND = 3,
+    }
+
     [HideInInspector] public CharacterManager.CharacterOwn m_pCharacterOwn;
 
     [HideInInspector] public int m_iNowFloor;

@@ -253,7 +253,7 @@ public class LobbyScene_CitizenInfoPanel : MonoBehaviour
         {
             m_pLobbyScene.m_pLobbyWebRequest.AutoExploreStart(m_pLobbyScene.m_pSelectCharacter.m_iId, MapManager.GetInst().GetNowSelectThema().m_iId, 1);
         }
-        else if (m_pLobbyScene.m_pAutoExploreCitizenListPanel.GetComponent<LobbyScene_AutoExploreCitizenListPanel>().GetPanelState() == LobbyScene_AutoExploreCitizenListPanel.PanelState.AutoExploreSelect)
+        else if (m_pLobbyScene.m_pAutoExploreCitizenListPanel.GetComponent<LobbyScene_AutoExploreCitizenListPanel>().GetPanelState() == LobbyScene_AutoExploreCitizenListPanel.PanelState.AutoExploreAlram)
         {
             m_pLobbyScene.m_pLobbyWebRequest.AutoExploreStart(m_pLobbyScene.m_pSelectCharacter.m_iId, MapManager.GetInst().GetNowSelectThema().m_iId, 2);
         }

@@ -156,7 +156,7 @@ public class LobbyScene_CitizenListPanel : MonoBehaviour
                     if(RoomManager.GetInst().GetIsCharacterFloorData(newCharacter.m_iId) != null)
                     {
                         RoomManager.RoomFloorData floorData = RoomManager.GetInst().GetIsCharacterFloorData(newCharacter.m_iId);
-                        if(RoomManager.GetInst().GetRoomData(floorData.m_iShelterRoomId).m_iType == (int)RoomManager.RoomData.Type.CombatPractice)
+                        if(RoomManager.GetInst().GetRoomData(floorData.m_iShelterRoomId).m_iType == (int)RoomManager.ShelterRoomType.eBattle)
                         {
                             isPass = false;
                         }
@@ -198,7 +198,7 @@ public class LobbyScene_CitizenListPanel : MonoBehaviour
                     if (RoomManager.GetInst().GetIsCharacterFloorData(newCharacter.m_iId) != null)
                     {
                         RoomManager.RoomFloorData floorData = RoomManager.GetInst().GetIsCharacterFloorData(newCharacter.m_iId);
-                        if (RoomManager.GetInst().GetRoomData(floorData.m_iShelterRoomId).m_iType == (int)RoomManager.RoomData.Type.CombatPractice)
+                        if (RoomManager.GetInst().GetRoomData(floorData.m_iShelterRoomId).m_iType == (int)RoomManager.ShelterRoomType.eBattle)
                         {
                             isPass = false;
                         }

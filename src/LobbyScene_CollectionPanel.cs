@@ -238,7 +238,7 @@ public class LobbyScene_CollectionPanel : MonoBehaviour
 			// shown.
 			transform.Find("Count").GetComponent<UILabel>().text = collectCount + " / " + (itemList_1.Count + itemList_2.Count + itemList_3.Count);
 		}
-		else if(m_pCurrentToggle.GetComponent<LobbyScene_CollectionShow>().m_eShowType == LobbyScene_CollectionShow.ShowType.Citizen)
+		else if(m_pCurrentToggle.GetComponent<LobbyScene_CollectionShow>().m_eShowType == LobbyScene_CollectionShow.ShowType.NamedCitizen)
 		{
 			List<CharacterManager.CitizenNamedData> citizenList = new List<CharacterManager.CitizenNamedData>();
 

@@ -2727,7 +2727,7 @@ public class LobbyScene_Controller : MonoBehaviour
                 {
                     nextRoom = GetRoomByNowFloor(RoomManager.GetInst().GetRandomFloor());
                 }
-                else if (m_lCharacterUnitList[i].GetUnitState() == LobbyScene_CharacterUnit.CharacterMoveState.FreeMove
+                else if (m_lCharacterUnitList[i].GetUnitState() == LobbyScene_CharacterUnit.CharacterMoveState.Normal
                     || m_lCharacterUnitList[i].GetUnitState() == LobbyScene_CharacterUnit.CharacterMoveState.SlotMove
                     || m_lCharacterUnitList[i].GetUnitState() == LobbyScene_CharacterUnit.CharacterMoveState.SlotEntry)
                 {

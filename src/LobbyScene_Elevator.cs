@@ -1,9 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using ChemiDataClass;
-using ChemiUserData;
-using ChemiClientEnum;
 using DG.Tweening;
 using Spine.Unity;
 

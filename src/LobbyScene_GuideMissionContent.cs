@@ -15,7 +15,7 @@ public class LobbyScene_GuideMissionContent : MonoBehaviour
         transform.Find( "Title" ).GetComponent<UILabel>().text = LanguageManager.GetInst().GetText( "GUIDE_MISSION_TITLE_" + m_pGuideStepData.m_iId );
 
         // Guide image load 
-        GameObject uiRes = ResourcesManager.GetInst().GetUIResources( "Guide_" + m_pGuideStepData.m_iId );
+        GameObject uiRes = ResourcesManager.GetInst().GetUIResources( "Guide_" + m_pGuideStepData.m_iId ) as GameObject;
         // The instantiated guide picture is parented under this entry, so calling Init again on
         // the same entry adds a second copy instead of replacing the first.
         GameObject guideMissionRes = (GameObject)GameObject.Instantiate( uiRes , gameObject.transform );

@@ -134,7 +134,7 @@ public class LobbyScene_InventoryPanel : MonoBehaviour {
 				lTempItemList.Add(InventoryManager.GetInst().m_lItemInventory[i]);
 			}
 		}
-		else if(m_pCurrentToggle.GetComponent<LobbyScene_ItemListShow>().m_eShowType == LobbyScene_ItemListShow.ShowType.Item)
+		else if(m_pCurrentToggle.GetComponent<LobbyScene_ItemListShow>().m_eShowType == LobbyScene_ItemListShow.ShowType.Material)
 		{
 			for(int i = 0; i < InventoryManager.GetInst().m_lItemInventory.Count; i++)
 			{

@@ -1,7 +1,4 @@
 using UnityEngine;
-using ChemiDataClass;
-using ChemiUserData;
-using ChemiClientEnum;
 
 public class LobbyScene_ItemListShow : MonoBehaviour
 {

@@ -1,8 +1,4 @@
 using UnityEngine;
-using ChemiDataClass;
-using ChemiUserData;
-using ChemiClientEnum;
-using ChemiMutationEnum;
 
 public class LobbyScene_MutationListSort : MonoBehaviour
 {

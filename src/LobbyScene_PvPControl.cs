@@ -366,7 +366,7 @@ public class LobbyScene_PvPControl : MonoBehaviour {
 
         for (int i = 0; i < RoomManager.GetInst().m_lRoomFloorData.Count; ++i)
         {
-            RoomManager.RoomData sRoomData = RoomManager.GetInst().GetRoomData(RoomManager.GetInst().m_lRoomFloorData[i].m_iShelterRoomId);
+            RoomManager.RoomsData sRoomData = RoomManager.GetInst().GetRoomData(RoomManager.GetInst().m_lRoomFloorData[i].m_iShelterRoomId);
             if (sRoomData.m_iType == 4)
             {
                 // The animation track index and the fire animation suffix both come from the slot
@@ -433,7 +433,7 @@ public class LobbyScene_PvPControl : MonoBehaviour {
         // The room with type 4 is treated as the gate room. If none is found, iNowFloor stays 0.
         for (int i = 0; i < RoomManager.GetInst().m_lRoomFloorData.Count; ++i)
         {
-            RoomManager.RoomData sRoomData = RoomManager.GetInst().GetRoomData(RoomManager.GetInst().m_lRoomFloorData[i].m_iShelterRoomId);
+            RoomManager.RoomsData sRoomData = RoomManager.GetInst().GetRoomData(RoomManager.GetInst().m_lRoomFloorData[i].m_iShelterRoomId);
             if (sRoomData.m_iType == 4)
             {
                 iNowFloor = RoomManager.GetInst().m_lRoomFloorData[i].m_iNowFloor;

@@ -153,7 +153,7 @@ public class LobbyScene_StorageContent : MonoBehaviour {
                     // Item icons come from the item atlas only for Item type; every other item
                     // type uses the inventory atlas, matching the prefix chosen further down.
                     ItemManager.ItemData itemData = ItemManager.GetInst().GetItemData(refId);
-                    if (itemData.m_iType == ItemManager.Type.Item.GetHashCode()) {
+                    if (itemData.m_iType == ItemManager.Type.Material.GetHashCode()) {
                         transform.Find("ItemImg/Img").GetComponent<UISprite>().atlas = m_pItemAtlas;
                     } else {
                         transform.Find("ItemImg/Img").GetComponent<UISprite>().atlas = m_pInvenAtlas;
@@ -169,13 +169,13 @@ public class LobbyScene_StorageContent : MonoBehaviour {
                         transform.Find("ItemImg").GetComponent<UISprite>().spriteName = "lobby_content_profilebox_uniq";
                     }
 
-                    if (itemData.m_iType == ItemManager.Type.Item.GetHashCode()) {
+                    if (itemData.m_iType == ItemManager.Type.Material.GetHashCode()) {
                         transform.Find("ItemImg/Img").GetComponent<UISprite>().spriteName = "itme_" + itemData.m_strResName;
-                    } else if (itemData.m_iType == ItemManager.Type.Prepare.GetHashCode()) {
+                    } else if (itemData.m_iType == ItemManager.Type.Suit.GetHashCode()) {
                         transform.Find("ItemImg/Img").GetComponent<UISprite>().spriteName = "inven_" + itemData.m_strResName;
                     } else if (itemData.m_iType == ItemManager.Type.Mask.GetHashCode()) {
                         transform.Find("ItemImg/Img").GetComponent<UISprite>().spriteName = "inven_mask_" + itemData.m_strResName;
-                    } else if (itemData.m_iType == ItemManager.Type.Pet.GetHashCode()) {
+                    } else if (itemData.m_iType == ItemManager.Type.Bot.GetHashCode()) {
                         transform.Find("ItemImg/Img").GetComponent<UISprite>().spriteName = "inven_pet_" + itemData.m_strResName;
                     }
                     break;

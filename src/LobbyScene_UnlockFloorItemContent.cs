@@ -40,20 +40,20 @@ public class LobbyScene_UnlockFloorItemContent : MonoBehaviour {
             GetComponent<UISprite>().spriteName = "lobby_content_profilebox_uniq";
         }
 
-        if (itemData.m_iType == ItemManager.Type.Item.GetHashCode()) {
+        if (itemData.m_iType == ItemManager.Type.Material.GetHashCode()) {
             transform.Find("Sprite").GetComponent<UISprite>().atlas = m_pItemAtlas;
         } else {
             transform.Find("Sprite").GetComponent<UISprite>().atlas = m_pInvenAtlas;
         }
         
 
-        if (itemData.m_iType == ItemManager.Type.Item.GetHashCode()) {
+        if (itemData.m_iType == ItemManager.Type.Material.GetHashCode()) {
             transform.Find("Sprite").GetComponent<UISprite>().spriteName = "item_" + itemData.m_strResName;
-        } else if (itemData.m_iType == ItemManager.Type.Prepare.GetHashCode()) {
+        } else if (itemData.m_iType == ItemManager.Type.Suit.GetHashCode()) {
             transform.Find("Sprite").GetComponent<UISprite>().spriteName = "inven_" + itemData.m_strResName;
         } else if (itemData.m_iType == ItemManager.Type.Mask.GetHashCode()) {
             transform.Find("Sprite").GetComponent<UISprite>().spriteName = "inven_mask_" + itemData.m_strResName;
-        } else if (itemData.m_iType == ItemManager.Type.Pet.GetHashCode()) {
+        } else if (itemData.m_iType == ItemManager.Type.Bot.GetHashCode()) {
             transform.Find("Sprite").GetComponent<UISprite>().spriteName = "inven_pet_" + itemData.m_strResName;
         }
     }

@@ -533,7 +533,7 @@ public class LobbyScene_WebRequest : MonoBehaviour
     /// <summary>
     /// 슬롯 밖으로 요청
     /// </summary>
-    public void RoomSlotExit(bool isDirect, bool isAccel)
+    public void RoomSlotExit(bool isDirect, bool isAccel = false)
     {
         Dictionary<string, object> request = new Dictionary<string, object>();
         request.Add("isDirect", isDirect);
@@ -1007,7 +1007,7 @@ public class LobbyScene_WebRequest : MonoBehaviour
         }
 
         // 시민 리스트
-        if (m_pLobbyScene.m_pCitizenInfoPanel.GetComponent<LobbyScene_CitizenInfoPanel>().GetPanelState() == LobbyScene_CitizenInfoPanel.PanelState.Basic)
+        if (m_pLobbyScene.m_pCitizenInfoPanel.GetComponent<LobbyScene_CitizenInfoPanel>().GetPanelState() == LobbyScene_CitizenInfoPanel.PanelState.ListSelect)
         {
             m_pLobbyScene.m_pCitizenInfoPanel.GetComponent<LobbyScene_CitizenInfoPanel>().OnlyClosePanel();
             m_pLobbyScene.OpenBanishPointPanel(LobbyScene_BanishPointPanel.PanelState.InsideCitizenList);

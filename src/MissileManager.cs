@@ -6,6 +6,12 @@ using ChemiJson;
 /// </summary>
 public class MissileManager {
 
+    // MissileData.m_iMoveType 값. 1: 직선.
+    public enum MoveType {
+        Pass = 2,
+        Guided = 3,
+    }
+
     public class MissileData {
         public int m_iId;
         public int m_iMoveType;

@@ -4,6 +4,14 @@ using ChemiJson;
 
 public class MissionManager
 {
+    // CharacterOwn.m_iExploreWaitType 값.
+    public enum ExploreType
+    {
+        Elevator = 0,   // 대기 아님
+        Idle = 1,       // 게이트 앞 대기
+        Start = 2,      // 새로 대기열에 들어옴
+    }
+
     public enum MissionType
     {
         ProductionGold = 0,
@@ -628,7 +636,7 @@ public class MissionManager
                     continue;
                 }
 
-                RoomManager.RoomData room = RoomManager.GetInst().GetRoomData(data.m_iShelterRoomId);
+                RoomManager.RoomsData room = RoomManager.GetInst().GetRoomData(data.m_iShelterRoomId);
                 if(room.m_iType == 5)
                 {
                     return true;

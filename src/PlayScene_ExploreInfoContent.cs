@@ -74,7 +74,7 @@ public class PlayScene_ExploreInfoContent : MonoBehaviour
 				ItemManager.ItemData itemData = ItemManager.GetInst().GetItemData(id);
 
 				// 아이템-장비/가면/탈것
-				if(itemData.m_iType == (int)ItemManager.Type.Weapon)
+				if(itemData.m_iType == (int)ItemManager.Type.Material)
 				{
 					transform.Find("Sprite").GetComponent<UISprite>().atlas = m_pThumbnailAtlas;
 					transform.Find("Sprite").GetComponent<UISprite>().spriteName = "item_" + itemData.m_strResName;
@@ -83,7 +83,7 @@ public class PlayScene_ExploreInfoContent : MonoBehaviour
 				else
 				{
 					transform.Find("Sprite").GetComponent<UISprite>().atlas = m_pInvenAtlas;
-					if(itemData.m_iType == (int)ItemManager.Type.Suite)
+					if(itemData.m_iType == (int)ItemManager.Type.Suit)
 						transform.Find("Sprite").GetComponent<UISprite>().spriteName = "inven_" + itemData.m_strResName;
 					else if(itemData.m_iType == (int)ItemManager.Type.Mask)
 						transform.Find("Sprite").GetComponent<UISprite>().spriteName = "inven_mask_" + itemData.m_strResName;

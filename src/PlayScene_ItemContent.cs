@@ -56,7 +56,7 @@ public class PlayScene_ItemContent : MonoBehaviour
 		}
 
 		// 아이템-장비/가면/탈것
-		if(itemData.m_iType == (int)ItemManager.Type.Weapon || itemData.m_iType == (int)ItemManager.Type.Potion)
+		if(itemData.m_iType == (int)ItemManager.Type.Material || itemData.m_iType == (int)ItemManager.Type.Potion)
 		{
 			// The atlas must be chosen before the sprite name, because the name is looked up in
 			// the atlas set here.
@@ -72,11 +72,11 @@ public class PlayScene_ItemContent : MonoBehaviour
 			transform.Find("ItemImg").Find("Img").GetComponent<UISprite>().atlas = m_pInvenAtlas;
 		}
 
-		if(itemData.m_iType == (int)ItemManager.Type.Weapon)
+		if(itemData.m_iType == (int)ItemManager.Type.Material)
 		{
 			transform.Find("ItemImg").Find("Img").GetComponent<UISprite>().spriteName = "item_" + itemData.m_strResName;
 		}
-		else if(itemData.m_iType == (int)ItemManager.Type.Suite)
+		else if(itemData.m_iType == (int)ItemManager.Type.Suit)
 		{
 			transform.Find("ItemImg").Find("Img").GetComponent<UISprite>().spriteName = "inven_" + itemData.m_strResName;
 		}
@@ -103,7 +103,7 @@ public class PlayScene_ItemContent : MonoBehaviour
 		Dictionary<string, string> abilityDic = new Dictionary<string, string>();
 		// Only non-zero stats get a line. A stat of 0 is left out entirely, so an item with no
 		// stats shows empty columns.
-		if(itemData.m_iType == (int)ItemManager.Type.Suite)
+		if(itemData.m_iType == (int)ItemManager.Type.Suit)
 		{
 			ItemManager.ItemSuitData suitItem = ItemManager.GetInst().GetSuitItemDataByItemId(itemData.m_iId);
 			if(suitItem.m_iPlusRp != 0)

@@ -71,7 +71,7 @@ public class PlayScene_MapGenerator : MonoBehaviour
 		return m_iNum;
 	}
 	
-	public void Init (StageManager.StageData data, int num, bool isLock)
+	public void Init (StageManager.StageData data, int num, bool isLock = false)
 	{
 		m_pMap = GetComponent<TilemapGroup>();
 		m_pData = data;

@@ -166,7 +166,7 @@ public class ResourcesManager
 		return m_dBoxsMap[strFilename];
 	}
 
-	public System.Object GetAdBoxResources(string key)
+	public UnityEngine.Object GetAdBoxResources(string key)
 	{
 		// Keys have no prefix here, unlike the other box getters that share this map.
 		if(!m_dBoxsMap.ContainsKey(key))

@@ -28,6 +28,15 @@ public class RewardManager
 		Entity = 11,
 		Fuel = 12
 	}
+
+	// 준비 버프 아이디 (PrepareBuff 보상의 refId).
+	public enum Buff
+	{
+		Luck = 1,
+		Concentration = 2,
+		Telekinesis = 3,
+		MasterKey = 4,
+	}
 	
 	private static RewardManager m_pInst;
 	

@@ -4,6 +4,23 @@ using System.Collections.Generic;
 
 public class RoomManager
 {
+	// 방 타입. RoomsData.m_iType 값.
+	public const int eROOM_TYPE_HP_CURE = 1;			// 휴식 방
+	public const int eROOM_TYPE_ITEM_PRODUCTION = 2;	// 생산 시설
+	public const int eROOM_TYPE_GATE = 4;				// 게이트
+	public const int eROOM_TYPE_PRODUCT_ITEM = 5;		// 작업실
+
+	public enum RoomType
+	{
+		Shelter = 3,	// 돌연변이 쉘터
+	}
+
+	public enum ShelterRoomType
+	{
+		eRest = 1,		// 휴식 방
+		eBattle = 6,	// 훈련실
+	}
+
 	public class RoomsData
 	{
 		public int m_iId;

@@ -59,7 +59,7 @@ public class SocialManager
 		}
 	}
 
-	public void ReportScore(long score, string name, System.Action<bool> callback)
+	public void ReportScore(long score, string name, System.Action<bool> callback = null)
 	{
 		JsonObjectCollection JsonData = new JsonObjectCollection();
 		

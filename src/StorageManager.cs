@@ -4,6 +4,15 @@ using ChemiJson;
 
 public class StorageManager 
 {
+	// StorageData.m_iStorageType 값.
+	public enum Type
+	{
+		Message = 1,
+		PvPResult = 3,
+		DailyReward = 4,
+		ItemBuyFail = 5,
+	}
+
 	public class StorageData
 	{
 		public int					m_iId;

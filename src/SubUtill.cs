@@ -10,6 +10,20 @@ using Random = UnityEngine.Random;
 
 public class SubUtill
 {
+    public enum TYPE_CHANNEL
+    {
+        GUEST = 0,
+        GOOGLE = 1,
+        GAMCENTER = 2,
+    }
+
+    public enum TYPE_COLLECT
+    {
+        ITEM = 1,
+        MONSTER = 2,
+        REFUGEE = 3,
+    }
+
     public static int m_iServerTimeStamp = 0;
 
     public static string GetGameMarketLink()

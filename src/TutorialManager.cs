@@ -293,7 +293,7 @@ public class TutorialManager : MonoBehaviour
                 dicExploreData.Add("lastExploreMapId", MapManager.GetInst().GetNowSelectMap().m_iId);
                 dicExploreChar.Add("character", dicExploreData);
 
-                JsonObjectCollection exploreStartData = (JsonObjectCollection)jsonTextParser.Parse(MiniJson.Serialize(dicExploreChar));
+                JsonObjectCollection exploreStartData = (JsonObjectCollection)jsonTextParser.Parse(MiniJSON.Json.Serialize(dicExploreChar));
                 CharacterManager.GetInst().ParseExploreStart(exploreStartData, dicParam);
 
                 lobbyController.m_pLobbyWebRequest.ExploreStartComplete();
@@ -497,7 +497,7 @@ public class TutorialManager : MonoBehaviour
 
                 Dictionary<string, object> dicReport = new Dictionary<string, object>();
 
-                JsonObjectCollection reportData = (JsonObjectCollection)jsonTextParser.Parse(MiniJson.Serialize(dicReport));
+                JsonObjectCollection reportData = (JsonObjectCollection)jsonTextParser.Parse(MiniJSON.Json.Serialize(dicReport));
                 CharacterManager.GetInst().ParseReportExploreData(reportData, dicParam);
 
                 lobbyController.m_pLobbyWebRequest.ExploreReturnComplete(dicParam);
@@ -692,7 +692,7 @@ public class TutorialManager : MonoBehaviour
 
                 dicChar.Add("onEntryCharacter", dicData);
 
-                JsonObjectCollection CANVentryProductData = (JsonObjectCollection)jsonTextParser.Parse(MiniJson.Serialize(dicChar));
+                JsonObjectCollection CANVentryProductData = (JsonObjectCollection)jsonTextParser.Parse(MiniJSON.Json.Serialize(dicChar));
                 RoomManager.GetInst().ParseFloorSlotEntry(CANVentryProductData);
 
                 lobbyController.m_pLobbyWebRequest.RoomSlotEntryComplete(false);
@@ -726,7 +726,7 @@ public class TutorialManager : MonoBehaviour
                 CANVdicDatadata.Add("shelterRoomTaskStartTs", SubUtill.GetServerTime());
                 CANVdicData.Add("character", CANVdicDatadata);
 
-                JsonObjectCollection CANVData = (JsonObjectCollection)jsonTextParser.Parse(MiniJson.Serialize(CANVdicData));
+                JsonObjectCollection CANVData = (JsonObjectCollection)jsonTextParser.Parse(MiniJSON.Json.Serialize(CANVdicData));
 
                 CharacterManager.GetInst().ParseCureData(CANVData, dicParam);
 
@@ -847,7 +847,7 @@ public class TutorialManager : MonoBehaviour
 
                 CCCIdicData.Add("character", CCCIdicDatadata);
 
-                JsonObjectCollection CCCData = (JsonObjectCollection)jsonTextParser.Parse(MiniJson.Serialize(CCCIdicData));
+                JsonObjectCollection CCCData = (JsonObjectCollection)jsonTextParser.Parse(MiniJSON.Json.Serialize(CCCIdicData));
 
                 CharacterManager.GetInst().ParseCitizenChanageData(CCCData, dicParam);
 

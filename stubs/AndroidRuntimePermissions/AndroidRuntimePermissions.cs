@@ -1,0 +1,14 @@
+// Stand-in for the AndroidRuntimePermissions plug-in: every permission answers granted.
+public static class AndroidRuntimePermissions
+{
+    public enum Permission { Denied = 0, Granted = 1, ShouldAsk = 2 }
+
+    public static Permission CheckPermission(string permission) { return Permission.Granted; }
+
+    public static Permission[] RequestPermissions(params string[] permissions)
+    {
+        Permission[] result = new Permission[permissions.Length];
+        for (int i = 0; i < result.Length; i++) result[i] = Permission.Granted;
+        return result;
+    }
+}

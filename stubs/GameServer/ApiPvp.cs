@@ -1,0 +1,68 @@
+// Stand-in for the game server's pvp/* APIs: no other players are matched, the opponent is a shelter made from the tables.
+using System;
+using System.Linq;
+using System.Text.Json.Nodes;
+using T = GameServer.Tables;
+
+public static partial class GameServer
+{
+    // A shelter of the player's size: the first floors of the table at level 1 and as many fresh citizens inside.
+    static JsonObject Opponent(Player p)
+    {
+        var floors = T.Rows("shelter_floors").Take(Math.Max(1, p.Floors.Count)).Select(f => (JsonNode)Obj(("shelterFloorId", f.Int("id")), ("level", 1))).ToArray();
+        var chars = Enumerable.Range(0, Math.Max(1, p.Chars.Count(c => c.I("grade") == 2 && c.I("isInside") != 0)))
+            .Select(_ => { var c = NewCitizen(T.Const("REGIST_CITIZEN_GEN_ID")); c["isInside"] = true; return (JsonNode)c; }).ToArray();
+        string name = chars[0]["name"].ToString();
+        int gold = floors.Sum(f => RoomLevel(f.I("shelterFloorId"), 1).Int("productGold")) * 10;
+        return Obj(("user", Obj(("srl", 0), ("name", name), ("gold", gold), ("bp", Math.Max(0, p["bp"] + Rnd.Next(-20, 21))), ("insideCharacterCnt", chars.Length))),
+            ("shelterRoomGateLevel", 1), ("shelterRoomGateEntryCharacterCnt", 0), ("roomCnt", floors.Length),
+            ("shelterFloors", new JsonArray(floors)), ("characters", new JsonArray(chars)));
+    }
+
+    static int WeekEnd()
+    {
+        var d = DateTime.UtcNow.Date;
+        int days = ((int)DayOfWeek.Monday - (int)d.DayOfWeek + 7) % 7;
+        return (int)new DateTimeOffset(d.AddDays(days == 0 ? 7 : days)).ToUnixTimeSeconds();
+    }
+
+    static void AddPvp()
+    {
+        // Costs PVP_MATCHING_BASE_PRICE gold.
+        Apis["pvp/match"] = r =>
+        {
+            r.P.Pay("gold", T.Const("PVP_MATCHING_BASE_PRICE"));
+            r.P.Pvp = Opponent(r.P);
+            var matched = (JsonObject)r.P.Pvp.DeepClone();
+            matched.Remove("shelterFloors"); matched.Remove("characters");
+            return Obj(("matched", matched));
+        };
+        Apis["pvp/battleStart"] = r =>
+        {
+            if (r.P.Pvp == null) throw new Fail(1);
+            foreach (int srl in r.Ints("characterSrls")) r.P.Char(srl);
+            return Obj(("updateCharacters", new JsonArray()), ("enemy", Obj(("shelterFloors", r.P.Pvp["shelterFloors"].DeepClone()), ("characters", r.P.Pvp["characters"].DeepClone()))));
+        };
+        // A win takes a tenth of the opponent's gold and 10 bp; a loss costs 5 bp.
+        Apis["pvp/battleEnd"] = r =>
+        {
+            var enemy = r.P.Pvp ?? throw new Fail(1);
+            foreach (var kv in r.D["characterPerSrl"] as JsonObject ?? new JsonObject())
+                if (r.P.Chars.FirstOrDefault(c => c.I("srl") == int.Parse(kv.Key)) is JsonObject c) { c["hp"] = kv.Value.I("hp"); c["rp"] = kv.Value.I("rp"); }
+            bool win = r.B("isWin");
+            int delta = win ? 10 : -Math.Min(5, r.P["bp"]), gold = win ? enemy["user"].I("gold") / 10 : 0;
+            r.P["bp"] += delta; r.P["gold"] += gold; r.P[win ? "pvpWinCnt" : "pvpLoseCnt"]++;
+            r.P.Pvp = null;
+            r.User.AddRange(new[] { "bp", "pvpWinCnt", "pvpLoseCnt" });
+            return Obj(("isWin", win), ("deltaBP", delta), ("rewardGold", gold));
+        };
+        Apis["pvp/getWeeklyRank"] = r =>
+        {
+            var ranked = Players.OrderByDescending(x => x["bp"]).ToList();
+            JsonObject Rank(Player x) => Obj(("userSrl", x["srl"]), ("rank", ranked.IndexOf(x) + 1), ("bp", x["bp"]), ("name", x.U["name"].ToString()), ("countryCode", x.U["countryCode"]?.DeepClone()));
+            var mine = Rank(r.P);
+            mine["bestBp"] = r.P["bp"];
+            return Obj(("endTs", WeekEnd()), ("top5Ranks", new JsonArray(ranked.Take(5).Select(x => (JsonNode)Rank(x)).ToArray())), ("myRanks", mine));
+        };
+    }
+}
