@@ -1,0 +1,73 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Runs the game as the player does: the server stand-in on a free loopback port, the host names pointed at it,
+// the scenes registered, and frames run until the game reaches what a test waits for.
+public static class Game
+{
+    static GameServer.Listener s_Server;
+
+    public static void Fresh()
+    {
+        if (s_Server == null)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            s_Server = GameServer.Start(port);
+            string at = "127.0.0.1:" + port;
+            Environment.SetEnvironmentVariable("STUB_HOSTS", "game-live.example=" + at + ";underworld-cdn.example=" + at + ";ip-api.com=" + at);
+            Environment.SetEnvironmentVariable("STUB_PLAYERPREFS", Path.Combine(Path.GetTempPath(), "game-tests-prefs-" + port + ".json"));
+            Player.RegisterScenes();
+        }
+        EngineLoop.Reset();
+        NewProcess();
+        File.Delete(Environment.GetEnvironmentVariable("STUB_PLAYERPREFS"));
+        GameServer.Players.Clear();
+        EngineLoop.Start("LoginScene");
+    }
+
+    // the game's static fields as a freshly started app has them
+    static void NewProcess()
+    {
+        foreach (Type t in typeof(PlayerManager).Assembly.GetTypes())
+        {
+            if (t.IsGenericTypeDefinition) continue;
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+            t.TypeInitializer?.Invoke(null, null);
+        }
+    }
+
+    public static bool RunUntil(Func<bool> done, int maxFrames = 20000) =>
+        EngineLoop.RunUntil(done, maxFrames, 60) >= 0 && done();
+
+    public static T Controller<T>() where T : Component
+    {
+        GameObject go = GameObject.Find("SceneController");
+        return go != null ? go.GetComponent<T>() : null;
+    }
+
+    public static bool InScene(string name) => SceneManager.GetActiveScene().name == name && Controller<Component>() != null;
+
+    // a new player signs up from the login screen and enters the lobby
+    public static LobbyScene_Controller NewPlayerInLobby(string nickName)
+    {
+        Fresh();
+        Assert.True(RunUntil(() => { Player.LoginTaps(nickName); return SceneManager.GetActiveScene().name == "LobbyScene"; }));
+        RunUntil(() => false, 120);
+        return Controller<LobbyScene_Controller>();
+    }
+
+    // waits until the game's request queue is empty again
+    public static void Settle() => Assert.True(RunUntil(() => !WebServer.Instance.GetIsRequesting(), 5000));
+}
