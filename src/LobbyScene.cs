@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using static LobbyScene_ConfirmPanel;
 
 public class LobbyScene_CitizenListSortContent : MonoBehaviour
 {

@@ -68,6 +68,9 @@ public static class Game
         return Controller<LobbyScene_Controller>();
     }
 
+    // the one player the server stand-in keeps
+    public static GameServer.Player Saved => GameServer.Players[0];
+
     // waits until the game's request queue is empty again
     public static void Settle() => Assert.True(RunUntil(() => !WebServer.Instance.GetIsRequesting(), 5000));
 }

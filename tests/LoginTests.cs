@@ -59,3 +59,20 @@ public class LoginTests
         Assert.Single(GameServer.Players);
     }
 }
+
+public class SignInTests
+{
+    // Google Play sign-in is a service that is not here: it fails, and the game says so and offers the login types again
+    [Fact]
+    public void GoogleSignInFailsAndTheLoginTypesComeBack()
+    {
+        Game.Fresh();
+        LoginScene_Controller login = Game.Controller<LoginScene_Controller>();
+        Assert.True(Game.RunUntil(() => login.m_pSelectLoginTypePanel.activeSelf));
+        login.SelectLoginTypeGoogle();
+        Assert.True(login.m_pFeedBackPanel.m_pOkPanel.gameObject.activeSelf);
+        Assert.Equal(LanguageManager.GetInst().GetText("GOOGLE_LOGIN_FAIL"), login.m_pFeedBackPanel.m_pOkPanel.transform.Find("Label").GetComponent<UILabel>().text);
+        Assert.True(login.m_pSelectLoginTypePanel.activeSelf);
+        Assert.Empty(GameServer.Players);
+    }
+}
