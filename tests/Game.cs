@@ -36,16 +36,34 @@ public static class Game
         EngineLoop.Start("LoginScene");
     }
 
-    // the game's static fields as a freshly started app has them
+    // the game's static fields as a freshly started app has them; .NET runs a type initializer only once, so the
+    // values its initializers gave (EMPTY_BLOCK, fade times...) are kept from the first call and set again
+    static System.Collections.Generic.Dictionary<FieldInfo, object> s_Initial;
     static void NewProcess()
     {
+        bool first = s_Initial == null;
+        if (first) s_Initial = new System.Collections.Generic.Dictionary<FieldInfo, object>();
         foreach (Type t in typeof(PlayerManager).Assembly.GetTypes())
         {
             if (t.IsGenericTypeDefinition) continue;
             foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-            t.TypeInitializer?.Invoke(null, null);
+            {
+                if (f.IsLiteral || f.IsInitOnly) continue;
+                if (first && (f.FieldType.IsValueType || f.FieldType == typeof(string))) s_Initial[f] = f.GetValue(null);
+                f.SetValue(null, s_Initial.TryGetValue(f, out object v) ? v : f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+            }
         }
+    }
+
+    // the app started again on the same device: the saved player logs in with what the server keeps and enters the lobby
+    public static LobbyScene_Controller Relaunch()
+    {
+        EngineLoop.Reset();
+        NewProcess();
+        EngineLoop.Start("LoginScene");
+        Assert.True(RunUntil(() => { Player.LoginTaps(null); return SceneManager.GetActiveScene().name == "LobbyScene"; }));
+        RunUntil(() => false, 120);
+        return Controller<LobbyScene_Controller>();
     }
 
     public static bool RunUntil(Func<bool> done, int maxFrames = 20000) =>

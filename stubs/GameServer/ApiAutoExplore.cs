@@ -93,13 +93,13 @@ public static partial class GameServer
             AeEnd(r.P, ae);
             return null;
         };
-        // AUTO_FASE_RETURN_RUBY for each AUTO_FASE_RETURN_SECOND of the way left.
+        // AUTO_FASE_RETURN_RUBY for each started AUTO_FASE_RETURN_SECOND of the way left, as the panel shows it.
         Apis["autoExplore/fastReturn"] = r =>
         {
             var ae = Ae(r);
             if (ae.I("characterState") != AeReturn) throw new Fail(1);
-            int left = Math.Max(0, ae.I("autoExploreReturnCompleteTs") - Now);
-            r.P.Pay("ruby", (left + Math.Max(1, T.Const("AUTO_FASE_RETURN_SECOND")) - 1) / Math.Max(1, T.Const("AUTO_FASE_RETURN_SECOND")) * T.Const("AUTO_FASE_RETURN_RUBY"));
+            int left = ae.I("autoExploreReturnCompleteTs") - Now;
+            r.P.Pay("ruby", Math.Max(0, (left / Math.Max(1, T.Const("AUTO_FASE_RETURN_SECOND")) + 1) * T.Const("AUTO_FASE_RETURN_RUBY")));
             AeEnd(r.P, ae);
             return null;
         };

@@ -51,13 +51,13 @@ public static partial class GameServer
             c["rp"] = Math.Min(c.I("rp"), MaxRp(c));
             return Obj(("updateCharacter", Part(c, "rp", "hp", "itemSuitId", "itemMaskId", "itemBotId")));
         };
-        // Banishes characters (with what they carry and rescued); each gives its banish points.
+        // Banishes characters (with what they carry and rescued); each citizen gives its banish points, a mutant none.
         Apis["character/remove"] = r =>
         {
             var srls = r.Ints("srls");
             var gone = r.P.Chars.Where(c => srls.Contains(c.I("srl"))).ToList();
             if (gone.Count != srls.Count) throw new Fail(1);
-            r.P["banishPoint"] = Math.Min(Math.Max(T.Const("MAX_BANISH_POINT"), r.P["banishPoint"]), r.P["banishPoint"] + gone.Sum(BanishPoint));
+            r.P["banishPoint"] = Math.Min(Math.Max(T.Const("MAX_BANISH_POINT"), r.P["banishPoint"]), r.P["banishPoint"] + gone.Where(c => c.I("grade") == 2).Sum(BanishPoint));
             r.P.Chars.RemoveAll(c => srls.Contains(c.I("srl")) || srls.Contains(c.I("ownerSrl")));
             r.P.Items.RemoveAll(i => srls.Contains(i.I("characterSrl")));
             return null;
@@ -90,12 +90,26 @@ public static partial class GameServer
             r.P["lastDesireTs"] = Now;
             return null;
         };
+        // A desire whose count reaches its desireRef is fulfilled and goes away.
         Apis["character/desireIncrs"] = r =>
         {
-            foreach (var kv in r.D["desireCntPerSrl"] as JsonObject ?? new JsonObject()) r.P.Char(int.Parse(kv.Key))["desireCnt"] = ToInt(kv.Value);
+            foreach (var kv in r.D["desireCntPerSrl"] as JsonObject ?? new JsonObject())
+            {
+                var c = r.P.Char(int.Parse(kv.Key));
+                c["desireCnt"] = ToInt(kv.Value);
+                if (c.I("desireCnt") >= T.Row("character_citizen_happiness_desire", "id", c.I("desireId")).Int("desireRef")) { c["desireId"] = 0; c["desireCnt"] = 0; }
+            }
             return null;
         };
-        Apis["character/desireReset"] = r => { var c = r.P.Char(r.I("srl")); c["desireId"] = 0; c["desireCnt"] = 0; return null; };
+        // Clearing a desire costs its accelRuby.
+        Apis["character/desireReset"] = r =>
+        {
+            var c = r.P.Char(r.I("srl"));
+            if (c.I("desireId") == 0) throw new Fail(1);
+            r.P.Pay("ruby", T.Row("character_citizen_happiness_desire", "id", c.I("desireId")).Int("accelRuby"));
+            c["desireId"] = 0; c["desireCnt"] = 0;
+            return null;
+        };
         // Back from exploring: carried items go to the inventory (recipe items, type 5, open their recipes), rescued ones wait outside.
         Apis["character/reportExplore"] = r =>
         {

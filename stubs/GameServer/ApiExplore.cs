@@ -33,7 +33,7 @@ public static partial class GameServer
         Apis["explore/start"] = r =>
         {
             var c = r.P.Char(r.I("characterSrl"));
-            if (r.P.Map(r.I("mapId")) == null || c.I("hp") <= 0) throw new Fail(1);
+            if (r.P.Map(r.I("mapId")) == null || c.I("hp") <= 0 || r.P.AutoExplores.Any(a => a.I("characterSrl") == c.I("srl"))) throw new Fail(1);
             var buffs = r.P.U["prepareBuffCntPerId"] as JsonObject;
             foreach (int id in r.Ints("prepareBuffIds"))
                 if (buffs == null || buffs.I(id.ToString()) <= 0) throw new Fail(1); else buffs[id.ToString()] = buffs.I(id.ToString()) - 1;

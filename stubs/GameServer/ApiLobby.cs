@@ -70,12 +70,12 @@ public static partial class GameServer
             r.P["gold"] += gold;
             return Obj(("rewardGold", gold));
         };
-        // The guide step's reward (guide_steps rewardType / rewardValue); the next step begins.
+        // The cleared guide step's reward (guide_steps rewardType / rewardValue); the next step begins.
         Apis["lobby/rewardTutorial"] = r =>
         {
             int depth = r.I("tutorialDepth");
             var step = T.Row("guide_steps", "id", depth);
-            if (step == null || depth != r.P["tutorialDepth"]) throw new Fail(1);
+            if (step == null || depth != r.P["tutorialDepth"] || r.P["tutorialReward"] == 0) throw new Fail(1);
             var rewards = Rewards(r.P, new[] { (step.Int("rewardType"), 0, step.Int("rewardValue")) });
             r.P["tutorialDepth"] = depth + 1; r.P["tutorialReward"] = 0;
             r.User.AddRange(new[] { "tutorialDepth", "tutorialReward" });

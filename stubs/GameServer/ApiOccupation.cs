@@ -10,7 +10,8 @@ public static partial class GameServer
         Apis["occupation/captureStart"] = r =>
         {
             var area = T.Row("occupations", "id", r.I("id")) ?? throw new Fail(1);
-            if (r.P["fuel"] < area.Int("fuel")) throw new Fail(1);
+            // only the area after the last cleared one is open
+            if (r.P["fuel"] < area.Int("fuel") || area.Int("id") != r.P.Occupations.Select(o => o.I("areaId")).DefaultIfEmpty(0).Max() + 1) throw new Fail(1);
             r.P.Pay("gold", area.Int("gold"));
             r.P.Pay("fuel", area.Int("fuel"));
             r.P.Occupation = area.Int("id");

@@ -14,7 +14,7 @@ public static partial class GameServer
         p.DailyDay = today;
         int day = p["lastProcDailyRewardDay"] % days + 1;
         var row = T.Row("daily_rewards", "day", day);
-        p["lastProcDailyRewardDay"] = day;
+        p["lastProcDailyRewardDay"] = p.DailyNew = day;
         p.Posts.Add(Obj(("srl", NextSrl()), ("type", 4), ("sendUserSrl", 0), ("sendUserName", null), ("memo", null),
             ("reward", Obj(("type", row.Int("rewardType")), ("refId", row.Int("rewardRefId")), ("ref", row.Int("rewardRef")))), ("ref", day), ("regTs", Now)));
     }

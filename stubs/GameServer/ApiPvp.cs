@@ -1,4 +1,4 @@
-// Stand-in for the game server's pvp/* APIs: no other players are matched, the opponent is a shelter made from the tables.
+// Stand-in for the game server's pvp/* APIs: another player open to PvP is matched if there is one, else a shelter made from the tables; the defender gets the battle's report as a post.
 using System;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -6,14 +6,27 @@ using T = GameServer.Tables;
 
 public static partial class GameServer
 {
-    // A shelter of the player's size: the first floors of the table at level 1 and as many fresh citizens inside.
+    // Another player open to PvP and not protected, as the attacker sees the shelter.
+    static JsonObject RealOpponent(Player p)
+    {
+        var d = Players.FirstOrDefault(x => x != p && x.U["isMatchAllow"]?.GetValue<bool>() == true && x["expireProtectTs"] <= Now);
+        if (d == null) return null;
+        var gate = d.Floors.FirstOrDefault(f => RoomRow(f.I("shelterFloorId")).Int("type") == 4);
+        var inside = d.Chars.Where(c => c.I("grade") == 2 && c.I("isInside") != 0).ToList();
+        return Obj(("user", Obj(("srl", d["srl"]), ("name", d.U["name"].ToString()), ("gold", d["gold"]), ("bp", d["bp"]), ("insideCharacterCnt", inside.Count))),
+            ("shelterRoomGateLevel", gate?.I("level") ?? 0), ("shelterRoomGateEntryCharacterCnt", inside.Count(c => gate != null && c.I("shelterFloorId") == gate.I("shelterFloorId"))),
+            ("roomCnt", d.Floors.Count), ("shelterFloors", Arr(d.Floors)), ("characters", Arr(inside)));
+    }
+
+    // A shelter of the player's size and wealth: the first floors of the table at level 1 and as many fresh citizens inside.
     static JsonObject Opponent(Player p)
     {
+        if (RealOpponent(p) is JsonObject real) return real;
         var floors = T.Rows("shelter_floors").Take(Math.Max(1, p.Floors.Count)).Select(f => (JsonNode)Obj(("shelterFloorId", f.Int("id")), ("level", 1))).ToArray();
         var chars = Enumerable.Range(0, Math.Max(1, p.Chars.Count(c => c.I("grade") == 2 && c.I("isInside") != 0)))
             .Select(_ => { var c = NewCitizen(T.Const("REGIST_CITIZEN_GEN_ID")); c["isInside"] = true; return (JsonNode)c; }).ToArray();
         string name = chars[0]["name"].ToString();
-        int gold = floors.Sum(f => RoomLevel(f.I("shelterFloorId"), 1).Int("productGold")) * 10;
+        int gold = p["gold"];   // about as rich as the player
         return Obj(("user", Obj(("srl", 0), ("name", name), ("gold", gold), ("bp", Math.Max(0, p["bp"] + Rnd.Next(-20, 21))), ("insideCharacterCnt", chars.Length))),
             ("shelterRoomGateLevel", 1), ("shelterRoomGateEntryCharacterCnt", 0), ("roomCnt", floors.Length),
             ("shelterFloors", new JsonArray(floors)), ("characters", new JsonArray(chars)));
@@ -28,10 +41,12 @@ public static partial class GameServer
 
     static void AddPvp()
     {
-        // Costs PVP_MATCHING_BASE_PRICE gold.
+        // Costs PVP_MATCHING_BASE_PRICE gold per citizen; not enough gold answers a message.
         Apis["pvp/match"] = r =>
         {
-            r.P.Pay("gold", T.Const("PVP_MATCHING_BASE_PRICE"));
+            int price = T.Const("PVP_MATCHING_BASE_PRICE") * r.P.Chars.Count(c => c.I("grade") == 2);
+            if (!r.P.U["isMatchAllow"].GetValue<bool>() || r.P["gold"] < price) throw new Fail(Normal, "pvp/match");
+            r.P.Pay("gold", price);
             r.P.Pvp = Opponent(r.P);
             var matched = (JsonObject)r.P.Pvp.DeepClone();
             matched.Remove("shelterFloors"); matched.Remove("characters");
@@ -40,7 +55,9 @@ public static partial class GameServer
         Apis["pvp/battleStart"] = r =>
         {
             if (r.P.Pvp == null) throw new Fail(1);
-            foreach (int srl in r.Ints("characterSrls")) r.P.Char(srl);
+            // the strikers leave their rooms
+            if (r.Ints("characterSrls").Count == 0) throw new Fail(1);
+            foreach (var c in r.Ints("characterSrls").Select(r.P.Char).ToList()) { c["shelterFloorId"] = 0; c["shelterRoomSlot"] = 0; }
             return Obj(("updateCharacters", new JsonArray()), ("enemy", Obj(("shelterFloors", r.P.Pvp["shelterFloors"].DeepClone()), ("characters", r.P.Pvp["characters"].DeepClone()))));
         };
         // A win takes a tenth of the opponent's gold and 10 bp; a loss costs 5 bp.
@@ -53,6 +70,16 @@ public static partial class GameServer
             int delta = win ? 10 : -Math.Min(5, r.P["bp"]), gold = win ? enemy["user"].I("gold") / 10 : 0;
             r.P["bp"] += delta; r.P["gold"] += gold; r.P[win ? "pvpWinCnt" : "pvpLoseCnt"]++;
             r.P.Pvp = null;
+            // a real defender pays the gold, its battle points move the other way, and it gets the report to replay
+            if (Players.FirstOrDefault(x => x != r.P && x["srl"] == enemy["user"].I("srl")) is Player d)
+            {
+                int bp = d["bp"], lost = Math.Min(gold, d["gold"]);
+                d["gold"] -= lost; d["bp"] = Math.Max(0, bp - delta); d[win ? "pvpLoseCnt" : "pvpWinCnt"]++;
+                var report = r.D["report"] as JsonObject ?? new JsonObject();
+                report = (JsonObject)report.DeepClone(); report["rewardGold"] = lost; report["deltaBP"] = d["bp"] - bp;
+                d.Posts.Add(Obj(("srl", NextSrl()), ("type", 3), ("sendUserSrl", r.P["srl"]), ("sendUserName", r.P.U["name"].ToString()), ("memo", null),
+                    ("reward", null), ("ref", report), ("regTs", Now)));
+            }
             r.User.AddRange(new[] { "bp", "pvpWinCnt", "pvpLoseCnt" });
             return Obj(("isWin", win), ("deltaBP", delta), ("rewardGold", gold));
         };

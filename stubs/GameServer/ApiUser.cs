@@ -12,9 +12,11 @@ public static partial class GameServer
         Apis["user/updateTutorialProcType"] = r => { r.P["tutorialProcType"] = r.I("tutorialProcType"); r.User.Add("tutorialProcType"); return null; };
         // Type 1: no account on that channel yet (the client offers to link this one).
         Apis["user/getNameByChannel"] = r => Obj(("userName", (ByChannel(r.A("channel")) is Player p && p != r.P ? p : throw new Fail(1)).U["name"].ToString()));
+        // The channel account moves to this player; a player it was linked to keeps only its id/password mapping.
         Apis["user/updateChannel"] = r =>
         {
             var ch = r.A("channel");
+            if (ByChannel(ch) is Player old && old != r.P) old.U["channelRefId"] = "";
             r.P["channelType"] = ToInt(ch[0]); r.P.U["channelRefId"] = ch[1]?.ToString();
             return null;
         };

@@ -75,8 +75,10 @@ public static partial class GameServer
                 if (sessId != null) r.P = Players.FirstOrDefault(x => x.Sess == sessId) ?? throw new Fail(Restart);
                 var ret = handler(r) ?? new JsonObject();
                 var answer = Obj(("ret", ret));
-                if (r.P != null)
-                    answer["global"] = Obj(("postCnt", r.P.Posts.Count), ("onUser", Obj(r.User.Distinct().Select(k => (k, r.P.U[k]?.DeepClone())).ToArray())));
+                var gp = r.P ?? Players.FirstOrDefault(x => x.Sess != null && x.Sess == ret["sessId"]?.ToString());   // login/regist: the player signed in
+                if (gp != null)
+                    answer["global"] = Obj(("postCnt", gp.Posts.Count), ("isMatchAllow", gp.U["isMatchAllow"]?.DeepClone()), ("onUser", Obj(r.User.Distinct().Select(k => (k, gp.U[k]?.DeepClone())).ToArray())));
+                if (gp != null && gp.DailyNew > 0) { answer["global"]["onProcDailyRewardDay"] = gp.DailyNew; gp.DailyNew = 0; }
                 return answer.ToJsonString(Opts);
             }
             catch (Fail f) { return Obj(("err", f.Msg == null ? Obj(("type", f.Type)) : Obj(("type", f.Type), ("msg", f.Msg)))).ToJsonString(Opts); }

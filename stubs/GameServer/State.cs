@@ -28,7 +28,7 @@ public static partial class GameServer
         public List<JsonObject> OnceMarketSales = new List<JsonObject>(); // {marketSaleId, cnt, regTs}
         public List<int> Recipes = new List<int>();
         public JsonObject Pvp;                     // the matched opponent
-        public int Occupation, DailyDay;           // the occupation being captured; the day of the last daily reward
+        public int Occupation, DailyDay, DailyNew; // the occupation being captured; the day of the last daily reward; its reward day, not yet announced
 
         public int this[string key] { get => U.I(key); set => U[key] = value; }
 
@@ -54,7 +54,11 @@ public static partial class GameServer
         }
         public JsonObject Floor(int id) => Floors.FirstOrDefault(f => f.I("shelterFloorId") == id);
         public JsonObject Map(int id) => Maps.FirstOrDefault(m => m.I("mapId") == id);
-        public void UnlockMap(int id) { if (Map(id) == null) Maps.Add(Obj(("mapId", id), ("isClear", false), ("challengeTime", 0), ("star", 0))); }
+        public void UnlockMap(int id)
+        {
+            if (Map(id) == null) Maps.Add(Obj(("mapId", id), ("isClear", false), ("challengeTime", 0), ("star", 0)));
+            if (id == T.Const("INVASION_UNLOCK_MAP_ID")) U["isMatchAllow"] = true;   // invasion and PvP open with this map
+        }
 
         // Everything login and regist answer (PlayerManager.ParseLoginData).
         public JsonObject LoginData() => Obj(("serverTime", (double)DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()), ("sessId", Sess), ("user", U.DeepClone()),

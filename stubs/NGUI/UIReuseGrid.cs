@@ -13,7 +13,8 @@ public class UIReuseScrollViewCell : MonoBehaviour
 }
 
 // Cells are instances of m_pCellPrefab under the grid, made as the data list grows and switched off (with null data)
-// when it shrinks. A prefab kept as the grid's own child is a template and is switched off. A prefab without a cell
+// when it shrinks. A prefab kept as the grid's own child is a template: switched off and taken off the grid, as a
+// prefab asset is no child of it (the game walks the grid's children as cells). A prefab without a cell
 // component gets the cell class that its data class is declared in.
 public class UIReuseGrid : MonoBehaviour
 {
@@ -73,7 +74,7 @@ public class UIReuseGrid : MonoBehaviour
     UIReuseScrollViewCell MakeCell(IReuseCellData data)
     {
         if (m_pCellPrefab == null) return null;
-        if (m_pCellPrefab.transform.parent == transform) m_pCellPrefab.SetActive(false);
+        if (m_pCellPrefab.transform.parent == transform) { m_pCellPrefab.SetActive(false); m_pCellPrefab.transform.SetParent(null, false); }
         GameObject go = NGUITools.AddChild(gameObject, m_pCellPrefab);
         UIReuseScrollViewCell[] cells = go.GetComponents<UIReuseScrollViewCell>();
         if (cells.Length > 0) return cells[0];

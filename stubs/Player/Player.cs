@@ -22,12 +22,30 @@ public static class Player
         EngineLoop.RegisterScene(name, () =>
         {
             var sceneController = new GameObject("SceneController");
-            foreach (Type t in controllers) sceneController.AddComponent(t);
-            // the editor linked the controllers on one object to each other
-            foreach (Component c in sceneController.GetComponents<Component>())
+            var linked = new System.Collections.Generic.List<Component>();
+            // the lobby's PvP controller sits on its own root; it starts before the lobby's controller
+            if (Array.IndexOf(roots, "PvPController") >= 0) linked.Add(EngineLoop.CreatePlaceholder("PvPController").AddComponent<LobbyScene_PvPControl>());
+            foreach (Type t in controllers) linked.Add(sceneController.AddComponent(t));
+            foreach (string root in roots)
+                if (root == "PvPController") continue;
+                else if (root == "UI Root" && sceneController.GetComponent<LobbyScene_Controller>() is LobbyScene_Controller lobby)
+                {
+                    // the lobby's basic panel is UI Root/BasicPanel, its PvP win/lose banner drawn hidden
+                    lobby.m_pBasicPanel = EngineLoop.CreatePlaceholder(root).transform.Find("BasicPanel");
+                    lobby.m_pBasicPanel.Find("BattleResult").gameObject.SetActive(false);
+                    // the citizen prefab's walking speeds (units a second), set in the editor
+                    lobby.m_pCharacterUnitRes = Resources.Load<GameObject>("CharacterUnit");
+                    var unit = lobby.m_pCharacterUnitRes.GetComponent<LobbyScene_CharacterUnit>();
+                    unit.m_fMoveXBaseSpeed = unit.m_fMoveYBaseSpeed = 1f;
+                    // the controller's two list tables sit in scroll views
+                    lobby.m_pDecomposeItemListTable = lobby.m_pBasicPanel.parent.Find("DecomposeItemList/Scroll View/Table").GetComponent<UITable>();
+                    lobby.m_pItemRecipeListTable = lobby.m_pBasicPanel.parent.Find("ItemRecipeList/Scroll View/Table").GetComponent<UITable>();
+                }
+                else EngineLoop.CreatePlaceholder(root);
+            // the editor linked these controllers to each other
+            foreach (Component c in linked)
                 foreach (var f in c.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
-                    if (Array.IndexOf(controllers, f.FieldType) >= 0 && f.GetValue(c) == null) f.SetValue(c, sceneController.GetComponent(f.FieldType));
-            foreach (string root in roots) EngineLoop.CreatePlaceholder(root);
+                    if (f.GetValue(c) == null && linked.Find(l => l.GetType() == f.FieldType) is Component x) f.SetValue(c, x);
             new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
         });
     }

@@ -31,7 +31,9 @@ namespace UnityEngine
             {
                 var list = new List<FieldInfo>();
                 foreach (FieldInfo f in Cloner.Fields(ct))
-                    if (Cloner.IsSerialized(f) && !f.IsDefined(typeof(HideInInspector), true) && !f.FieldType.IsValueType) list.Add(f);
+                    // a hidden field is still serialized: its list, array or string comes back empty, not null
+                    if (Cloner.IsSerialized(f) && !f.FieldType.IsValueType && (!f.IsDefined(typeof(HideInInspector), true)
+                        || f.FieldType == typeof(string) || f.FieldType.IsArray || f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>))) list.Add(f);
                 s_Fill[ct] = fields = list.ToArray();
             }
             foreach (FieldInfo f in fields)
@@ -46,9 +48,13 @@ namespace UnityEngine
         {
             if (ft == typeof(string)) return "";
             if (ft.IsArray) return Array.CreateInstance(ft.GetElementType(), 0);
+            // an authored list of objects (a prefab's pages) holds one blank entry
+            if (ft == typeof(List<GameObject>)) return new List<GameObject> { Make(go, name + "0", owner) };
             if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(ft);
-            if (ft == typeof(GameObject)) return Hidden(Make(go, name, owner));
-            if (ft == typeof(Transform)) return Make(go, name, owner).m_Transform;
+            // a scene root's fields stand for widgets drawn inside the UI (a table inside its scroll view): a placeholder holds them
+            GameObject at = go.m_Placeholder || owner == null ? go : Make(go, name + "Parent", null);
+            if (ft == typeof(GameObject)) return Hidden(Make(at, name, owner));
+            if (ft == typeof(Transform)) return Make(at, name, owner).m_Transform;
             if (typeof(Component).IsAssignableFrom(ft))
             {
                 if (ft.IsAbstract || ft == typeof(Component) || ft == typeof(Behaviour) || ft == typeof(MonoBehaviour)) return null;
@@ -56,17 +62,18 @@ namespace UnityEngine
                     if (x != owner && ft.IsInstanceOfType(x) && x) return x;
                 for (int i = (go.m_PhChain?.Count ?? 0) - 1; i >= 0; i--)
                     if (ft.IsInstanceOfType(go.m_PhChain[i]) && go.m_PhChain[i]) return go.m_PhChain[i];
-                return Hidden(Make(go, name, owner)).GetComponent(ft);
+                return Hidden(Make(at, name, owner)).GetComponent(ft);
             }
             if (typeof(Object).IsAssignableFrom(ft)) return ft.IsAbstract ? null : Asset(ft, name);
             if (Cloner.IsUserSerializable(ft)) return Activator.CreateInstance(ft, true);
             return null;
         }
 
-        // the editor's pop-up panels start hidden; the code shows them with SetActive(true)
+        // the editor's pop-up panels start hidden; the code shows them with SetActive(true).
+        // The …BackPanel holders that the code instantiates market/reward pop-ups into stay shown.
         static GameObject Hidden(GameObject g)
         {
-            if (g.name.EndsWith("Panel")) g.SetActive(false);
+            if (g.name.EndsWith("Panel") && (!g.name.EndsWith("BackPanel") || g.name.EndsWith("FeedBackPanel"))) g.SetActive(false);
             return g;
         }
 
