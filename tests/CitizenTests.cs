@@ -9,16 +9,7 @@ public class CitizenTests
 {
     static PlayerManager Me => PlayerManager.GetInst();
 
-    static string OkText(LobbyScene_Controller lobby) =>
-        lobby.m_pFeedBackPanel.m_pOkPanel.gameObject.activeSelf ? lobby.m_pFeedBackPanel.m_pOkPanel.transform.Find("Label").GetComponent<UILabel>().text : null;
 
-    // the saved player as earlier play left it, then the app started again
-    static LobbyScene_Controller Seeded(string nick, Action<GameServer.Player> seed)
-    {
-        Game.NewPlayerInLobby(nick);
-        seed(Game.Saved);
-        return Game.Relaunch();
-    }
 
     static List<LobbyScene_CitizenListContent> Rows(LobbyScene_Controller lobby, LobbyScene_CitizenListPanel.PanelState state)
     {
@@ -65,7 +56,7 @@ public class CitizenTests
             info.m_pChangeNameBack.transform.Find("ChangeName").GetComponent<UIInput>().value = bad;
             info.ChangeNameBtn();
             Game.Settle();
-            Assert.Equal(LanguageManager.GetInst().GetText("CHANGE_NAME_ERROR_1"), OkText(lobby));
+            Assert.Equal(LanguageManager.GetInst().GetText("CHANGE_NAME_ERROR_1"), Game.OkText(lobby));
             Assert.Equal(before, c.m_pData.m_strName);
             Assert.Equal(before, Game.Saved.Char(c.m_iId)["name"].ToString());
         }
@@ -102,7 +93,7 @@ public class CitizenTests
     [Fact]
     public void GoldLevelUpNeedsTheGoldAndStopsAtTheLastLevel()
     {
-        LobbyScene_Controller lobby = Seeded("Capped", p => { p["gold"] = 50; p.Chars[0]["exp"] = 1000; });
+        LobbyScene_Controller lobby = Game.Seeded("Capped", p => { p["gold"] = 50; p.Chars[0]["exp"] = 1000; });
         CharacterManager.CharacterOwn top = Me.m_lCharacterList.Single(x => x.GetExp() == 1000);
         lobby.m_pSelectCharacter = top;
         lobby.OpenCitizenInfoPanel(LobbyScene_CitizenInfoPanel.PanelState.ListSelect);
@@ -110,7 +101,7 @@ public class CitizenTests
         Assert.False(info.m_pBackGroundBack.transform.Find("LevelUpBtn").gameObject.activeSelf);
         lobby.m_pLobbyWebRequest.GoldLevelUp(top.m_iId, 0);
         Game.Settle();
-        Assert.Equal("character/lvUpByGold\n1", OkText(lobby));
+        Assert.Equal("character/lvUpByGold\n1", Game.OkText(lobby));
         Assert.Equal(1000, Game.Saved.Char(top.m_iId).I("exp"));
 
         lobby.m_pSelectCharacter = Me.m_lCharacterList.First(x => x != top);
@@ -126,7 +117,7 @@ public class CitizenTests
     [Fact]
     public void EquippingAMaskFromTheInventoryPutsItOn()
     {
-        LobbyScene_Controller lobby = Seeded("Equipper", p => p.AddItem(0, 301, 1));
+        LobbyScene_Controller lobby = Game.Seeded("Equipper", p => p.AddItem(0, 301, 1));
         LobbyScene_CitizenInfoPanel info = OpenFirstCitizen(lobby);
         CharacterManager.CharacterOwn c = lobby.m_pSelectCharacter;
         info.OpenCharacterInfoMask();
@@ -146,7 +137,7 @@ public class CitizenTests
     [Fact]
     public void TakingAnItemOffPaysItsClearRubyAndReturnsItToTheInventory()
     {
-        LobbyScene_Controller lobby = Seeded("Unequipper", p => { foreach (var ch in p.Chars) ch["itemMaskId"] = 302; });
+        LobbyScene_Controller lobby = Game.Seeded("Unequipper", p => { foreach (var ch in p.Chars) ch["itemMaskId"] = 302; });
         LobbyScene_CitizenInfoPanel info = OpenFirstCitizen(lobby);
         CharacterManager.CharacterOwn c = lobby.m_pSelectCharacter;
         info.OpenCharacterInfoMask();
@@ -169,7 +160,7 @@ public class CitizenTests
         CharacterManager.CharacterOwn c = Me.m_lCharacterList[0];
         lobby.m_pLobbyWebRequest.EquipItem(c.m_iId, 3, 301, false);
         Game.Settle();
-        Assert.Equal(LanguageManager.GetInst().GetText("EQUIP_ITEM_ERROR_1"), OkText(lobby));
+        Assert.Equal(LanguageManager.GetInst().GetText("EQUIP_ITEM_ERROR_1"), Game.OkText(lobby));
         Assert.Null(c.GetEquipItemData(3));
         Assert.Equal(0, Game.Saved.Char(c.m_iId).I("itemMaskId"));
     }
@@ -195,16 +186,16 @@ public class CitizenTests
     [Fact]
     public void ALockedOrTheLastCitizenIsNotBanished()
     {
-        LobbyScene_Controller lobby = Seeded("Keeper", p => p.Chars.RemoveRange(1, p.Chars.Count - 1));
+        LobbyScene_Controller lobby = Game.Seeded("Keeper", p => p.Chars.RemoveRange(1, p.Chars.Count - 1));
         LobbyScene_CitizenInfoPanel info = OpenFirstCitizen(lobby);
         info.KickBtn();
-        Assert.Equal(LanguageManager.GetInst().GetText("CITIZEN_MINIMUM"), OkText(lobby));
+        Assert.Equal(LanguageManager.GetInst().GetText("CITIZEN_MINIMUM"), Game.OkText(lobby));
 
         lobby = Game.NewPlayerInLobby("Locker");
         info = OpenFirstCitizen(lobby);
         info.LockBtn();
         info.KickBtn();
-        Assert.Equal(LanguageManager.GetInst().GetText("LOCK_CHARACTER"), OkText(lobby));
+        Assert.Equal(LanguageManager.GetInst().GetText("LOCK_CHARACTER"), Game.OkText(lobby));
         Assert.False(lobby.m_pFeedBackPanel.m_pBanishOkCancelPanel.gameObject.activeSelf);
         Game.Settle();
         Assert.Equal(3, Game.Saved.Chars.Count);
@@ -213,7 +204,7 @@ public class CitizenTests
     [Fact]
     public void BanishingAllWaitingCitizensGivesTheirPointsAfterTheRareWarning()
     {
-        LobbyScene_Controller lobby = Seeded("Sender", p => { for (int i = 1; i <= 2; i++) { var c = GameServer.NewCitizen(1); c["rareType"] = i; p.Chars.Add(c); } });
+        LobbyScene_Controller lobby = Game.Seeded("Sender", p => { for (int i = 1; i <= 2; i++) { var c = GameServer.NewCitizen(1); c["rareType"] = i; p.Chars.Add(c); } });
         Assert.Equal(2, Rows(lobby, LobbyScene_CitizenListPanel.PanelState.InComeWait).Count);
         int points = Me.m_lWaitCharacterList.Sum(x => CharacterManager.GetInst().GetCharacterBanishPoint(x));
         lobby.m_pCitizenListPanel.GetComponent<LobbyScene_CitizenListPanel>().AllRemoveBtn();
@@ -231,7 +222,7 @@ public class CitizenTests
     [Fact]
     public void BanishingAWaitingMutantGivesNoPoints()
     {
-        LobbyScene_Controller lobby = Seeded("Guard", p => { p.Chars.Add(GameServer.NewMutant()); p.Chars.Add(GameServer.NewMutant()); });
+        LobbyScene_Controller lobby = Game.Seeded("Guard", p => { p.Chars.Add(GameServer.NewMutant()); p.Chars.Add(GameServer.NewMutant()); });
         lobby.OpenMutationListPanel(LobbyScene_MutationListPanel.PanelState.InComeWait, true);
         Transform grid = lobby.m_pMutationListPanel.GetComponent<LobbyScene_MutationListPanel>().m_pReuseGrid.transform;
         LobbyScene_MutationListContent row = Enumerable.Range(0, grid.childCount).Select(i => grid.GetChild(i).GetComponent<LobbyScene_MutationListContent>()).First(r => r.gameObject.activeSelf);
@@ -250,7 +241,7 @@ public class CitizenTests
     public void AWaitingCitizenMovesInside()
     {
         int srl = 0;
-        LobbyScene_Controller lobby = Seeded("Host", p => { var c = GameServer.NewCitizen(1); srl = c.I("srl"); p.Chars.Add(c); });
+        LobbyScene_Controller lobby = Game.Seeded("Host", p => { var c = GameServer.NewCitizen(1); srl = c.I("srl"); p.Chars.Add(c); });
         Assert.Contains(Me.m_lWaitCharacterList, x => x.m_iId == srl);
         Rows(lobby, LobbyScene_CitizenListPanel.PanelState.InComeWait).Single(r => r.GetCharacterOwn().m_iId == srl).InComeRoom();
         Game.Settle();
@@ -262,7 +253,7 @@ public class CitizenTests
     [Fact]
     public void RpCureFromTheInfoPanelAndTheListPaysGoldPerMissingPoint()
     {
-        LobbyScene_Controller lobby = Seeded("Healer", p => { foreach (var ch in p.Chars) ch["rp"] = 0; });
+        LobbyScene_Controller lobby = Game.Seeded("Healer", p => { foreach (var ch in p.Chars) ch["rp"] = 0; });
         LobbyScene_CitizenInfoPanel info = OpenFirstCitizen(lobby);
         CharacterManager.CharacterOwn c = lobby.m_pSelectCharacter;
         int cost = CharacterManager.GetInst().GetMaxRp(c) * CharacterManager.GetInst().GetCitizenLevelData(1).m_iRpCureGold;
@@ -286,7 +277,7 @@ public class CitizenTests
     [Fact]
     public void CuringAllRpPaysForEveryCitizenInside()
     {
-        LobbyScene_Controller lobby = Seeded("AllHealer", p => { foreach (var ch in p.Chars) ch["rp"] = 1; });
+        LobbyScene_Controller lobby = Game.Seeded("AllHealer", p => { foreach (var ch in p.Chars) ch["rp"] = 1; });
         int cost = Me.m_lCharacterList.Sum(x => (CharacterManager.GetInst().GetMaxRp(x) - 1) * CharacterManager.GetInst().GetCitizenLevelData(1).m_iRpCureGold);
         lobby.m_pLobbyWebRequest.AllCitizenRpCure(1);
         Game.Settle();
@@ -299,11 +290,11 @@ public class CitizenTests
     [Fact]
     public void RpCureWithoutEnoughGoldIsRefusedByTheServer()
     {
-        LobbyScene_Controller lobby = Seeded("PoorHealer", p => { p["gold"] = 1; foreach (var ch in p.Chars) ch["rp"] = 0; });
+        LobbyScene_Controller lobby = Game.Seeded("PoorHealer", p => { p["gold"] = 1; foreach (var ch in p.Chars) ch["rp"] = 0; });
         CharacterManager.CharacterOwn c = Me.m_lCharacterList[0];
         lobby.m_pLobbyWebRequest.RpCure(c.m_iId, 1);
         Game.Settle();
-        Assert.Equal(LanguageManager.GetInst().GetText("CURE_RP_ERROR_1"), OkText(lobby));
+        Assert.Equal(LanguageManager.GetInst().GetText("CURE_RP_ERROR_1"), Game.OkText(lobby));
         Assert.Equal(0, c.m_iRp);
         Assert.Equal(0, Game.Saved.Char(c.m_iId).I("rp"));
         Assert.Equal(1, Game.Saved["gold"]);
@@ -312,7 +303,7 @@ public class CitizenTests
     [Fact]
     public void DesiresComeWithTimeAndAreSaved()
     {
-        Seeded("Wisher", p => p["lastDesireTs"] = GameServer.Now - 3600);
+        Game.Seeded("Wisher", p => p["lastDesireTs"] = GameServer.Now - 3600);
         Assert.True(Game.RunUntil(() => Me.m_lCharacterList.Any(x => x.m_iDesireId != 0), 300));
         Game.Settle();
         Assert.All(Me.m_lCharacterList, x => Assert.Equal(x.m_iDesireId, Game.Saved.Char(x.m_iId).I("desireId")));
@@ -322,7 +313,7 @@ public class CitizenTests
     [Fact]
     public void ADesireIsFulfilledOrClearedWithRuby()
     {
-        LobbyScene_Controller lobby = Seeded("Wisher2", p => { p.Chars[0]["desireId"] = 4; p.Chars[1]["desireId"] = 1; });
+        LobbyScene_Controller lobby = Game.Seeded("Wisher2", p => { p.Chars[0]["desireId"] = 4; p.Chars[1]["desireId"] = 1; });
         CharacterManager.CharacterOwn c = Me.m_lCharacterList.Single(x => x.m_iDesireId == 4);
         c.IncreaseDesireCondition(CharacterManager.DesireType.eRescueMutant);
         Game.Settle();

@@ -28,8 +28,6 @@ public class ExploreTests
         t.value = true;
     }
 
-    static string OkText(LobbyScene_Controller lobby) =>
-        lobby.m_pFeedBackPanel.m_pOkPanel.gameObject.activeSelf ? lobby.m_pFeedBackPanel.m_pOkPanel.transform.Find("Label").GetComponent<UILabel>().text : null;
 
     static string Text(string key) => LanguageManager.GetInst().GetText(key);
 
@@ -77,7 +75,7 @@ public class ExploreTests
         lobby.m_pSelectCharacter = c;
         lobby.m_pLobbyWebRequest.ExploreStart(1);
         Game.Settle();
-        Assert.Equal(Text("EXPLORE_START_ERROR_1"), OkText(lobby));
+        Assert.Equal(Text("EXPLORE_START_ERROR_1"), Game.OkText(lobby));
         Assert.False(Game.Saved.Char(c.m_iId)["isExplore"].GetValue<bool>());
         Assert.NotEqual("PlayScene", AutoFade.m_strNextScene);
     }
@@ -120,7 +118,7 @@ public class ExploreTests
         Game.Saved["gold"] = 50;
         lobby.m_pLobbyWebRequest.UnlockMap(101);
         Game.Settle();
-        Assert.Equal(Text("MAP_UNLOCK_ERROR_1"), OkText(lobby));
+        Assert.Equal(Text("MAP_UNLOCK_ERROR_1"), Game.OkText(lobby));
         Assert.True(MapManager.GetInst().GetMapData(101).m_isLock);
         Assert.Equal(50, Game.Saved["gold"]);
     }
@@ -283,7 +281,7 @@ public class ExploreTests
         thema.InitContent();
         thema.AutoExploreBtn();
         Assert.False(lobby.m_pAutoExploreCitizenListPanel.activeSelf);
-        Assert.NotNull(OkText(lobby));
+        Assert.NotNull(Game.OkText(lobby));
 
         lobby = ThemeCleared();
         PlayerManager.GetInst().SetFuel(10);
@@ -296,12 +294,12 @@ public class ExploreTests
         Rows(lobby.m_pAutoExploreCitizenListPanel.GetComponent<LobbyScene_AutoExploreCitizenListPanel>().m_pReuseGrid).First().gameObject.SendMessage("OnClick");
         lobby.m_pCitizenInfoPanel.GetComponent<LobbyScene_CitizenInfoPanel>().AutoExploreStart();
         Game.Settle();
-        Assert.Equal(Text("LACK_FUEL"), OkText(lobby));
+        Assert.Equal(Text("LACK_FUEL"), Game.OkText(lobby));
         Assert.Equal(0, Thema1.m_iAECharacterSrl);
         // the server refuses too: the start error shows and nothing is spent
         lobby.m_pLobbyWebRequest.AutoExploreStart(lobby.m_pSelectCharacter.m_iId, 1, 1);
         Game.Settle();
-        Assert.Equal("autoExplore/start\n1", OkText(lobby));
+        Assert.Equal("autoExplore/start\n1", Game.OkText(lobby));
         Assert.Empty(Game.Saved.AutoExplores);
         Assert.Equal(10, Game.Saved["fuel"]);
     }

@@ -66,6 +66,18 @@ public static class Game
         return Controller<LobbyScene_Controller>();
     }
 
+    // the saved player as earlier play left it, then the app started again
+    public static LobbyScene_Controller Seeded(string nickName, Action<GameServer.Player> seed)
+    {
+        NewPlayerInLobby(nickName);
+        seed(Saved);
+        return Relaunch();
+    }
+
+    // the text of the lobby's OK pop-up while it is shown
+    public static string OkText(LobbyScene_Controller lobby) =>
+        lobby.m_pFeedBackPanel.m_pOkPanel.gameObject.activeSelf ? lobby.m_pFeedBackPanel.m_pOkPanel.transform.Find("Label").GetComponent<UILabel>().text : null;
+
     public static bool RunUntil(Func<bool> done, int maxFrames = 20000) =>
         EngineLoop.RunUntil(done, maxFrames, 60) >= 0 && done();
 

@@ -10,16 +10,7 @@ public class ItemTests
     static PlayerManager Me => PlayerManager.GetInst();
     static InventoryManager Inv => InventoryManager.GetInst();
 
-    static string OkText(LobbyScene_Controller lobby) =>
-        lobby.m_pFeedBackPanel.m_pOkPanel.gameObject.activeSelf ? lobby.m_pFeedBackPanel.m_pOkPanel.transform.Find("Label").GetComponent<UILabel>().text : null;
 
-    // the saved player as earlier play left it, then the app started again
-    static LobbyScene_Controller Seeded(string nick, Action<GameServer.Player> seed)
-    {
-        Game.NewPlayerInLobby(nick);
-        seed(Game.Saved);
-        return Game.Relaunch();
-    }
 
     // the lobby's inventory button; the scene's Total toggle shows every item and its change calls SelectToggle
     static LobbyScene_InventoryPanel OpenInventory(LobbyScene_Controller lobby)
@@ -41,7 +32,7 @@ public class ItemTests
     [Fact]
     public void SellingAllItemsPaysTheirPriceAfterTheRareWarning()
     {
-        LobbyScene_Controller lobby = Seeded("Seller", p => { p.AddItem(0, 101, 3); p.AddItem(0, 102, 1); });
+        LobbyScene_Controller lobby = Game.Seeded("Seller", p => { p.AddItem(0, 101, 3); p.AddItem(0, 102, 1); });
         LobbyScene_InventoryPanel panel = OpenInventory(lobby);
         Assert.Equal(2, Rows(panel).Count);
         Assert.Equal("4/20", CountText(panel));
@@ -65,10 +56,10 @@ public class ItemTests
     [Fact]
     public void SellingItemsNotOwnedIsRefusedAndNothingChanges()
     {
-        LobbyScene_Controller lobby = Seeded("Cheat", p => p.AddItem(0, 101, 1));
+        LobbyScene_Controller lobby = Game.Seeded("Cheat", p => p.AddItem(0, 101, 1));
         lobby.m_pLobbyWebRequest.SellItems(new Dictionary<int, int> { { 101, 2 } });
         Game.Settle();
-        Assert.Equal(LanguageManager.GetInst().GetText("SELL_ITEM_ERROR_1"), OkText(lobby));
+        Assert.Equal(LanguageManager.GetInst().GetText("SELL_ITEM_ERROR_1"), Game.OkText(lobby));
         Assert.Equal(1, Inv.m_lItemInventory.Single().m_iCount);
         Assert.Equal(3000, Me.GetGold());
         Assert.Equal(1, Game.Saved.Count(0, 101));
@@ -78,7 +69,7 @@ public class ItemTests
     [Fact]
     public void DecomposingASuitGivesItsPieces()
     {
-        LobbyScene_Controller lobby = Seeded("Breaker", p => p.AddItem(0, 201, 1));
+        LobbyScene_Controller lobby = Game.Seeded("Breaker", p => p.AddItem(0, 201, 1));
         LobbyScene_InventoryPanel panel = OpenInventory(lobby);
         Rows(panel).Single(r => r.m_pItemOwn.m_iId == 201).DecomposeItem();
         lobby.m_pFeedBackPanel.m_pOkCancelPanel.OkBtn();
@@ -111,18 +102,18 @@ public class ItemTests
     [Fact]
     public void NoInventoryUpgradeWithoutRubyOrPastTheLastLevel()
     {
-        LobbyScene_Controller lobby = Seeded("PoorPacker", p => p["ruby"] = 5);
+        LobbyScene_Controller lobby = Game.Seeded("PoorPacker", p => p["ruby"] = 5);
         OpenInventory(lobby).UpgradeInventory();
-        Assert.Equal(LanguageManager.GetInst().GetText("LACK_RUBY"), OkText(lobby));
+        Assert.Equal(LanguageManager.GetInst().GetText("LACK_RUBY"), Game.OkText(lobby));
         Game.Settle();
         Assert.Equal(1, Game.Saved["inventoryLevel"]);
 
-        lobby = Seeded("FullPacker", p => p["inventoryLevel"] = 3);
+        lobby = Game.Seeded("FullPacker", p => p["inventoryLevel"] = 3);
         LobbyScene_InventoryPanel panel = OpenInventory(lobby);
         Assert.True(panel.transform.Find("UpgradeBtn/Max").gameObject.activeSelf);
         lobby.m_pLobbyWebRequest.InventoryLevelUp();
         Game.Settle();
-        Assert.Equal("", OkText(lobby));
+        Assert.Equal("", Game.OkText(lobby));
         Assert.Equal(3, Inv.m_iNowInventoryLevel);
         Assert.Equal(3, Game.Saved["inventoryLevel"]);
         Assert.Equal(30, Game.Saved["ruby"]);

@@ -6,7 +6,6 @@ using Xunit;
 // The lobby's other jobs: market, ads, rewards, missions, post box, settings and accounts.
 public class LobbyTests
 {
-    static string OkText(LobbyScene_Controller l) => l.m_pFeedBackPanel.m_pOkPanel.gameObject.activeSelf ? l.m_pFeedBackPanel.m_pOkPanel.transform.Find("Label").GetComponent<UILabel>().text : null;
     static string OkCancelText(LobbyScene_Controller l) => l.m_pFeedBackPanel.m_pOkCancelPanel.gameObject.activeSelf ? l.m_pFeedBackPanel.m_pOkCancelPanel.transform.Find("Label").GetComponent<UILabel>().text : null;
     static string T(string key) => LanguageManager.GetInst().GetText(key);
     static string T(string key, object a) => LanguageManager.GetInst().GetText(key, a.ToString());
@@ -40,7 +39,7 @@ public class LobbyTests
         Assert.Equal(T("TUTORIAL_FIRST"), OkCancelText(lobby));
         lobby.m_pFeedBackPanel.m_pOkCancelPanel.CancelBtn();
         Game.Settle();
-        Assert.Equal(T("TUTORIAL_FIRST_CANCEL"), OkText(lobby));
+        Assert.Equal(T("TUTORIAL_FIRST_CANCEL"), Game.OkText(lobby));
         Assert.True(PlayerManager.GetInst().m_isClearTutorial);
         Assert.Equal(1, Game.Saved["tutorialProcType"]);
     }
@@ -90,7 +89,7 @@ public class LobbyTests
         lobby.m_pMarketPanel.GetComponent<LobbyScene_MarketPanel>().BuyProduct(sale);
         Game.RunUntil(() => false, 60);
         Game.Settle();
-        Assert.StartsWith(T("INAPP_BUY_ERROR", "x").Split('x')[0], OkText(lobby) ?? "");
+        Assert.StartsWith(T("INAPP_BUY_ERROR", "x").Split('x')[0], Game.OkText(lobby) ?? "");
         Assert.Equal(ruby, PlayerManager.GetInst().GetRuby());
         Assert.Equal(ruby, Game.Saved["ruby"]);
         Assert.Empty(Game.Saved.OnceMarketSales);
@@ -110,7 +109,7 @@ public class LobbyTests
         lobby.OpenBoxRewardInfoPanel(LobbyScene_BoxRewardInfoPanel.PanelState.LobbyRandomBox);
         box.OkBtn();
         Game.Settle();
-        Assert.Equal(T("AD_LACK"), OkText(lobby));
+        Assert.Equal(T("AD_LACK"), Game.OkText(lobby));
         Assert.Equal(0, Game.Saved["lobbyAdCnt"]);
 
         // OK on the message goes on as if the ad had been watched
@@ -162,7 +161,7 @@ public class LobbyTests
         reg.m_pIdInput.value = "tester1"; reg.m_pPw1Input.value = "pass11"; reg.m_pPw2Input.value = "pass11";
         reg.OkBtn();
         Game.Settle();
-        Assert.Equal(T("MAPPING_REGIST_SUCCESS"), OkText(lobby));
+        Assert.Equal(T("MAPPING_REGIST_SUCCESS"), Game.OkText(lobby));
         Assert.Equal("tester1", Game.Saved.MapId);
     }
 
@@ -177,13 +176,13 @@ public class LobbyTests
         var reg = lobby.m_pMappingRegistPanel.GetComponent<LobbyScene_MappingRegistPanel>();
         reg.m_pIdInput.value = "abc"; reg.m_pPw1Input.value = "pass11"; reg.m_pPw2Input.value = "pass11";
         reg.OkBtn();
-        Assert.Equal(T("MAPPING_REGIST_ERROR"), OkText(lobby));
+        Assert.Equal(T("MAPPING_REGIST_ERROR"), Game.OkText(lobby));
         Assert.False(WebServer.Instance.GetIsRequesting());
 
         reg.m_pIdInput.value = "taken1"; reg.m_pPw1Input.value = "pass11"; reg.m_pPw2Input.value = "pass11";
         reg.OkBtn();
         Game.Settle();
-        Assert.Equal("user/setIdPw\n" + T("USER_MAPPING_SET_ID_PW_1"), OkText(lobby));
+        Assert.Equal("user/setIdPw\n" + T("USER_MAPPING_SET_ID_PW_1"), Game.OkText(lobby));
         Assert.Null(Game.Saved.MapId);
     }
 
@@ -256,7 +255,7 @@ public class LobbyTests
 
         PlayerManager.GetInst().SetRuby(cost - 1);
         MissionRow(lobby, before[0]).ChangeMission();
-        Assert.Equal(T("LACK_RUBY"), OkText(lobby));
+        Assert.Equal(T("LACK_RUBY"), Game.OkText(lobby));
     }
 
     [Fact]
@@ -265,7 +264,7 @@ public class LobbyTests
         LobbyScene_Controller lobby = Lobby("Post 2");
         lobby.m_pLobbyWebRequest.StorageReward(999, 1);
         Game.Settle();
-        Assert.Equal(T("POST_REWARD_ERROR_1"), OkText(lobby));
+        Assert.Equal(T("POST_REWARD_ERROR_1"), Game.OkText(lobby));
         Assert.Single(Game.Saved.Posts);
 
         lobby.m_pLobbyWebRequest.StorageGet();
@@ -287,7 +286,7 @@ public class LobbyTests
         PlayerManager.GetInst().SetGold(int.Parse(gacha.m_strPrice) - 1);
         lobby.OpenMarketPanel();
         lobby.m_pMarketPanel.GetComponent<LobbyScene_MarketPanel>().BuyProduct(gacha);
-        Assert.Equal(T("LACK_GOLD"), OkText(lobby));
+        Assert.Equal(T("LACK_GOLD"), Game.OkText(lobby));
         Assert.False(WebServer.Instance.GetIsRequesting());
 
         // the server refuses a ruby sale the player can't pay
@@ -296,7 +295,7 @@ public class LobbyTests
         int serverGold = Game.Saved["gold"];
         lobby.m_pLobbyWebRequest.MarketBuy(gold.m_iId, 0);
         Game.Settle();
-        Assert.Equal(T("MARKET_BUY_ERROR_1"), OkText(lobby));
+        Assert.Equal(T("MARKET_BUY_ERROR_1"), Game.OkText(lobby));
         Assert.Equal(serverGold, Game.Saved["gold"]);
         Assert.Empty(Game.Saved.OnceMarketSales);
     }
@@ -308,7 +307,7 @@ public class LobbyTests
         var data = new ChemiJson.JsonObjectCollection();
         data.Add(new ChemiJson.JsonNumericValue("id", 1));
         AdManager.Instance.PlayAd(AdManager.State.VideoPrepare, data);
-        Assert.Equal(T("AD_ERROR"), OkText(lobby));
+        Assert.Equal(T("AD_ERROR"), Game.OkText(lobby));
         lobby.m_pFeedBackPanel.m_pOkPanel.OkBtn();
         Game.Settle();
         Assert.Equal(1, Game.Saved.U["prepareBuffCntPerId"]["1"].GetValue<int>());
@@ -316,7 +315,7 @@ public class LobbyTests
 
         lobby.m_pLobbyWebRequest.AdRewardPrepareBuff(99);
         Game.Settle();
-        Assert.Equal("lobby/rewardAdPick\n1", OkText(lobby));
+        Assert.Equal("lobby/rewardAdPick\n1", Game.OkText(lobby));
     }
 
     [Fact]
@@ -326,7 +325,7 @@ public class LobbyTests
         int chars = Game.Saved.Chars.Count, need = int.Parse(GlobalManager.GetInst().GetConstValue("GACHA_BANISH_POINT"));
         lobby.m_pLobbyWebRequest.BanishPointGacha();
         Game.Settle();
-        Assert.Equal("lobby/rewardBanish\n1", OkText(lobby));
+        Assert.Equal("lobby/rewardBanish\n1", Game.OkText(lobby));
         Assert.Equal(chars, Game.Saved.Chars.Count);
 
         Game.Saved["banishPoint"] = need + 5;
@@ -349,7 +348,7 @@ public class LobbyTests
         int reward = thema.m_lChallengeRewardData[0].m_iId, gold = Game.Saved["gold"];
         lobby.m_pLobbyWebRequest.ChallengeRewardGet(thema.m_iId, reward);
         Game.Settle();
-        Assert.Equal("lobby/rewardChallenge\n1", OkText(lobby));
+        Assert.Equal("lobby/rewardChallenge\n1", Game.OkText(lobby));
         Assert.Equal(gold, Game.Saved["gold"]);
 
         Game.Saved.Maps.First(m => GameServer.Tables.Row("maps", "id", m.I("mapId")).Int("themaId") == thema.m_iId)["star"] = 3;
@@ -365,7 +364,7 @@ public class LobbyTests
 
         lobby.m_pLobbyWebRequest.ChallengeRewardGet(thema.m_iId, reward);
         Game.Settle();
-        Assert.Equal("lobby/rewardChallenge\n1", OkText(lobby));
+        Assert.Equal("lobby/rewardChallenge\n1", Game.OkText(lobby));
     }
 
     [Fact]
@@ -390,7 +389,7 @@ public class LobbyTests
         LobbyScene_Controller lobby = Lobby("Guide 1");
         lobby.m_pLobbyWebRequest.GetGuideMissionReward(1);
         Game.Settle();
-        Assert.Equal("lobby/rewardTutorial\n1", OkText(lobby));
+        Assert.Equal("lobby/rewardTutorial\n1", Game.OkText(lobby));
 
         Game.Saved["tutorialReward"] = 1;
         lobby = Game.Relaunch();
@@ -433,11 +432,11 @@ public class LobbyTests
         lobby.m_pPromoCodeInputPanel.transform.Find("PromoCode").GetComponent<UIInput>().value = "FRIEND-77";
         lobby.PromoCodeOk();
         Game.Settle();
-        Assert.Equal(T("CHEMI_PROMO_COMPLETE"), OkText(lobby));
+        Assert.Equal(T("CHEMI_PROMO_COMPLETE"), Game.OkText(lobby));
         Assert.False(lobby.m_pPromoCodeInputPanel.activeSelf);
         lobby.m_pLobbyWebRequest.PromoWithChemi("FRIEND-77");
         Game.Settle();
-        Assert.Equal(T("PROMO_ERROR_1"), OkText(lobby));
+        Assert.Equal(T("PROMO_ERROR_1"), Game.OkText(lobby));
     }
 
     [Fact]
@@ -504,7 +503,7 @@ public class LobbyTests
         lobby.OpenSettingPanel();
         lobby.m_pSettingPanel.GetComponent<LobbyScene_SettingPanel>().MappingBtn();
         Game.RunUntil(() => false, 10);
-        Assert.Equal(T("GOOGLE_LOGIN_FAIL"), OkText(lobby));
+        Assert.Equal(T("GOOGLE_LOGIN_FAIL"), Game.OkText(lobby));
 
         System.Environment.SetEnvironmentVariable("STUB_SOCIAL_USER_ID", "g-777");
         try
@@ -515,7 +514,7 @@ public class LobbyTests
             Assert.Equal(T("MAPPING_START"), OkCancelText(lobby));
             lobby.m_pFeedBackPanel.m_pOkCancelPanel.OkBtn();
             Game.Settle();
-            Assert.Equal(T("MAPPING_SUCCESS"), OkText(lobby));
+            Assert.Equal(T("MAPPING_SUCCESS"), Game.OkText(lobby));
             Assert.Equal((int)CHANNEL_TYPE.GOOGLE_PLAY, Game.Saved["channelType"]);
             Assert.Equal("g-777", Game.Saved.U["channelRefId"].ToString());
             Assert.Equal((int)CHANNEL_TYPE.GOOGLE_PLAY, PlayerManager.GetInst().ChannelType);
@@ -551,7 +550,7 @@ public class LobbyTests
         login.m_pIdInput.value = "mapped1"; login.m_pPwInput.value = "wrong1";
         login.OkBtn();
         Game.Settle();
-        Assert.Equal("user/findAccount\n" + T("USER_MAPPING_GET_ACCOUNT_1"), OkText(lobby));
+        Assert.Equal("user/findAccount\n" + T("USER_MAPPING_GET_ACCOUNT_1"), Game.OkText(lobby));
 
         login.m_pIdInput.value = "mapped1"; login.m_pPwInput.value = "pass11";
         login.OkBtn();

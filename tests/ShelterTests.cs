@@ -75,8 +75,6 @@ public class ShelterTests
 
     static string Text(string key) => LanguageManager.GetInst().GetText(key);
 
-    static string OkText(LobbyScene_Controller lobby) =>
-        lobby.m_pFeedBackPanel.m_pOkPanel.gameObject.activeSelf ? lobby.m_pFeedBackPanel.m_pOkPanel.transform.Find("Label").GetComponent<UILabel>().text : null;
 
     [Fact]
     public void UnlockingTheNextFloorPaysItsGoldAndOpensTheFloorAbove()
@@ -116,7 +114,7 @@ public class ShelterTests
         LobbyScene_Controller lobby = Game.NewPlayerInLobby("Enterer");
         CharacterManager.CharacterOwn c = Me.m_lCharacterList[0];
         Enter(lobby, Gate, LobbyScene_RoomPanel.PanelState.Gate, 2, c);
-        Assert.Null(OkText(lobby));
+        Assert.Null(Game.OkText(lobby));
         Assert.Same(c, Rooms.GetRoomFloorData(Gate).m_dWorkSlotList[2]);
         Assert.True(c.m_isSlotStart);
         Assert.False(lobby.m_pCitizenListPanel.activeSelf);
@@ -143,7 +141,7 @@ public class ShelterTests
         Game.Saved.Char(srl)["shelterRoomTaskStartTs"] = Game.Saved.Char(srl).I("shelterRoomTaskStartTs") - 60;   // a minute of rest
         Cell<LobbyScene_CitizenListContent>(OpenRoom(lobby, Rest, LobbyScene_RoomPanel.PanelState.Live).m_pCitizenReuseGrid, c).SlotCancel();
         Game.Settle();
-        Assert.Null(OkText(lobby));
+        Assert.Null(Game.OkText(lobby));
         Assert.Empty(Rooms.GetRoomFloorData(Rest).m_dWorkSlotList);
         Assert.False(c.m_isSlotStart);
         Assert.Equal(20, c.m_iHp);
@@ -165,7 +163,7 @@ public class ShelterTests
         c.m_iSlotStartTime -= 60; Game.Saved.Char(c.m_iId)["shelterRoomTaskStartTs"] = c.m_iSlotStartTime;   // the first step's minute
         Cell<LobbyScene_MutationListContent>(OpenRoom(lobby, Cure, LobbyScene_RoomPanel.PanelState.Cure).m_pMutationReuseGrid, c).Cure();
         Game.Settle();
-        Assert.Null(OkText(lobby));
+        Assert.Null(Game.OkText(lobby));
         Assert.Equal(1, c.m_iCureCount);
         Assert.Equal(1, Game.Saved.Char(c.m_iId).I("cureCnt"));
     }
@@ -181,7 +179,7 @@ public class ShelterTests
         CharacterManager.CharacterOwn c = Own(mutant.I("srl"));
         Cell<LobbyScene_MutationListContent>(OpenRoom(lobby, Cure, LobbyScene_RoomPanel.PanelState.Cure).m_pMutationReuseGrid, c).Cure();
         Game.Settle();
-        Assert.Null(OkText(lobby));
+        Assert.Null(Game.OkText(lobby));
         Assert.Contains(c, Me.m_lWaitCharacterList);
         Assert.DoesNotContain(c, Me.m_lCharacterList);
         Assert.Equal(2, c.m_pData.m_iGrade);
@@ -205,7 +203,7 @@ public class ShelterTests
         Assert.Equal(Text("MUTATION_CURE_CANCEL"), AskText(lobby));
         lobby.m_pFeedBackPanel.m_pOkCancelPanel.OkBtn();
         Game.Settle();
-        Assert.Null(OkText(lobby));
+        Assert.Null(Game.OkText(lobby));
         Assert.DoesNotContain(c, Me.m_lCharacterList);
         Assert.DoesNotContain(lobby.m_lCharacterUnitList, u => u.m_pCharacterOwn == c);
         Assert.Empty(Rooms.GetRoomFloorData(Cure).m_dWorkSlotList);
@@ -224,7 +222,7 @@ public class ShelterTests
         Assert.True(shown > 10);   // the room's 10 and its worker's share
         lobby.CreateGold();
         Game.Settle();
-        Assert.Null(OkText(lobby));
+        Assert.Null(Game.OkText(lobby));
         Assert.Equal(3000 + shown, Me.GetGold());
         Assert.Equal(1, Me.m_iCreateGoldCount);
         Assert.Equal(3000 + shown, Game.Saved["gold"]);
@@ -241,7 +239,7 @@ public class ShelterTests
         Assert.True(CharacterManager.GetInst().GetNowExp(c) >= 100);   // the controller's tap check for a level-up
         lobby.m_pLobbyWebRequest.UpdateExp(srl);
         Game.Settle();
-        Assert.Null(OkText(lobby));
+        Assert.Null(Game.OkText(lobby));
         Assert.Equal(100, c.GetExp());
         Assert.Equal(2, CharacterManager.GetInst().GetCitizenLevelByExp(c.GetExp()));
         Assert.Equal(100, Game.Saved.Char(srl).I("exp"));
@@ -258,7 +256,7 @@ public class ShelterTests
         Assert.True(lobby.m_pItemRecipeListPanel.activeSelf);
         lobby.m_pItemRecipeListTable.GetComponentsInChildren<LobbyScene_ItemRecipeListContent>().Single().SelectRecipe();
         Game.Settle();
-        Assert.Null(OkText(lobby));
+        Assert.Null(Game.OkText(lobby));
         Assert.Equal(1, c.m_iProductItemRecipeId);
         Assert.True(c.m_isSlotStart);
         Assert.Equal(2900, Me.GetGold());
@@ -280,7 +278,7 @@ public class ShelterTests
         Assert.True(c.m_isSlotStart);
         Cell<LobbyScene_CitizenListContent>(OpenRoom(lobby, Workshop, LobbyScene_RoomPanel.PanelState.Product).m_pCitizenReuseGrid, c).ProductComplete();
         Game.Settle();
-        Assert.Null(OkText(lobby));
+        Assert.Null(Game.OkText(lobby));
         Assert.Equal(0, c.m_iProductItemRecipeId);
         Assert.False(c.m_isSlotStart);
         Assert.Equal(1, InventoryManager.GetInst().m_lItemInventory.Single(i => i.m_iId == 201).m_iCount);
@@ -298,7 +296,7 @@ public class ShelterTests
         lobby.CloseRoomPanel();
         lobby.m_pFeedBackPanel.m_pOkCancelPanel.OkBtn();
         Game.Settle();
-        Assert.Null(OkText(lobby));
+        Assert.Null(Game.OkText(lobby));
         Assert.True(lobby.m_pRoomPanel.activeSelf);
         Assert.Equal(LobbyScene_RoomPanel.PanelState.Gate, lobby.m_pRoomPanel.GetComponent<LobbyScene_RoomPanel>().GetPanelState());
         Assert.Equal(3000, Game.Saved["gold"]);
@@ -319,7 +317,7 @@ public class ShelterTests
         {
             lobby.m_pLobbyWebRequest.UnlockFloor(floor);
             Game.Settle();
-            Assert.Equal(Text("ROOM_UNLOCK_ERROR_1"), OkText(lobby));
+            Assert.Equal(Text("ROOM_UNLOCK_ERROR_1"), Game.OkText(lobby));
             lobby.m_pFeedBackPanel.m_pOkPanel.OkBtn();
             Assert.True(Rooms.GetRoomFloorData(floor).m_isLock);
             Assert.Null(Game.Saved.Floor(floor));
@@ -339,13 +337,13 @@ public class ShelterTests
         Assert.False(WebServer.Instance.GetIsRequesting());
         lobby.m_pLobbyWebRequest.UpgradeFloor();   // sent anyway
         Game.Settle();
-        Assert.Equal(Text("ROOM_UPGRADE_ERROR_1"), OkText(lobby));
+        Assert.Equal(Text("ROOM_UPGRADE_ERROR_1"), Game.OkText(lobby));
         lobby.m_pFeedBackPanel.m_pOkPanel.OkBtn();
         panel = OpenRoom(lobby, Gate, LobbyScene_RoomPanel.PanelState.Gate);
         Assert.True(panel.transform.Find("UpgradeBtn/Max").gameObject.activeSelf);
         lobby.m_pLobbyWebRequest.UpgradeFloor();
         Game.Settle();
-        Assert.Equal(Text("ROOM_UPGRADE_ERROR_1"), OkText(lobby));
+        Assert.Equal(Text("ROOM_UPGRADE_ERROR_1"), Game.OkText(lobby));
         Assert.Equal(1, Rooms.GetRoomFloorData(Rest).m_iLevel);
         Assert.Equal(2, Rooms.GetRoomFloorData(Gate).m_iLevel);
         Assert.Equal(100, Me.GetGold());
@@ -367,7 +365,7 @@ public class ShelterTests
             lobby.m_pSelectCharacter = Own(srl);
             lobby.m_pLobbyWebRequest.RoomSlotEntry(true);
             Game.Settle();
-            Assert.Equal(Text("SLOT_ENTRY_ERROR_1"), OkText(lobby));
+            Assert.Equal(Text("SLOT_ENTRY_ERROR_1"), Game.OkText(lobby));
             lobby.m_pFeedBackPanel.m_pOkPanel.OkBtn();
         }
         Assert.Equal(first, Rooms.GetRoomFloorData(Gate).m_dWorkSlotList.Single().Value.m_iId);
@@ -385,7 +383,7 @@ public class ShelterTests
         Assert.False(WebServer.Instance.GetIsRequesting());
         lobby.m_pLobbyWebRequest.CreateGold();   // sent anyway
         Game.Settle();
-        Assert.Equal(Text("CREATE_GOLD_ERROR_1"), OkText(lobby));
+        Assert.Equal(Text("CREATE_GOLD_ERROR_1"), Game.OkText(lobby));
         Assert.Equal(3000, Me.GetGold());
         Assert.Equal(0, Me.m_iCreateGoldCount);
         Assert.Equal(3000, Game.Saved["gold"]);
@@ -405,11 +403,11 @@ public class ShelterTests
         Assert.False(WebServer.Instance.GetIsRequesting());
         lobby.m_pLobbyWebRequest.CureMutation(false, false);   // sent anyway
         Game.Settle();
-        Assert.Equal(Text("MUTATION_CURE_ERROR_1"), OkText(lobby));
+        Assert.Equal(Text("MUTATION_CURE_ERROR_1"), Game.OkText(lobby));
         lobby.m_pFeedBackPanel.m_pOkPanel.OkBtn();
         lobby.m_pLobbyWebRequest.ChangeMutation(false);   // not cured yet
         Game.Settle();
-        Assert.Equal(Text("MUTATION_CHANGE_CITIZEN_ERROR_1"), OkText(lobby));
+        Assert.Equal(Text("MUTATION_CHANGE_CITIZEN_ERROR_1"), Game.OkText(lobby));
         lobby.m_pFeedBackPanel.m_pOkPanel.OkBtn();
         Assert.Equal(0, c.m_iCureCount);
         Assert.Equal(0, Game.Saved.Char(c.m_iId).I("cureCnt"));
@@ -438,7 +436,7 @@ public class ShelterTests
         Assert.Equal(LanguageManager.GetInst().GetText("CITIZEN_HP_ACCEL_CURE", price.ToString(), c.m_pData.m_strName), AskText(lobby));
         lobby.m_pFeedBackPanel.m_pOkCancelPanel.OkBtn();
         Game.Settle();
-        Assert.Null(OkText(lobby));
+        Assert.Null(Game.OkText(lobby));
         Assert.Equal(max, c.m_iHp);
         Assert.Empty(Rooms.GetRoomFloorData(Rest).m_dWorkSlotList);
         Assert.Equal(5 - price, Me.GetRuby());
@@ -460,12 +458,12 @@ public class ShelterTests
         lobby.m_pSelectCharacter = Own(idle);
         lobby.m_pLobbyWebRequest.ProductItemStart(1);   // no materials in the inventory
         Game.Settle();
-        Assert.Equal(Text("SELECT_PRODUCT_ITEM_ERROR_1"), OkText(lobby));
+        Assert.Equal(Text("SELECT_PRODUCT_ITEM_ERROR_1"), Game.OkText(lobby));
         lobby.m_pFeedBackPanel.m_pOkPanel.OkBtn();
         lobby.m_pSelectCharacter = Own(busy);
         lobby.m_pLobbyWebRequest.ProductItem(false, 1);   // the minute isn't over
         Game.Settle();
-        Assert.Equal(Text("PRODUCT_ITEM_ERROR_1"), OkText(lobby));
+        Assert.Equal(Text("PRODUCT_ITEM_ERROR_1"), Game.OkText(lobby));
         lobby.m_pFeedBackPanel.m_pOkPanel.OkBtn();
         Assert.Equal(0, Own(idle).m_iProductItemRecipeId);
         Assert.Equal(0, Game.Saved.Char(idle).I("itemRecipeId"));
