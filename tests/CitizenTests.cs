@@ -117,7 +117,7 @@ public class CitizenTests
     [Fact]
     public void EquippingAMaskFromTheInventoryPutsItOn()
     {
-        LobbyScene_Controller lobby = Game.Seeded("Equipper", p => p.AddItem(0, 301, 1));
+        LobbyScene_Controller lobby = Game.Seeded("Equipper", p => { p.AddItem(0, 301, 1); foreach (var ch in p.Chars) ch["itemMaskId"] = 0; });
         LobbyScene_CitizenInfoPanel info = OpenFirstCitizen(lobby);
         CharacterManager.CharacterOwn c = lobby.m_pSelectCharacter;
         info.OpenCharacterInfoMask();
@@ -156,7 +156,7 @@ public class CitizenTests
     [Fact]
     public void EquippingAnItemNotInTheInventoryIsRefused()
     {
-        LobbyScene_Controller lobby = Game.NewPlayerInLobby("NoMask");
+        LobbyScene_Controller lobby = Game.Seeded("NoMask", p => { foreach (var ch in p.Chars) ch["itemMaskId"] = 0; });
         CharacterManager.CharacterOwn c = Me.m_lCharacterList[0];
         lobby.m_pLobbyWebRequest.EquipItem(c.m_iId, 3, 301, false);
         Game.Settle();
@@ -270,19 +270,19 @@ public class CitizenTests
         lobby.m_pFeedBackPanel.m_pOkCancelPanel.OkBtn();
         Game.Settle();
         Assert.Equal(CharacterManager.GetInst().GetMaxRp(d), d.m_iRp);
-        Assert.Equal(3000 - 2 * cost, Me.GetGold());
+        Assert.Equal(3000 - cost - CharacterManager.GetInst().GetMaxRp(d) * CharacterManager.GetInst().GetCitizenLevelData(1).m_iRpCureGold, Me.GetGold());
         Assert.Equal(Me.GetGold(), Game.Saved["gold"]);
     }
 
     [Fact]
     public void CuringAllRpPaysForEveryCitizenInside()
     {
-        LobbyScene_Controller lobby = Game.Seeded("AllHealer", p => { foreach (var ch in p.Chars) ch["rp"] = 1; });
+        LobbyScene_Controller lobby = Game.Seeded("AllHealer", p => { p["gold"] = 10000; foreach (var ch in p.Chars) ch["rp"] = 1; });
         int cost = Me.m_lCharacterList.Sum(x => (CharacterManager.GetInst().GetMaxRp(x) - 1) * CharacterManager.GetInst().GetCitizenLevelData(1).m_iRpCureGold);
         lobby.m_pLobbyWebRequest.AllCitizenRpCure(1);
         Game.Settle();
         Assert.All(Me.m_lCharacterList, x => Assert.Equal(CharacterManager.GetInst().GetMaxRp(x), x.m_iRp));
-        Assert.Equal(3000 - cost, Me.GetGold());
+        Assert.Equal(10000 - cost, Me.GetGold());
         Assert.All(Game.Saved.Chars, x => Assert.Equal(Me.m_lCharacterList.Single(y => y.m_iId == x.I("srl")).m_iRp, x.I("rp")));
         Assert.Equal(Me.GetGold(), Game.Saved["gold"]);
     }

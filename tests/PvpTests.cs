@@ -80,7 +80,14 @@ public class PvpTests
     [Fact]
     public void WeakCitizensLoseWithoutRewardAndComeStraightHome()
     {
-        LobbyScene_PvPControl pvp = PlayerWithPvP("Loser").m_pLobbyPvP;
+        PlayerWithPvP("Loser");
+        foreach (var c in Game.Saved.Chars)
+        {
+            foreach (var k in new[] { "con", "dex", "str", "luck" }) c[k] = 1;
+            foreach (var k in new[] { "itemMaskId", "itemSuitId", "itemBotId" }) c[k] = 0;
+            GameServer.Refill(c);
+        }
+        LobbyScene_PvPControl pvp = Game.Relaunch().m_pLobbyPvP;
         int gold = PlayerManager.GetInst().GetGold();
         Attack(pvp);
         Assert.False(PvPManager.GetInst().m_isWin);

@@ -19,7 +19,7 @@ public static partial class GameServer
         var c = p.Char(ae.I("characterSrl"));
         var thema = T.Row("map_themas", "id", ae.I("themaId"));
         int steps = ae.I("characterState") == AeExplore ? Math.Max(0, Now - ae.I("autoExploreRefreshTs")) / AeTick : 0;
-        int max = T.Const("AUTO_DEFAULT_MAX_ITEM") + T.Row("character_ability_strs", "str", c.I("str")).Int("autoPlusGetItemMaxCnt");
+        int max = T.Const("AUTO_DEFAULT_MAX_ITEM") + T.Row("character_ability_strs", "str", Ability(c, "str")).Int("autoPlusGetItemMaxCnt");
         var found = new Dictionary<int, int>();
         var materials = T.Rows("items").Where(i => i.Int("type") == 1).ToList();
         for (int s = 0; s < steps && c.I("hp") > 0; s++)

@@ -37,7 +37,7 @@ public static partial class GameServer
     {
         string[] abilities = { "", "con", "dex", "str", "luck" };
         int ab = room.Int("relationAbilityType");
-        int gold = ab >= 1 && ab <= 4 ? T.Row("character_ability_" + abilities[ab] + "s", abilities[ab], c.I(abilities[ab])).Int("plusProductGold") : 0;
+        int gold = ab >= 1 && ab <= 4 ? T.Row("character_ability_" + abilities[ab] + "s", abilities[ab], Ability(c, abilities[ab])).Int("plusProductGold") : 0;
         int happy = T.Const("BASIC_HAPPINESS") + (room.Int("relationJobId") == c.I("jobId") ? room.Int("plusHappiness") : 0) + level.Int("plusHappiness")
             + Step("character_citizen_hp_plus_happiness", "hpRate", c.I("hp") * 100.0 / MaxHp(c), "plusHappiness")
             + (c.I("desireId") != 0 ? T.Row("character_citizen_happiness_desire", "id", c.I("desireId")).Int("plusHappiness") : 0);

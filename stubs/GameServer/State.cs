@@ -117,7 +117,10 @@ public static partial class GameServer
     public static void ApplyCitizenGen(JsonObject c, int genId)
     {
         var cg = T.Row("character_citizen_gens", "id", genId) ?? T.Rows("character_citizen_gens").FirstOrDefault();
-        foreach (var k in new[] { "rareType", "con", "dex", "str", "luck", "itemMaskId", "itemSuitId", "itemBotId" }) c[k] = Math.Max(k.StartsWith("item") ? 0 : 1, cg.Int(k));
+        // abilities are drawn from the gen's [min,max] potential range, the gear from its id lists
+        c["rareType"] = cg.Int("rareType");
+        foreach (var k in new[] { "con", "dex", "str", "luck" }) { int[] r = cg.Ints(k); c[k] = r.Length == 2 ? Rnd.Next(r[0], r[1] + 1) : Math.Max(1, cg.Int(k)); }
+        foreach (var k in new[] { "itemMaskId", "itemSuitId", "itemBotId" }) c[k] = OneOf(cg.Ints(k));
         c["grade"] = 2; c["pollutionLevel"] = 0;
         Refill(c);
     }
@@ -138,7 +141,9 @@ public static partial class GameServer
         return (rows.FirstOrDefault(r => r.Int("nextExp") > c.I("exp")) ?? rows.LastOrDefault()).Int("level");
     }
     static Dictionary<string, string> LevelRow(JsonObject c) => T.Row("character_citizen_levels", "level", Level(c));
-    public static int MaxHp(JsonObject c) => T.Const("DEFAULT_MAX_HP") + LevelRow(c).Int("plusHp") + T.Row("character_ability_cons", "con", c.I("con")).Int("plusHp");
+    // an ability with the worn suit's and mask's bonus (CharacterOwn.GetCon/GetDex/GetStr/GetLuck)
+    public static int Ability(JsonObject c, string k) => c.I(k) + T.Row("item_suits", "suitItemId", c.I("itemSuitId")).Int(k) + T.Row("item_masks", "maskItemId", c.I("itemMaskId")).Int(k);
+    public static int MaxHp(JsonObject c) => T.Const("DEFAULT_MAX_HP") + LevelRow(c).Int("plusHp") + T.Row("character_ability_cons", "con", Ability(c, "con")).Int("plusHp");
     public static int MaxRp(JsonObject c) => T.Const("DEFAULT_MAX_RP") + LevelRow(c).Int("plusRp")
         + T.Row("item_suits", "suitItemId", c.I("itemSuitId")).Int("plusRp") + T.Row("item_masks", "maskItemId", c.I("itemMaskId")).Int("plusRp");
     public static void Refill(JsonObject c) { c["hp"] = MaxHp(c); c["rp"] = MaxRp(c); }
