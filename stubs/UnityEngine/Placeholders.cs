@@ -52,9 +52,9 @@ namespace UnityEngine
             if (ft == typeof(List<GameObject>)) return new List<GameObject> { Make(go, name + "0", owner) };
             if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(ft);
             // a scene root's fields stand for widgets drawn inside the UI (a table inside its scroll view): a placeholder holds them
-            GameObject at = go.m_Placeholder || owner == null ? go : Make(go, name + "Parent", null);
-            if (ft == typeof(GameObject)) return Hidden(Make(at, name, owner));
-            if (ft == typeof(Transform)) return Make(at, name, owner).m_Transform;
+            GameObject At() => go.m_Placeholder || owner == null ? go : Make(go, name + "Parent", null);
+            if (ft == typeof(GameObject)) return Hidden(Make(At(), name, owner));
+            if (ft == typeof(Transform)) return Make(At(), name, owner).m_Transform;
             if (typeof(Component).IsAssignableFrom(ft))
             {
                 if (ft.IsAbstract || ft == typeof(Component) || ft == typeof(Behaviour) || ft == typeof(MonoBehaviour)) return null;
@@ -62,7 +62,7 @@ namespace UnityEngine
                     if (x != owner && ft.IsInstanceOfType(x) && x) return x;
                 for (int i = (go.m_PhChain?.Count ?? 0) - 1; i >= 0; i--)
                     if (ft.IsInstanceOfType(go.m_PhChain[i]) && go.m_PhChain[i]) return go.m_PhChain[i];
-                return Hidden(Make(at, name, owner)).GetComponent(ft);
+                return Hidden(Make(At(), name, owner)).GetComponent(ft);
             }
             if (typeof(Object).IsAssignableFrom(ft)) return ft.IsAbstract ? null : Asset(ft, name);
             if (Cloner.IsUserSerializable(ft)) return Activator.CreateInstance(ft, true);
