@@ -1,7 +1,7 @@
 // Stand-in for the AndroidRuntimePermissions plug-in: every permission answers granted.
 public static class AndroidRuntimePermissions
 {
-    public enum Permission { Denied = 0, Granted = 1, ShouldAsk = 2 }
+    public enum Permission { Granted = 1 }
 
     public static Permission CheckPermission(string permission) { return Permission.Granted; }
 

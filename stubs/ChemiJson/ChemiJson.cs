@@ -29,7 +29,6 @@ namespace ChemiJson
     public class JsonStringValue : JsonObject
     {
         public string Value;
-        public JsonStringValue(string value) { Value = value; }
         public JsonStringValue(string name, string value) { Name = name; Value = value; }
         public override object GetValue() { return Value; }
         internal override void Write(Utf8JsonWriter w) { if (Value == null) w.WriteNullValue(); else w.WriteStringValue(Value); }
@@ -48,7 +47,6 @@ namespace ChemiJson
     public class JsonBooleanValue : JsonObject
     {
         public bool Value;
-        public JsonBooleanValue(bool value) { Value = value; }
         public JsonBooleanValue(string name, bool value) { Name = name; Value = value; }
         public override object GetValue() { return Value; }
         internal override void Write(Utf8JsonWriter w) { w.WriteBooleanValue(Value); }
@@ -78,7 +76,6 @@ namespace ChemiJson
             get { foreach (JsonObject o in m_lItems) if (o.Name == name) return o; return null; }
         }
 
-        public bool Remove(JsonObject item) { return m_lItems.Remove(item); }
 
         internal override void Write(Utf8JsonWriter w)
         {

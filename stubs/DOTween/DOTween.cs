@@ -7,7 +7,7 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
     public enum Ease { Linear, InSine, InOutSine, InQuad, OutQuad, OutBounce, OutElastic }
-    public enum LoopType { Restart, Yoyo, Incremental }
+    public enum LoopType { Restart, Yoyo }
     public enum UpdateType { Normal, Fixed }
 
     public abstract class Tween
@@ -114,19 +114,17 @@ namespace DG.Tweening
         readonly Action<T> setter;
         readonly T endValue;
         readonly Func<T, T, float, T> lerp;
-        readonly Func<T, T, T> add, sub;
+        readonly Func<T, T, T> sub;
         T start, change;
 
-        internal TweenerCore(Func<T> getter, Action<T> setter, T endValue, float duration, Func<T, T, float, T> lerp, Func<T, T, T> add, Func<T, T, T> sub, object target)
+        internal TweenerCore(Func<T> getter, Action<T> setter, T endValue, float duration, Func<T, T, float, T> lerp, Func<T, T, T> sub, object target)
         {
             this.getter = getter; this.setter = setter; this.endValue = endValue; this.duration = duration;
-            this.lerp = lerp; this.add = add; this.sub = sub; this.target = target;
+            this.lerp = lerp; this.sub = sub; this.target = target;
             DOTween.Add(this);
         }
 
         internal override void Startup() { start = getter(); change = relative ? endValue : sub(endValue, start); }
-
-        internal override void NewLoop() { if (loopType == LoopType.Incremental) start = add(start, change); }
 
         internal override void Evaluate(float p)
         {
@@ -239,13 +237,13 @@ namespace DG.Tweening
         public static TweenerCore<float> To(Func<float> getter, Action<float> setter, float endValue, float duration) => To(getter, setter, endValue, duration, null);
 
         public static TweenerCore<int> To(Func<int> getter, Action<int> setter, int endValue, float duration)
-            => new TweenerCore<int>(getter, setter, endValue, duration, (s, c, e) => (int)Math.Round(s + c * e), (a, b) => a + b, (a, b) => a - b, null);
+            => new TweenerCore<int>(getter, setter, endValue, duration, (s, c, e) => (int)Math.Round(s + c * e), (a, b) => a - b, null);
 
         internal static TweenerCore<float> To(Func<float> getter, Action<float> setter, float endValue, float duration, object target)
-            => new TweenerCore<float>(getter, setter, endValue, duration, (s, c, e) => s + c * e, (a, b) => a + b, (a, b) => a - b, target);
+            => new TweenerCore<float>(getter, setter, endValue, duration, (s, c, e) => s + c * e, (a, b) => a - b, target);
 
         internal static TweenerCore<Vector3> To(Func<Vector3> getter, Action<Vector3> setter, Vector3 endValue, float duration, object target, Func<Vector3, Vector3, Vector3> sub = null)
-            => new TweenerCore<Vector3>(getter, setter, endValue, duration, (s, c, e) => s + c * e, (a, b) => a + b, sub ?? ((a, b) => a - b), target);
+            => new TweenerCore<Vector3>(getter, setter, endValue, duration, (s, c, e) => s + c * e, sub ?? ((a, b) => a - b), target);
 
         public static int Kill(object targetOrId, bool complete = false)
         {

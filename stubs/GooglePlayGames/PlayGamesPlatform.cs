@@ -31,7 +31,7 @@ namespace GooglePlayGames
         public void ReportScore(long score, string board, string metadata, Action<bool> callback)
         {
             if (m_pUser.authenticated && (!m_dBest.TryGetValue(board, out PlayGamesScore best) || score > best.value))
-                m_dBest[board] = new PlayGamesScore { leaderboardID = board, userID = m_pUser.id, value = score, rank = 1, metaData = metadata };
+                m_dBest[board] = new PlayGamesScore { userID = m_pUser.id, value = score, rank = 1, metaData = metadata };
             callback?.Invoke(m_pUser.authenticated);
         }
 
@@ -40,14 +40,13 @@ namespace GooglePlayGames
         {
             LeaderboardScoreData data = new LeaderboardScoreData { Valid = m_pUser.authenticated };
             if (m_dBest.TryGetValue(leaderboardId, out PlayGamesScore best) && data.Valid) data.Scores = new[] { best };
-            data.PlayerScore = data.Scores.Length > 0 ? best : new PlayGamesScore { leaderboardID = leaderboardId, userID = m_pUser.id };
+            data.PlayerScore = data.Scores.Length > 0 ? best : new PlayGamesScore { userID = m_pUser.id };
             callback?.Invoke(data);
         }
     }
 
     public class PlayGamesScore
     {
-        public string leaderboardID;
         public string userID;
         public long value;
         public int rank;
@@ -57,9 +56,9 @@ namespace GooglePlayGames
 
 namespace GooglePlayGames.BasicApi
 {
-    public enum LeaderboardStart { TopScores = 1, PlayerCentered = 2 }
-    public enum LeaderboardCollection { Public = 1, Social = 2 }
-    public enum LeaderboardTimeSpan { Daily = 1, Weekly = 2, AllTime = 3 }
+    public enum LeaderboardStart { TopScores = 1 }
+    public enum LeaderboardCollection { Public = 1 }
+    public enum LeaderboardTimeSpan { AllTime = 3 }
 
     public class LeaderboardScoreData
     {

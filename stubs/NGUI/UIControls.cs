@@ -1,4 +1,4 @@
-// Stand-in for NGUI controls (EventDelegate, UIInput, UIToggle, UIProgressBar, UISlider, UIScrollBar, UIButton, UIButtonScale): keep values, raise their EventDelegates.
+// Stand-in for NGUI controls (EventDelegate, UIInput, UIToggle, UISlider, UIScrollBar, UIButton, UIButtonScale): keep values, raise their EventDelegates.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -77,15 +77,11 @@ public class UIToggle : MonoBehaviour
     }
 }
 
-public class UIProgressBar : MonoBehaviour
+public class UISlider : MonoBehaviour
 {
     [SerializeField] protected float mValue = 1f;
 
     public float value { get { return mValue; } set { mValue = Mathf.Clamp01(value); } }
-}
-
-public class UISlider : UIProgressBar
-{
 }
 
 public class UIScrollBar : UISlider

@@ -5,8 +5,8 @@ using UnityEngine;
 
 public class UIGrid : MonoBehaviour
 {
-    public enum Arrangement { Horizontal, Vertical, CellSnap }
-    public enum Sorting { None, Alphabetic, Horizontal, Vertical, Custom }
+    public enum Arrangement { Horizontal, Vertical }
+    public enum Sorting { None, Alphabetic, Horizontal, Vertical }
 
     public Arrangement arrangement = Arrangement.Horizontal;
     public Sorting sorting = Sorting.None;
@@ -43,7 +43,7 @@ public class UIGrid : MonoBehaviour
 public class UITable : MonoBehaviour
 {
     public enum Direction { Down, Up }
-    public enum Sorting { None, Alphabetic, Horizontal, Vertical, Custom }
+    public enum Sorting { None, Alphabetic, Horizontal, Vertical }
 
     public int columns = 0;
     public Direction direction = Direction.Down;
@@ -81,9 +81,7 @@ public class UIScrollView : MonoBehaviour
 
 public class UICenterOnChild : MonoBehaviour
 {
-    public GameObject centeredObject;
-
-    public void CenterOn(Transform target) { centeredObject = target != null ? target.gameObject : null; }
+    public void CenterOn(Transform target) { }
 }
 
 public class UICamera : MonoBehaviour

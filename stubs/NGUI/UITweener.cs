@@ -41,7 +41,6 @@ public class UITweener : MonoBehaviour
     }
 
     public void PlayForward() { Play(true); }
-    public void PlayReverse() { Play(false); }
 
     public void ResetToBeginning()
     {

@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class UIWidget : MonoBehaviour
 {
-    public enum Pivot { TopLeft, Top, TopRight, Left, Center, Right, BottomLeft, Bottom, BottomRight }
+    public enum Pivot { Left, Center, Right }
 
     [SerializeField] protected Color mColor = Color.white;
     [SerializeField] protected Pivot mPivot = Pivot.Center;

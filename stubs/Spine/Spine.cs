@@ -1,4 +1,4 @@
-// Stand-in for the Spine runtime (Spine, Spine.Unity): keeps animation state, skin and colour; no skeleton data, nothing drawn.
+// Stand-in for the Spine runtime (Spine, Spine.Unity): keeps animation state and colour; no skeleton data, nothing drawn.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -20,16 +20,8 @@ namespace Spine
         public bool Loop { get; set; }
     }
 
-    public class EventData
-    {
-        public string Name { get; set; }
-    }
-
     // Raised by AnimationState.Event for keys in the animation data; with no data none is ever raised.
-    public class Event
-    {
-        public EventData Data { get; set; }
-    }
+    public class Event { }
 
     public class AnimationState
     {
@@ -46,12 +38,6 @@ namespace Spine
         public void ClearTrack(int trackIndex) { tracks.Remove(trackIndex); }
     }
 
-    public class Skin
-    {
-        public string Name { get; }
-        public Skin(string name) { Name = name; }
-    }
-
     public class SkeletonData
     {
         public Animation FindAnimation(string animationName) => new Animation(animationName);
@@ -62,9 +48,8 @@ namespace Spine
         public float R = 1f, G = 1f, B = 1f, A = 1f;
         public bool FlipX;
         public SkeletonData Data { get; } = new SkeletonData();
-        public Skin Skin { get; private set; }
 
-        public void SetSkin(string skinName) { Skin = new Skin(skinName); }
+        public void SetSkin(string skinName) { }
         public void SetAttachment(string slotName, string attachmentName) { }
     }
 }

@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace CreativeSpore.SuperTilemapEditor
 {
-    public enum eTileCollider { None, Full, Polygon }
+    public enum eTileCollider { None, Full }
 
     public struct TileColliderData
     {

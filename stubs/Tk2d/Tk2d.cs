@@ -1,4 +1,4 @@
-// Stand-in for 2D Toolkit (tk2dSprite, tk2dSpriteDefinition, tk2dUIProgressBar): keeps sprite name, scale and bar value; draws nothing.
+// Stand-in for 2D Toolkit (tk2dSprite, tk2dUIProgressBar): keeps sprite name, scale and bar value; draws nothing.
 using UnityEngine;
 
 public class tk2dSprite : MonoBehaviour
@@ -6,14 +6,7 @@ public class tk2dSprite : MonoBehaviour
     [SerializeField] string m_SpriteName = "";
     public Vector3 scale = Vector3.one;
 
-    public tk2dSpriteDefinition CurrentSprite { get { return new tk2dSpriteDefinition { name = m_SpriteName }; } }
-
     public void SetSprite(string spriteName) { m_SpriteName = spriteName; }
-}
-
-public class tk2dSpriteDefinition
-{
-    public string name;
 }
 
 public class tk2dUIProgressBar : MonoBehaviour

@@ -7,8 +7,8 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum RuntimePlatform { OSXPlayer = 1, IPhonePlayer = 8, Android = 11 }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
     public enum LogType { Error, Assert, Warning, Log, Exception }
     public enum SystemLanguage
     {
@@ -24,11 +24,8 @@ namespace UnityEngine
     {
         public static event LogCallback logMessageReceived;
         public static RuntimePlatform platform => RuntimePlatform.Android;
-        public static bool isEditor => false;
-        public static string version => "1.0";
         public static int targetFrameRate { get; set; } = -1;
         public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static string persistentDataPath => Environment.CurrentDirectory;
         public static SystemLanguage systemLanguage =>
             Enum.TryParse(Environment.GetEnvironmentVariable("STUB_LANGUAGE"), true, out SystemLanguage l) ? l : SystemLanguage.English;
 
@@ -57,8 +54,7 @@ namespace UnityEngine
         public static void Log(object message) => Write(LogType.Log, message);
         public static void LogWarning(object message) => Write(LogType.Warning, message);
         public static void LogError(object message) => Write(LogType.Error, message);
-        public static void LogException(Exception exception) => LogException(exception, null);
-        public static void LogException(Exception exception, Object context)
+        public static void LogException(Exception exception)
         {
             string cond = exception.GetType().Name + ": " + exception.Message;
             Console.WriteLine("[Exception] " + exception);
@@ -103,16 +99,10 @@ namespace UnityEngine
 
         public static int GetInt(string key) => Get(key, 0);
         public static int GetInt(string key, int defaultValue) => Get(key, defaultValue);
-        public static float GetFloat(string key) => Get(key, 0f);
-        public static float GetFloat(string key, float defaultValue) => Get(key, defaultValue);
         public static string GetString(string key) => Get(key, "");
         public static string GetString(string key, string defaultValue) => Get(key, defaultValue);
         public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value ?? "");
-        public static bool HasKey(string key) => Data.ContainsKey(key);
-        public static void DeleteKey(string key) { if (Data.Remove(key)) Save(); }
-        public static void DeleteAll() { Data.Clear(); Save(); }
 
         public static void Save()
         {

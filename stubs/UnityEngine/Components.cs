@@ -61,9 +61,7 @@ namespace UnityEngine
 
     public class Sprite : Object { }
 
-    public class Renderer : Component { }
-
-    public class SpriteRenderer : Renderer
+    public class SpriteRenderer : Component
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
@@ -75,8 +73,8 @@ namespace UnityEngine
         public Color color { get; set; } = Color.white;
     }
 
-    public enum FullScreenMovieControlMode { Full, Minimal, CancelOnInput, Hidden }
-    public enum FullScreenMovieScalingMode { None, AspectFit, AspectFill, Fill }
+    public enum FullScreenMovieControlMode { Hidden }
+    public enum FullScreenMovieScalingMode { Fill }
 
     public static class Handheld
     {
@@ -84,7 +82,7 @@ namespace UnityEngine
     }
 
     public enum KeyCode { None = 0, Escape = 27 }
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Stationary, Ended }
 
     public struct Touch
     {

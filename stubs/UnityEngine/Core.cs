@@ -6,7 +6,6 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public enum Space { World, Self }
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     public class Object
@@ -40,15 +39,11 @@ namespace UnityEngine
         public static implicit operator bool(Object o) => Alive(o);
 
         public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent, false);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Instantiate((Object)original, parent, worldPositionStays);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Instantiate((Object)original, position, rotation, parent);
         public static Object Instantiate(Object original) => Cloner.Clone(original, null, true, false, default, default);
         public static Object Instantiate(Object original, Transform parent) => Cloner.Clone(original, parent, false, false, default, default);
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Cloner.Clone(original, parent, instantiateInWorldSpace, false, default, default);
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Clone(original, null, true, true, position, rotation);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Cloner.Clone(original, parent, true, true, position, rotation);
 
         public static void Destroy(Object obj) => Destroy(obj, 0f);
         public static void Destroy(Object obj, float t)
@@ -57,7 +52,6 @@ namespace UnityEngine
             EngineLoop.QueueDestroy(obj, t);
         }
         public static void DestroyImmediate(Object obj) => EngineLoop.DestroyNow(obj);
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => EngineLoop.DestroyNow(obj);
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -68,19 +62,12 @@ namespace UnityEngine
             root.m_Scene = EngineLoop.DontDestroyHandle;
         }
 
-        public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
-        public static Object FindObjectOfType(Type type)
-        {
-            foreach (Object o in EngineLoop.FindAll(type)) return o;
-            return null;
-        }
         public static T[] FindObjectsOfType<T>() where T : Object
         {
             var list = new List<T>();
             foreach (Object o in EngineLoop.FindAll(typeof(T))) list.Add((T)o);
             return list.ToArray();
         }
-        public static Object[] FindObjectsOfType(Type type) => new List<Object>(EngineLoop.FindAll(type)).ToArray();
     }
 
     public sealed class GameObject : Object
@@ -207,14 +194,6 @@ namespace UnityEngine
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(Type type) => GetComponentReal(type) ?? AutoAdd(type);
         public T[] GetComponents<T>() => Cast<T>(Collect(typeof(T), false, true, false));
-        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
-        public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
-        public Component GetComponentInChildren(Type type, bool includeInactive)
-        {
-            foreach (Component c in Collect(type, true, includeInactive, false)) return c;
-            return AutoAdd(type);
-        }
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => Cast<T>(Collect(typeof(T), true, includeInactive, false));
         public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T));
@@ -255,8 +234,6 @@ namespace UnityEngine
         }
 
         public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool received = false;
@@ -278,18 +255,11 @@ namespace UnityEngine
         public bool CompareTag(string tag) => m_GameObject.CompareTag(tag);
 
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
         public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
-        public T GetComponentInChildren<T>() => m_GameObject.GetComponentInChildren<T>(false);
-        public T GetComponentInChildren<T>(bool includeInactive) => m_GameObject.GetComponentInChildren<T>(includeInactive);
-        public Component GetComponentInChildren(Type type) => m_GameObject.GetComponentInChildren(type, false);
         public T[] GetComponentsInChildren<T>() => m_GameObject.GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>();
         public void SendMessage(string methodName) => m_GameObject.SendMessage(methodName);
-        public void SendMessage(string methodName, object value) => m_GameObject.SendMessage(methodName, value);
-        public void SendMessage(string methodName, object value, SendMessageOptions options) => m_GameObject.SendMessage(methodName, value, options);
-        public void SendMessage(string methodName, SendMessageOptions options) => m_GameObject.SendMessage(methodName, options);
     }
 
     public class Behaviour : Component
@@ -300,7 +270,6 @@ namespace UnityEngine
             get => m_Enabled;
             set { if (m_Enabled == value) return; m_Enabled = value; OnEnabledChanged(); }
         }
-        public bool isActiveAndEnabled => m_Enabled && !m_Destroyed && m_GameObject != null && m_GameObject.activeInHierarchy;
         internal virtual void OnEnabledChanged() { }
     }
 
@@ -366,11 +335,6 @@ namespace UnityEngine
         public void StopAllCoroutines() => EngineLoop.StopRoutines(this, c => true);
 
         public void Invoke(string methodName, float time) => EngineLoop.AddInvoke(this, methodName, time, -1f);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => EngineLoop.AddInvoke(this, methodName, time, repeatRate);
-        public void CancelInvoke() => EngineLoop.CancelInvoke(this, null);
-        public void CancelInvoke(string methodName) => EngineLoop.CancelInvoke(this, methodName);
-        public bool IsInvoking() => EngineLoop.IsInvoking(this, null);
-        public bool IsInvoking(string methodName) => EngineLoop.IsInvoking(this, methodName);
 
     }
 
@@ -434,11 +398,8 @@ namespace UnityEngine
             set => m_LocalRotation = m_Parent == null ? value : Inv(m_Parent.rotation) * value;
         }
         public Vector3 lossyScale => m_Parent == null ? m_LocalScale : Mul(m_Parent.lossyScale, m_LocalScale);
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 localEulerAngles { get => m_LocalRotation.eulerAngles; set => m_LocalRotation = Quaternion.Euler(value); }
         public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 forward => rotation * Vector3.forward;
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -453,17 +414,9 @@ namespace UnityEngine
         static float Div(float a, float b) => b == 0f ? 0f : a / b;
         static Quaternion Inv(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
         static Vector3 Mul(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
 
-        public void Translate(Vector3 translation) => Translate(translation, Space.Self);
-        public void Translate(Vector3 translation, Space relativeTo) => position += relativeTo == Space.World ? translation : TransformDirection(translation);
-        public void Rotate(Vector3 eulers) => Rotate(eulers, Space.Self);
-        public void Rotate(Vector3 eulers, Space relativeTo)
-        {
-            Quaternion q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) m_LocalRotation = m_LocalRotation * q;
-            else rotation = q * rotation;
-        }
+        public void Translate(Vector3 translation) => position += rotation * translation;
+        public void Rotate(Vector3 eulers) => m_LocalRotation = m_LocalRotation * Quaternion.Euler(eulers);
 
         public Transform parent { get => m_Parent; set => SetParent(value, true); }
         public Transform root { get { Transform t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }

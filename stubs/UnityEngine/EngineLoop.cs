@@ -16,7 +16,6 @@ namespace UnityEngine
         sealed class InvokeEntry { public MonoBehaviour Owner; public string Name; public double At; public float Repeat; }
 
         static readonly Dictionary<string, Action> s_Scenes = new Dictionary<string, Action>();
-        static readonly List<string> s_SceneOrder = new List<string>();
         static readonly List<GameObject> s_Roots = new List<GameObject>();
         static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
         static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
@@ -34,7 +33,6 @@ namespace UnityEngine
 
         public static void RegisterScene(string name, Action build)
         {
-            if (!s_Scenes.ContainsKey(name)) s_SceneOrder.Add(name);
             s_Scenes[name] = build;
         }
 
@@ -309,10 +307,6 @@ namespace UnityEngine
         // ---- invoke ----
         internal static void AddInvoke(MonoBehaviour owner, string name, float time, float repeat) =>
             s_Invokes.Add(new InvokeEntry { Owner = owner, Name = name, At = Time.s_Time + time, Repeat = repeat });
-        internal static void CancelInvoke(MonoBehaviour owner, string name) =>
-            s_Invokes.RemoveAll(e => e.Owner == (object)owner && (name == null || e.Name == name));
-        internal static bool IsInvoking(MonoBehaviour owner, string name) =>
-            s_Invokes.Exists(e => e.Owner == (object)owner && (name == null || e.Name == name));
 
         static void RunInvokes()
         {
@@ -329,7 +323,6 @@ namespace UnityEngine
         }
 
         // ---- scenes ----
-        internal static string SceneName(int index) => index >= 0 && index < s_SceneOrder.Count ? s_SceneOrder[index] : null;
 
         internal static bool RequestLoad(string name)
         {
@@ -416,7 +409,6 @@ namespace UnityEngine
         public static float fixedDeltaTime => Step;
         public static float time => (float)s_Time;
         public static float unscaledTime => (float)s_Unscaled;
-        public static float realtimeSinceStartup => (float)s_Unscaled;
         public static int frameCount => s_Frame;
 
         internal static void Advance()
@@ -481,8 +473,6 @@ namespace UnityEngine.SceneManagement
     {
         public static Scene GetActiveScene() => EngineLoop.s_Active;
         public static void LoadScene(string sceneName) => EngineLoop.RequestLoad(sceneName);
-        public static void LoadScene(int sceneBuildIndex) => EngineLoop.RequestLoad(EngineLoop.SceneName(sceneBuildIndex));
         public static AsyncOperation LoadSceneAsync(string sceneName) => EngineLoop.RequestLoadAsync(sceneName);
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => EngineLoop.RequestLoadAsync(EngineLoop.SceneName(sceneBuildIndex));
     }
 }

@@ -54,7 +54,6 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler { get; set; }
         public long responseCode { get; private set; }
         public string error { get; private set; }
-        public bool isNetworkError { get; private set; }
         public bool isDone => m_done;
 
         UnityWebRequest(string url, string method, DownloadHandler handler) { m_url = url; m_method = method; downloadHandler = handler; }
@@ -92,7 +91,7 @@ namespace UnityEngine.Networking
             catch (Exception) { Fail("Cannot connect to destination host"); }
         }
 
-        void Fail(string message) { isNetworkError = true; error = message; m_done = true; }
+        void Fail(string message) { error = message; m_done = true; }
 
         // STUB_HOSTS="host=127.0.0.1:PORT;..." sends a known host to its loopback address; any other host is unreachable.
         static Uri MapHost(string url)

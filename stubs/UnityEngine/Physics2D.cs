@@ -64,14 +64,13 @@ namespace UnityEngine
 
     public struct Ray2D
     {
-        public Vector2 origin, direction;
-        public Ray2D(Vector2 origin, Vector2 direction) { this.origin = origin; this.direction = direction.normalized; }
+        public Vector2 origin;
+        public Ray2D(Vector2 origin, Vector2 direction) { this.origin = origin; }
     }
 
     public struct RaycastHit2D
     {
         public Collider2D collider { get; internal set; }
-        public Vector2 point { get; internal set; }
         public float distance { get; internal set; }
         public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
@@ -107,7 +106,7 @@ namespace UnityEngine
             foreach (Collider2D c in Live())
             {
                 float t = c.IsCircle ? RayCircle(origin, d, c.Center, c.Radius) : RayBox(origin, d, c.Center, c.Half);
-                if (t >= 0f && t <= distance) hits.Add(new RaycastHit2D { collider = c, point = origin + d * t, distance = t });
+                if (t >= 0f && t <= distance) hits.Add(new RaycastHit2D { collider = c, distance = t });
             }
             hits.Sort((a, b) => a.distance.CompareTo(b.distance));
             return hits.ToArray();

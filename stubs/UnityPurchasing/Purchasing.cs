@@ -6,10 +6,10 @@ using System.Linq;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
+    public enum ProductType { Consumable, NonConsumable }
     public enum PurchaseProcessingResult { Complete, Pending }
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+    public enum PurchaseFailureReason { PurchasingUnavailable, PaymentDeclined, Unknown }
+    public enum InitializationFailureReason { PurchasingUnavailable }
 
     public interface IStoreListener
     {
