@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -36,14 +37,17 @@ public static class Game
         EngineLoop.Start("LoginScene");
     }
 
-    // the game's static fields as a freshly started app has them; .NET runs a type initializer only once, so the
+    // the static fields as a freshly started app has them; .NET runs a type initializer only once, so the
     // values its initializers gave (EMPTY_BLOCK, fade times...) are kept from the first call and set again
     static System.Collections.Generic.Dictionary<FieldInfo, object> s_Initial;
     static void NewProcess()
     {
         bool first = s_Initial == null;
         if (first) s_Initial = new System.Collections.Generic.Dictionary<FieldInfo, object>();
-        foreach (Type t in typeof(PlayerManager).Assembly.GetTypes())
+        // the game's and the plug-ins' and services' own statics (events the game subscribed to, drivers, switches); the engine's Reset does its own
+        var assemblies = new[] { typeof(PlayerManager).Assembly, typeof(IronSource).Assembly, typeof(UnityEngine.Purchasing.UnityPurchasing).Assembly,
+                                 typeof(GooglePlayGames.PlayGamesPlatform).Assembly, typeof(DG.Tweening.DOTween).Assembly, typeof(UILabel).Assembly };
+        foreach (Type t in assemblies.SelectMany(a => a.GetTypes()))
         {
             if (t.IsGenericTypeDefinition) continue;
             foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
