@@ -11,6 +11,15 @@ public class ExploreTests
         Enumerable.Range(0, grid.transform.childCount).Select(i => grid.transform.GetChild(i).gameObject)
             .Where(g => g.activeSelf).Select(g => g.GetComponent<LobbyScene_CitizenListContent>()).Where(c => c != null).ToList();
 
+    // map select, the first map, a normal explore: the citizen list's rows to pick from
+    static System.Collections.Generic.List<LobbyScene_CitizenListContent> ExploreRows(LobbyScene_Controller lobby)
+    {
+        var maps = MapSelect(lobby);
+        PickMap(maps, 100);
+        maps.NormalExploreBtn();
+        return Rows(lobby.m_pCitizenListPanel.GetComponent<LobbyScene_CitizenListPanel>().m_pReuseGrid);
+    }
+
     static LobbyScene_MapSelectPanel MapSelect(LobbyScene_Controller lobby)
     {
         lobby.OpenMapSelectBtn();
@@ -35,10 +44,7 @@ public class ExploreTests
     public void ExploreStartsFromMapSelectAndHeadsToPlayScene()
     {
         LobbyScene_Controller lobby = Game.NewPlayerInLobby("Explorer");
-        var maps = MapSelect(lobby);
-        PickMap(maps, 100);
-        maps.NormalExploreBtn();
-        Rows(lobby.m_pCitizenListPanel.GetComponent<LobbyScene_CitizenListPanel>().m_pReuseGrid).First().gameObject.SendMessage("OnClick");
+        ExploreRows(lobby).First().gameObject.SendMessage("OnClick");
         CharacterManager.CharacterOwn c = lobby.m_pSelectCharacter;
         var info = lobby.m_pCitizenInfoPanel.GetComponent<LobbyScene_CitizenInfoPanel>();
         Assert.True(info.m_pExploreBack.activeSelf);
@@ -58,10 +64,7 @@ public class ExploreTests
     public void CitizenBelowHalfHpIsWarnedAndUnknownMapIsRefused()
     {
         LobbyScene_Controller lobby = Game.NewPlayerInLobby("Weak");
-        var maps = MapSelect(lobby);
-        PickMap(maps, 100);
-        maps.NormalExploreBtn();
-        var row = Rows(lobby.m_pCitizenListPanel.GetComponent<LobbyScene_CitizenListPanel>().m_pReuseGrid).First();
+        var row = ExploreRows(lobby).First();
         CharacterManager.CharacterOwn c = row.GetCharacterOwn();
         int hp = c.m_iHp;
         c.m_iHp = CharacterManager.GetInst().GetMaxHp(c) / 2 - 1;
@@ -345,10 +348,7 @@ public class ExploreTests
         // in the authored panel the buff grid field is the explore section's Grid that the code also finds by path
         Transform grid = info.m_pExploreBack.transform.Find("Grid");
         info.m_pPrepareBuffGrid = grid.GetComponent<UIGrid>();
-        var maps = MapSelect(lobby);
-        PickMap(maps, 100);
-        maps.NormalExploreBtn();
-        Rows(lobby.m_pCitizenListPanel.GetComponent<LobbyScene_CitizenListPanel>().m_pReuseGrid).First().gameObject.SendMessage("OnClick");
+        ExploreRows(lobby).First().gameObject.SendMessage("OnClick");
         var buff1 = Enumerable.Range(0, grid.childCount).Select(i => grid.GetChild(i).GetComponent<LobbyScene_PrepareBuffContent>()).Single(b => b.m_pPrepareBuff.m_iId == 1);
         Assert.Equal("X 2", buff1.transform.Find("Count").GetComponent<UILabel>().text);
         buff1.Select();
@@ -401,10 +401,7 @@ public class ExploreTests
     {
         LobbyScene_Controller lobby = Game.NewPlayerInLobby(nick);
         TestLevel();
-        var maps = MapSelect(lobby);
-        PickMap(maps, 100);
-        maps.NormalExploreBtn();
-        Rows(lobby.m_pCitizenListPanel.GetComponent<LobbyScene_CitizenListPanel>().m_pReuseGrid).First().gameObject.SendMessage("OnClick");
+        ExploreRows(lobby).First().gameObject.SendMessage("OnClick");
         lobby.m_pCitizenInfoPanel.GetComponent<LobbyScene_CitizenInfoPanel>().GameStartBtn();
         Assert.True(Game.RunUntil(() => Game.InScene("PlayScene") && Game.Controller<PlayScene_Controller>().m_pChar != null, 3000));
         Game.RunUntil(() => false, 60);

@@ -78,6 +78,28 @@ public static class Game
         return Relaunch();
     }
 
+    // the new player's first lobby: the tutorial offer is declined (the server keeps it)
+    public static LobbyScene_Controller LobbyAfterTutorialOffer(string nickName)
+    {
+        LobbyScene_Controller lobby = NewPlayerInLobby(nickName);
+        if (lobby.m_pFeedBackPanel.m_pOkCancelPanel.gameObject.activeSelf) lobby.m_pFeedBackPanel.m_pOkCancelPanel.CancelBtn();
+        Settle();
+        if (lobby.m_pFeedBackPanel.m_pOkPanel.gameObject.activeSelf) lobby.m_pFeedBackPanel.m_pOkPanel.OkBtn();
+        return lobby;
+    }
+
+    // touches the reward box until every reward is shown and the panel closes
+    public static void OpenRewards(LobbyScene_Controller lobby)
+    {
+        Assert.NotNull(lobby.m_pRewardResultPanel);
+        Assert.True(RunUntil(() =>
+        {
+            if (lobby.m_pRewardResultPanel == null) return true;
+            lobby.m_pRewardResultPanel.GetComponent<LobbyScene_RewardResultPanel>().UpdateRewardResult();
+            return false;
+        }, 3000));
+    }
+
     // the text of the lobby's OK pop-up while it is shown
     public static string OkText(LobbyScene_Controller lobby) =>
         lobby.m_pFeedBackPanel.m_pOkPanel.gameObject.activeSelf ? lobby.m_pFeedBackPanel.m_pOkPanel.transform.Find("Label").GetComponent<UILabel>().text : null;

@@ -10,27 +10,6 @@ public class LobbyTests
     static string T(string key) => LanguageManager.GetInst().GetText(key);
     static string T(string key, object a) => LanguageManager.GetInst().GetText(key, a.ToString());
 
-    // the new player's first lobby: the tutorial offer is declined (the server keeps it)
-    static LobbyScene_Controller Lobby(string nick)
-    {
-        LobbyScene_Controller lobby = Game.NewPlayerInLobby(nick);
-        if (lobby.m_pFeedBackPanel.m_pOkCancelPanel.gameObject.activeSelf) lobby.m_pFeedBackPanel.m_pOkCancelPanel.CancelBtn();
-        Game.Settle();
-        if (lobby.m_pFeedBackPanel.m_pOkPanel.gameObject.activeSelf) lobby.m_pFeedBackPanel.m_pOkPanel.OkBtn();
-        return lobby;
-    }
-
-    // touches the reward box until every reward is shown and the panel closes
-    static void OpenRewards(LobbyScene_Controller lobby)
-    {
-        Assert.NotNull(lobby.m_pRewardResultPanel);
-        Assert.True(Game.RunUntil(() =>
-        {
-            if (lobby.m_pRewardResultPanel == null) return true;
-            lobby.m_pRewardResultPanel.GetComponent<LobbyScene_RewardResultPanel>().UpdateRewardResult();
-            return false;
-        }, 3000));
-    }
 
     [Fact]
     public void NewPlayerIsOfferedTheTutorialAndDecliningIsKept()
@@ -47,7 +26,7 @@ public class LobbyTests
     [Fact]
     public void BuyingGoldWithRubiesPaysAndTheRewardBoxCreditsTheGold()
     {
-        LobbyScene_Controller lobby = Lobby("Buyer 1");
+        LobbyScene_Controller lobby = Game.LobbyAfterTutorialOffer("Buyer 1");
         int gold = PlayerManager.GetInst().GetGold(), ruby = PlayerManager.GetInst().GetRuby();
         MarketManager.MarketSaleData sale = MarketManager.GetInst().m_lMarketSaleDataList.First(s => s.m_iBuyType == 2 && s.m_iRewardType == 1);
         lobby.OpenMarketPanel();
@@ -56,7 +35,7 @@ public class LobbyTests
         Game.Settle();
         Assert.Null(lobby.m_pMarketPanel);
         Assert.Equal(ruby - int.Parse(sale.m_strPrice), PlayerManager.GetInst().GetRuby());
-        OpenRewards(lobby);
+        Game.OpenRewards(lobby);
         Assert.Equal(gold + sale.m_iRewardRef, PlayerManager.GetInst().GetGold());
         Assert.Equal(Game.Saved["gold"], PlayerManager.GetInst().GetGold());
         Assert.Equal(Game.Saved["ruby"], PlayerManager.GetInst().GetRuby());
@@ -66,7 +45,7 @@ public class LobbyTests
     [Fact]
     public void BuyingAGachaWithGoldGivesItsRewards()
     {
-        LobbyScene_Controller lobby = Lobby("Buyer 2");
+        LobbyScene_Controller lobby = Game.LobbyAfterTutorialOffer("Buyer 2");
         int gold = PlayerManager.GetInst().GetGold();
         MarketManager.MarketSaleData sale = MarketManager.GetInst().m_lMarketSaleDataList.First(s => s.m_iBuyType == 3);
         lobby.OpenMarketPanel();
@@ -74,7 +53,7 @@ public class LobbyTests
         Game.Settle();
         Assert.Equal(gold - int.Parse(sale.m_strPrice), PlayerManager.GetInst().GetGold());
         Assert.NotEmpty(RewardManager.GetInst().m_lParseRewardDataList);
-        OpenRewards(lobby);
+        Game.OpenRewards(lobby);
         Assert.Equal(Game.Saved["gold"], PlayerManager.GetInst().GetGold());
         Assert.Equal(Game.Saved["ruby"], PlayerManager.GetInst().GetRuby());
     }
@@ -82,7 +61,7 @@ public class LobbyTests
     [Fact]
     public void AnInAppPurchaseIsUnpaidAndShowsThePurchaseFailed()
     {
-        LobbyScene_Controller lobby = Lobby("Buyer 3");
+        LobbyScene_Controller lobby = Game.LobbyAfterTutorialOffer("Buyer 3");
         int ruby = PlayerManager.GetInst().GetRuby();
         MarketManager.MarketSaleData sale = MarketManager.GetInst().m_lMarketSaleDataList.First(s => s.m_iBuyType == 1);
         lobby.OpenMarketPanel();
@@ -98,7 +77,7 @@ public class LobbyTests
     [Fact]
     public void TheLobbyAdBoxFallsAndWithNoAdShowsTheNoAdMessageThenGivesTheBox()
     {
-        LobbyScene_Controller lobby = Lobby("Ads 1");
+        LobbyScene_Controller lobby = Game.LobbyAfterTutorialOffer("Ads 1");
         lobby.m_pLobbyWebRequest.LobbyRandomAdReNew();
         Game.Settle();
         Assert.True(Game.Saved["lastLobbyRandomAdTs"] > 0);
@@ -119,7 +98,7 @@ public class LobbyTests
         Assert.False(lobby.m_pBoxRewardInfoPanel.activeSelf);
         Assert.True(lobby.m_pLobbyRandomAdBoxObj == null);
         Assert.NotEmpty(RewardManager.GetInst().m_lParseRewardDataList);
-        OpenRewards(lobby);
+        Game.OpenRewards(lobby);
         Assert.Equal(Game.Saved["gold"], PlayerManager.GetInst().GetGold());
         Assert.Equal(Game.Saved["ruby"], PlayerManager.GetInst().GetRuby());
     }
@@ -127,7 +106,7 @@ public class LobbyTests
     [Fact]
     public void TheDailyRewardOfTheFirstDayIsShownAndTakenFromThePostBox()
     {
-        LobbyScene_Controller lobby = Lobby("Post 1");
+        LobbyScene_Controller lobby = Game.LobbyAfterTutorialOffer("Post 1");
         Assert.True(lobby.m_pDailyRewardPanel.activeSelf);
         Transform today = lobby.m_pDailyRewardPanel.GetComponent<LobbyScene_DailyRewardPanel>().m_pDailyRewardGrid.transform.GetChild(0);
         Assert.Equal("DAY1", today.Find("Day").GetComponent<UILabel>().text);
@@ -145,7 +124,7 @@ public class LobbyTests
         Assert.False(lobby.m_pStorageListPanel.activeSelf);
         Assert.Empty(Game.Saved.Posts);
         Assert.Equal(0, StorageManager.GetInst().m_iNowStorageCount);
-        OpenRewards(lobby);
+        Game.OpenRewards(lobby);
         Assert.Equal(Game.Saved["gold"], PlayerManager.GetInst().GetGold());
         Assert.Equal(Game.Saved["ruby"], PlayerManager.GetInst().GetRuby());
     }
@@ -153,7 +132,7 @@ public class LobbyTests
     [Fact]
     public void SettingsShowTheNicknameAndMappingRegistersAnIdAndPassword()
     {
-        LobbyScene_Controller lobby = Lobby("Setting 1");
+        LobbyScene_Controller lobby = Game.LobbyAfterTutorialOffer("Setting 1");
         lobby.OpenSettingPanel();
         Assert.Equal(T("MY_SHELTER_NICKNAME", "Setting 1"), lobby.m_pSettingPanel.transform.Find("MyNickName").GetComponent<UILabel>().text);
         lobby.m_pSettingPanel.GetComponent<LobbyScene_SettingPanel>().MappingRegistBtn();
@@ -168,7 +147,7 @@ public class LobbyTests
     [Fact]
     public void AnIdTooShortOrTakenIsNotMapped()
     {
-        LobbyScene_Controller lobby = Lobby("Setting 2");
+        LobbyScene_Controller lobby = Game.LobbyAfterTutorialOffer("Setting 2");
         GameServer.Player other = GameServer.NewPlayer("Other 2", 0, "elsewhere");
         other.MapId = "taken1";
         GameServer.Players.Add(other);
@@ -189,7 +168,7 @@ public class LobbyTests
     [Fact]
     public void DropOutRemovesThePlayerAndGoesBackToLogin()
     {
-        LobbyScene_Controller lobby = Lobby("Drop 1");
+        LobbyScene_Controller lobby = Game.LobbyAfterTutorialOffer("Drop 1");
         lobby.OpenSettingPanel();
         lobby.m_pSettingPanel.GetComponent<LobbyScene_SettingPanel>().DropOutBtn();
         lobby.m_pFeedBackPanel.m_pOkCancelPanel.OkBtn();
@@ -209,7 +188,7 @@ public class LobbyTests
     [Fact]
     public void MissionProgressIsSentAndTheCompletedMissionPaysItsReward()
     {
-        LobbyScene_Controller lobby = Lobby("Mission 2");
+        LobbyScene_Controller lobby = Game.LobbyAfterTutorialOffer("Mission 2");
         MissionManager.MissionData m = PlayerManager.GetInst().m_pMissionList.First(x => x.m_eMissionType == MissionManager.MissionType.ProductionGold);
         MissionManager.GetInst().IncreaseActiveMissionData(MissionManager.MissionType.ProductionGold, 0, m.m_iMissionRef);
         Assert.True(Game.RunUntil(() => Game.Saved.Missions.Any(x => x.I("missionId") == m.m_iId && x.I("cnt") == m.m_iMissionRef), 300));
@@ -228,7 +207,7 @@ public class LobbyTests
     [Fact]
     public void AMissionChangeIsFreeOnceADayThenCostsRubiesAndNeedsThem()
     {
-        LobbyScene_Controller lobby = Lobby("Mission 3");
+        LobbyScene_Controller lobby = Game.LobbyAfterTutorialOffer("Mission 3");
         MissionManager.MissionData first = PlayerManager.GetInst().m_pMissionList[0];
         MissionRow(lobby, first.m_iId).ChangeMission();
         Assert.Equal(T("MISSION_CHANGE_FREE"), OkCancelText(lobby));
@@ -261,7 +240,7 @@ public class LobbyTests
     [Fact]
     public void MarkedPostsAreRemovedAndAnUnknownPostCannotBeTaken()
     {
-        LobbyScene_Controller lobby = Lobby("Post 2");
+        LobbyScene_Controller lobby = Game.LobbyAfterTutorialOffer("Post 2");
         lobby.m_pLobbyWebRequest.StorageReward(999, 1);
         Game.Settle();
         Assert.Equal(T("POST_REWARD_ERROR_1"), Game.OkText(lobby));
@@ -281,7 +260,7 @@ public class LobbyTests
     [Fact]
     public void MarketRefusalsLeaveGoodsAlone()
     {
-        LobbyScene_Controller lobby = Lobby("Buyer 4");
+        LobbyScene_Controller lobby = Game.LobbyAfterTutorialOffer("Buyer 4");
         MarketManager.MarketSaleData gacha = MarketManager.GetInst().m_lMarketSaleDataList.First(s => s.m_iBuyType == 3);
         PlayerManager.GetInst().SetGold(int.Parse(gacha.m_strPrice) - 1);
         lobby.OpenMarketPanel();
@@ -303,7 +282,7 @@ public class LobbyTests
     [Fact]
     public void AnAdForAnExplorePickIsMissingAndTheBuffIsGivenAfterOk()
     {
-        LobbyScene_Controller lobby = Lobby("Ads 3");
+        LobbyScene_Controller lobby = Game.LobbyAfterTutorialOffer("Ads 3");
         var data = new ChemiJson.JsonObjectCollection();
         data.Add(new ChemiJson.JsonNumericValue("id", 1));
         AdManager.Instance.PlayAd(AdManager.State.VideoPrepare, data);
@@ -321,7 +300,7 @@ public class LobbyTests
     [Fact]
     public void BanishPointsBuyACitizenOnlyWhenThereAreEnough()
     {
-        LobbyScene_Controller lobby = Lobby("Banish 1");
+        LobbyScene_Controller lobby = Game.LobbyAfterTutorialOffer("Banish 1");
         int chars = Game.Saved.Chars.Count, need = int.Parse(GlobalManager.GetInst().GetConstValue("GACHA_BANISH_POINT"));
         lobby.m_pLobbyWebRequest.BanishPointGacha();
         Game.Settle();
@@ -337,13 +316,13 @@ public class LobbyTests
         Assert.Equal(5, PlayerManager.GetInst().GetBanishPoint());
         Assert.Equal(chars + 1, Game.Saved.Chars.Count);
         Assert.Equal(RewardManager.Type.Character, RewardManager.GetInst().m_lParseRewardDataList.Single().m_eType);
-        OpenRewards(lobby);
+        Game.OpenRewards(lobby);
     }
 
     [Fact]
     public void AChallengeRewardNeedsTheStarsAndIsTakenOnce()
     {
-        LobbyScene_Controller lobby = Lobby("Challenge 1");
+        LobbyScene_Controller lobby = Game.LobbyAfterTutorialOffer("Challenge 1");
         MapManager.ThemaData thema = MapManager.GetInst().m_lThemaDataList[0];
         int reward = thema.m_lChallengeRewardData[0].m_iId, gold = Game.Saved["gold"];
         lobby.m_pLobbyWebRequest.ChallengeRewardGet(thema.m_iId, reward);
@@ -358,7 +337,7 @@ public class LobbyTests
         lobby.m_pLobbyWebRequest.ChallengeRewardGet(thema.m_iId, reward);
         Game.Settle();
         Assert.True(MapManager.GetInst().m_lThemaDataList[0].m_lChallengeRewardData[0].m_isGet);
-        OpenRewards(lobby);
+        Game.OpenRewards(lobby);
         Assert.True(Game.Saved["gold"] > gold);
         Assert.Equal(Game.Saved["gold"], PlayerManager.GetInst().GetGold());
 
@@ -370,7 +349,7 @@ public class LobbyTests
     [Fact]
     public void ACitizensRandomEventPaysGold()
     {
-        LobbyScene_Controller lobby = Lobby("Event 1");
+        LobbyScene_Controller lobby = Game.LobbyAfterTutorialOffer("Event 1");
         LobbyScene_CharacterUnit unit = lobby.m_lCharacterUnitList[0];
         unit.m_isRandomEvent = true;
         lobby.m_pSelectCharacter = unit.m_pCharacterOwn;
@@ -386,7 +365,7 @@ public class LobbyTests
     [Fact]
     public void AClearedGuideStepPaysItsRewardAndTheNextStepBegins()
     {
-        LobbyScene_Controller lobby = Lobby("Guide 1");
+        LobbyScene_Controller lobby = Game.LobbyAfterTutorialOffer("Guide 1");
         lobby.m_pLobbyWebRequest.GetGuideMissionReward(1);
         Game.Settle();
         Assert.Equal("lobby/rewardTutorial\n1", Game.OkText(lobby));
@@ -404,14 +383,14 @@ public class LobbyTests
         Assert.Equal(2, PlayerManager.GetInst().m_iGuideStep);
         Assert.False(PlayerManager.GetInst().m_isGuideClear);
         Assert.Equal(gold + step.m_iRewardValue, Game.Saved["gold"]);
-        OpenRewards(lobby);
+        Game.OpenRewards(lobby);
         Assert.Equal(Game.Saved["gold"], PlayerManager.GetInst().GetGold());
     }
 
     [Fact]
     public void ItemsBurnIntoFuel()
     {
-        Lobby("Fuel 1");
+        Game.LobbyAfterTutorialOffer("Fuel 1");
         Game.Saved.AddItem(0, 101, 3);
         LobbyScene_Controller lobby = Game.Relaunch();
         int fuel = Game.Saved["fuel"];
@@ -426,7 +405,7 @@ public class LobbyTests
     [Fact]
     public void APromoCodeIsTakenOnce()
     {
-        LobbyScene_Controller lobby = Lobby("Promo 1");
+        LobbyScene_Controller lobby = Game.LobbyAfterTutorialOffer("Promo 1");
         lobby.OpenSettingPanel();
         lobby.m_pSettingPanel.GetComponent<LobbyScene_SettingPanel>().PromoBtn();
         lobby.m_pPromoCodeInputPanel.transform.Find("PromoCode").GetComponent<UIInput>().value = "FRIEND-77";
@@ -442,7 +421,7 @@ public class LobbyTests
     [Fact]
     public void TheCountryFlagIsChosenAndKept()
     {
-        LobbyScene_Controller lobby = Lobby("Flag 1");
+        LobbyScene_Controller lobby = Game.LobbyAfterTutorialOffer("Flag 1");
         lobby.OpenSettingPanel();
         lobby.m_pSettingPanel.GetComponent<LobbyScene_SettingPanel>().NationBtn();
         Assert.True(lobby.m_pNationSelectPanel.activeSelf);
@@ -456,7 +435,7 @@ public class LobbyTests
     [Fact]
     public void TheLanguageButtonReloadsTheLobbyInThatLanguage()
     {
-        LobbyScene_Controller lobby = Lobby("Lang 1");
+        LobbyScene_Controller lobby = Game.LobbyAfterTutorialOffer("Lang 1");
         lobby.OpenSettingPanel();
         lobby.m_pSettingPanel.GetComponent<LobbyScene_SettingPanel>().LanguageBtn();
         Assert.True(lobby.m_pLanguagePanel.activeSelf);
@@ -499,7 +478,7 @@ public class LobbyTests
     [Fact]
     public void GoogleMappingNeedsASignInThenLinksThisAccount()
     {
-        LobbyScene_Controller lobby = Lobby("Google 1");
+        LobbyScene_Controller lobby = Game.LobbyAfterTutorialOffer("Google 1");
         lobby.OpenSettingPanel();
         lobby.m_pSettingPanel.GetComponent<LobbyScene_SettingPanel>().MappingBtn();
         Game.RunUntil(() => false, 10);
@@ -539,7 +518,7 @@ public class LobbyTests
     [Fact]
     public void AnotherDeviceOpensTheMappedAccountWithItsIdAndPassword()
     {
-        LobbyScene_Controller lobby = Lobby("Other 1");
+        LobbyScene_Controller lobby = Game.LobbyAfterTutorialOffer("Other 1");
         // an account mapped to an id and password on another device
         GameServer.Player mapped = GameServer.NewPlayer("Mapped 1", 0, "elsewhere");
         mapped.MapId = "mapped1"; mapped.MapPw = "pass11";

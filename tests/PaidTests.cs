@@ -5,30 +5,11 @@ using Xunit;
 // The paid paths: a market purchase the store answers paid, and a rewarded video that is there to watch.
 public class PaidTests
 {
-    static LobbyScene_Controller Lobby(string nick)
-    {
-        LobbyScene_Controller lobby = Game.NewPlayerInLobby(nick);
-        if (lobby.m_pFeedBackPanel.m_pOkCancelPanel.gameObject.activeSelf) lobby.m_pFeedBackPanel.m_pOkCancelPanel.CancelBtn();
-        Game.Settle();
-        if (lobby.m_pFeedBackPanel.m_pOkPanel.gameObject.activeSelf) lobby.m_pFeedBackPanel.m_pOkPanel.OkBtn();
-        return lobby;
-    }
-
-    static void OpenRewards(LobbyScene_Controller lobby)
-    {
-        Assert.NotNull(lobby.m_pRewardResultPanel);
-        Assert.True(Game.RunUntil(() =>
-        {
-            if (lobby.m_pRewardResultPanel == null) return true;
-            lobby.m_pRewardResultPanel.GetComponent<LobbyScene_RewardResultPanel>().UpdateRewardResult();
-            return false;
-        }, 3000));
-    }
 
     [Fact]
     public void APaidInAppPurchaseIsSentWithItsReceiptAndCreditsTheRubies()
     {
-        LobbyScene_Controller lobby = Lobby("Paid 1");
+        LobbyScene_Controller lobby = Game.LobbyAfterTutorialOffer("Paid 1");
         int ruby = PlayerManager.GetInst().GetRuby();
         MarketManager.MarketSaleData sale = MarketManager.GetInst().m_lMarketSaleDataList.First(s => s.m_iBuyType == 1 && s.m_iRewardType == 2);
         lobby.OpenMarketPanel();
@@ -39,7 +20,7 @@ public class PaidTests
         Assert.Null(Game.OkText(lobby));
         Assert.Null(lobby.m_pMarketPanel);
         Assert.Equal(1, Game.Saved.OnceMarketSales.Single()["cnt"].GetValue<int>());
-        OpenRewards(lobby);
+        Game.OpenRewards(lobby);
         Assert.Equal(ruby + sale.m_iRewardRef, PlayerManager.GetInst().GetRuby());
         Assert.Equal(Game.Saved["ruby"], PlayerManager.GetInst().GetRuby());
         Assert.Equal(1, sale.m_iNowBuyCnt);
@@ -48,7 +29,7 @@ public class PaidTests
     [Fact]
     public void AWatchedLobbyAdBoxVideoGivesTheBoxRewardWithoutTheNoAdMessage()
     {
-        LobbyScene_Controller lobby = Lobby("Paid 2");
+        LobbyScene_Controller lobby = Game.LobbyAfterTutorialOffer("Paid 2");
         lobby.m_pLobbyWebRequest.LobbyRandomAdReNew();
         Game.Settle();
         Game.RunUntil(() => false, 420);   // the box lands
@@ -61,7 +42,7 @@ public class PaidTests
         Assert.Equal(1, Game.Saved["lobbyAdCnt"]);
         Assert.True(lobby.m_pLobbyRandomAdBoxObj == null);
         Assert.NotEmpty(RewardManager.GetInst().m_lParseRewardDataList);
-        OpenRewards(lobby);
+        Game.OpenRewards(lobby);
         Assert.Equal(Game.Saved["gold"], PlayerManager.GetInst().GetGold());
         Assert.Equal(Game.Saved["ruby"], PlayerManager.GetInst().GetRuby());
     }

@@ -49,20 +49,17 @@ namespace UnityEngine
             if (Time.timeScale > 0f)
             {
                 s_Phase = Phase.Fixed;
-                foreach (MonoBehaviour mb in s_Behaviours.ToArray())
-                    if (mb.m_Started && mb.m_OnEnableCalled && !mb.m_Destroyed) mb.Call(mb.Msgs.FixedUpdate);
+                CallStarted(mb => mb.Msgs.FixedUpdate);
                 try { Physics2D.StepFrame(); }
                 catch (Exception e) { Debug.LogException(e); }
             }
             s_Phase = Phase.Update;
-            foreach (MonoBehaviour mb in s_Behaviours.ToArray())
-                if (mb.m_Started && mb.m_OnEnableCalled && !mb.m_Destroyed) mb.Call(mb.Msgs.Update);
+            CallStarted(mb => mb.Msgs.Update);
             s_Phase = Phase.Normal;
             RunCoroutines(Phase.Normal);
             RunInvokes();
             s_Phase = Phase.Late;
-            foreach (MonoBehaviour mb in s_Behaviours.ToArray())
-                if (mb.m_Started && mb.m_OnEnableCalled && !mb.m_Destroyed) mb.Call(mb.Msgs.LateUpdate);
+            CallStarted(mb => mb.Msgs.LateUpdate);
             s_Phase = Phase.End;
             RunCoroutines(Phase.End);
             RunDestroys();
@@ -75,6 +72,13 @@ namespace UnityEngine
                 TimeSpan rest = TimeSpan.FromSeconds(Time.Step) - Stopwatch.GetElapsedTime(start);
                 if (rest > TimeSpan.Zero) System.Threading.Thread.Sleep(rest);
             }
+        }
+
+        // calls a frame message on every started, enabled behaviour
+        static void CallStarted(Func<MonoBehaviour, MethodInfo> message)
+        {
+            foreach (MonoBehaviour mb in s_Behaviours.ToArray())
+                if (mb.m_Started && mb.m_OnEnableCalled && !mb.m_Destroyed) mb.Call(message(mb));
         }
 
         public static int RunUntil(Func<bool> done, int maxFrames, double maxSeconds)
