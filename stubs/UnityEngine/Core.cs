@@ -75,7 +75,7 @@ namespace UnityEngine
         internal readonly List<Component> m_Components = new List<Component>();
         internal readonly Transform m_Transform;
         internal bool m_Active = true;
-        internal bool m_Placeholder, m_Asset;
+        internal bool m_Placeholder, m_Asset, m_FromFile;
         internal int m_Scene;
         internal int m_PhDepth;
         internal List<Component> m_PhChain;
@@ -188,6 +188,8 @@ namespace UnityEngine
         internal Component AutoAdd(Type t)
         {
             if (!m_Placeholder || t.IsInterface || t.IsAbstract || !typeof(Component).IsAssignableFrom(t)) return null;
+            // an object built from a prefab file carries only the game scripts that the file lists
+            if (m_FromFile && t.Assembly.GetName().Name == "Assembly-CSharp") return null;
             return AddComponent(t);
         }
 

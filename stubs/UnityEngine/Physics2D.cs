@@ -1,4 +1,4 @@
-// Stand-in for Unity's 2D physics: axis-aligned boxes and circles, shape queries, velocity moves and enter/stay/exit messages; no forces or blocking.
+// Stand-in for Unity's 2D physics: axis-aligned boxes and circles, shape queries, velocity moves, walls (colliders without a body) pushing bodies back out, and enter/stay/exit messages; no forces.
 using System;
 using System.Collections.Generic;
 
@@ -138,19 +138,19 @@ namespace UnityEngine
             return -b - (float)Math.Sqrt(disc);
         }
 
-        // Each test returns the normal pointing from the second shape towards the first.
+        // Each test returns the normal pointing from the second shape towards the first, as long as the penetration depth.
         static bool BoxBox(Vector2 ca, Vector2 ha, Vector2 cb, Vector2 hb, out Vector2 n)
         {
             Vector2 dc = ca - cb;
             float px = ha.x + hb.x - Math.Abs(dc.x), py = ha.y + hb.y - Math.Abs(dc.y);
-            n = px < py ? new Vector2(dc.x < 0 ? -1 : 1, 0) : new Vector2(0, dc.y < 0 ? -1 : 1);
+            n = px < py ? new Vector2(dc.x < 0 ? -px : px, 0) : new Vector2(0, dc.y < 0 ? -py : py);
             return px > Eps && py > Eps;
         }
 
         static bool CircleCircle(Vector2 ca, float ra, Vector2 cb, float rb, out Vector2 n)
         {
             Vector2 dc = ca - cb;
-            n = dc.sqrMagnitude > 1e-12f ? dc.normalized : Vector2.up;
+            n = (dc.sqrMagnitude > 1e-12f ? dc.normalized : Vector2.up) * (ra + rb - dc.magnitude);
             return dc.magnitude < ra + rb - Eps;
         }
 
@@ -159,7 +159,7 @@ namespace UnityEngine
             Vector2 p = new Vector2(Mathf.Clamp(cc.x, cb.x - h.x, cb.x + h.x), Mathf.Clamp(cc.y, cb.y - h.y, cb.y + h.y));
             Vector2 dc = p - cc;
             if (dc.sqrMagnitude < 1e-12f) BoxBox(cb, h, cc, new Vector2(r, r), out n);
-            else n = dc.normalized;
+            else n = dc.normalized * (r - dc.magnitude);
             return dc.magnitude < r - Eps;
         }
 
@@ -188,6 +188,9 @@ namespace UnityEngine
                     if (j == i || bodies[j] == bodies[i] || (bodies[j] != null && j < i)) continue;
                     Collider2D a = cols[i], b = cols[j];
                     if (!Overlap(a, b, out Vector2 n)) continue;
+                    // a wall pushes a body's solid collider back out along the contact normal
+                    if (bodies[j] == null && !a.isTrigger && !b.isTrigger) bodies[i].transform.position += (Vector3)n;
+                    n = n.normalized;
                     if (a.GetInstanceID() > b.GetInstanceID()) { (a, b) = (b, a); n = -n; }
                     now[((long)a.GetInstanceID() << 32) | (uint)b.GetInstanceID()] = new Contact { a = a, b = b, trigger = a.isTrigger || b.isTrigger, normal = n };
                 }

@@ -197,7 +197,7 @@ namespace UnityEngine
         {
             var g = new GameObject(s.name, false)
             {
-                m_Active = s.m_Active, m_Placeholder = s.m_Placeholder, m_PhDepth = s.m_PhDepth, m_PhChain = s.m_PhChain,
+                m_Active = s.m_Active, m_Placeholder = s.m_Placeholder, m_FromFile = s.m_FromFile, m_PhDepth = s.m_PhDepth, m_PhChain = s.m_PhChain,
                 layer = s.layer, tag = s.tag,
             };
             Transform t = g.m_Transform, st = s.m_Transform;
@@ -250,7 +250,7 @@ namespace UnityEngine
         public static Object Load(string path, Type systemTypeInstance)
         {
             Type t = systemTypeInstance ?? typeof(Object);
-            string file = FindFile(path);
+            string file = FindFile(path, s_TextExt);
             if (file != null && t.IsAssignableFrom(typeof(TextAsset)))
             {
                 if (!s_Cache.TryGetValue("text|" + path, out Object ta))
@@ -267,7 +267,12 @@ namespace UnityEngine
             bool prefab = t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t);
             string key = (prefab ? "prefab|" : t.FullName + "|") + path;
             if (!s_Cache.TryGetValue(key, out Object o) || !o)
-                s_Cache[key] = o = prefab ? Placeholders.Prefab(name) : Placeholders.Asset(t, name);
+            {
+                // the prefab or asset file that the editor wrote for this path, else blank
+                string own = FindFile(path, prefab ? ".prefab" : ".asset");
+                s_Cache[key] = o = own != null ? (prefab ? PrefabFile.Prefab(own, name) : PrefabFile.Asset(own, t, name))
+                    : prefab ? Placeholders.Prefab(name) : Placeholders.Asset(t, name);
+            }
             return prefab && t != typeof(GameObject) && o is GameObject g ? g.GetComponent(t) : o;
         }
 
@@ -278,13 +283,13 @@ namespace UnityEngine
             return op;
         }
 
-        static string FindFile(string path)
+        static string FindFile(string path, params string[] exts)
         {
             string full = Path.Combine(AppContext.BaseDirectory, "Resources", path);
             string dir = Path.GetDirectoryName(full);
             if (!Directory.Exists(dir)) return null;
             foreach (string f in Directory.GetFiles(dir, Path.GetFileName(full) + ".*"))
-                if (Path.GetFileNameWithoutExtension(f) == Path.GetFileName(full) && Array.IndexOf(s_TextExt, Path.GetExtension(f).ToLowerInvariant()) >= 0) return f;
+                if (Path.GetFileNameWithoutExtension(f) == Path.GetFileName(full) && Array.IndexOf(exts, Path.GetExtension(f).ToLowerInvariant()) >= 0) return f;
             return null;
         }
     }
