@@ -55,14 +55,13 @@ public class Buff {
                 // Per-second effects such as poison fire each time a full second has built up, and
                 // the timer restarts at zero, dropping any leftover fraction.
                 if (m_fBuffTimer >= 1f) {
+                    m_fBuffTimer = 0f;
                     if (m_pUnitBase.GetComponent<Character>() != null) {
                         SecondUpdateCharacterBuff();
                     }
                     else if (m_pUnitBase.GetComponent<Monster>() != null) {
                         SecondUpdateMonsterBuff();
                     }
-
-                    m_fBuffTimer = 0f;
                 }
                 m_fNowConsumeValue += deldu;
                 m_fBuffTimer += deldu;

@@ -362,80 +362,195 @@ public class ExploreTests
         Assert.True(Game.RunUntil(() => AutoFade.m_strNextScene == "PlayScene", 200));
     }
 
-    // Test data in place of the authored level (the theme's map prefab and its map pieces, which the project does not
-    // write; blank pieces never settle in PlayScene_MapGenerator.MakeMap): a wall tile, a floor tile, whole 6x6 blocks.
-    static TilemapGroup Piece(string name, int w, int h, uint tile, Tileset ts)
+    // a citizen sets out on the first map and PlayScene builds its level from the game's own map pieces
+    static PlayScene_Controller InPlay(LobbyScene_Controller lobby)
     {
-        var go = new GameObject(name);
-        UnityEngine.Object.DontDestroyOnLoad(go);
-        for (int l = 0; l < 3; l++)
-        {
-            var layer = new GameObject(l == 1 ? "Object" : "Layer" + l);
-            layer.transform.SetParent(go.transform, false);
-            var map = layer.AddComponent<STETilemap>();
-            map.Tileset = ts;
-            for (int x = 0; x < w && l == 0; x++) for (int y = 0; y < h; y++) map.SetTileData(x, y, tile);
-        }
-        return go.AddComponent<TilemapGroup>();
-    }
-
-    static void TestLevel()
-    {
-        var ts = ScriptableObject.CreateInstance<Tileset>();
-        ts.Tiles.Add(new Tile { collData = new TileColliderData { type = eTileCollider.Full } });
-        ts.Tiles.Add(new Tile());
-        TilemapGroup map = Piece("Map", 0, 0, 0, ts), wall = Piece("Wall", 1, 1, 0, ts), door = Piece("Door", 2, 2, 1, ts);
-        var gen = map.gameObject.AddComponent<PlayScene_MapGenerator>();
-        gen.m_pEmpty = Piece("Empty", 6, 6, 1, ts);
-        gen.m_lEdgeBottomWall = gen.m_lEdgeTopWall = gen.m_lEdgeLeftWall = gen.m_lEdgeRightWall = new List<TilemapGroup> { wall };
-        gen.m_pEdgeBottomLeftWall = gen.m_pEdgeBottomRightWall = gen.m_pEdgeTopLeftWall = gen.m_pEdgeTopRightWall = wall;
-        gen.m_pNextLockBottomTile = gen.m_pNextLockLeftTile = gen.m_pNextLockRightTile = gen.m_pNextLockTopTile = door;
-        gen.m_pPrevBottomTile = gen.m_pPrevLeftTile = gen.m_pPrevRightTile = gen.m_pPrevTopTile = door;
-        foreach (var thema in MapManager.GetInst().m_lThemaDataList) ResourcesManager.GetInst().GetMapMap()[thema.m_strName] = map.gameObject;
-        ResourcesManager.GetInst().GetMapPieceMap()["MapPiece_1"] = Piece("Piece1", 6, 6, 1, ts).gameObject;
-        ResourcesManager.GetInst().GetMapPieceMap()["MapPiece_2"] = Piece("Piece2", 12, 6, 1, ts).gameObject;
-    }
-
-    // a new player's first citizen sets out on map 100 and the play scene is running
-    static PlayScene_Controller InPlay(string nick)
-    {
-        LobbyScene_Controller lobby = Game.NewPlayerInLobby(nick);
-        TestLevel();
         ExploreRows(lobby).First().gameObject.SendMessage("OnClick");
         lobby.m_pCitizenInfoPanel.GetComponent<LobbyScene_CitizenInfoPanel>().GameStartBtn();
         Assert.True(Game.RunUntil(() => Game.InScene("PlayScene") && Game.Controller<PlayScene_Controller>().m_pChar != null, 3000));
-        Game.RunUntil(() => false, 60);
         return Game.Controller<PlayScene_Controller>();
     }
 
-    [Fact]
-    public void ExploreRunEndsAndBringsItsHaulBackToTheLobby()
+    // the thumb on the joystick, steering the explorer cell by cell over the stage's open floor towards a point until done;
+    // within near of the point it rests. Where the game has let go of the stick (a cut-scene), the thumb touches it again.
+    static bool Walk(PlayScene_Controller play, Func<Vector2> to, Func<bool> done, int frames = 3000, float near = 0f)
     {
-        PlayScene_Controller play = InPlay("Runner");
-        CharacterManager.CharacterOwn c = play.m_pChar.m_pCharacterOwn;
-        Assert.Same(PlayerManager.GetInst().m_pSelectCharacter, c);
-        Assert.Equal(2, play.GetStageMap().Count);
-        Assert.Equal(1, play.GetNowStageNum());
+        var centre = new Vector3(300, 300, 0);
+        PlayScene_Controller.Stage stage = null;
+        HashSet<(int, int)> floor = null;
+        Vector2 last = play.m_pChar.transform.position;
+        int still = 0;
+        bool ok = Game.RunUntil(() =>
+        {
+            if (done()) return true;
+            if (play.m_pFeedBackPanel.m_pOkCancelPanel.gameObject.activeSelf) play.m_pFeedBackPanel.m_pOkCancelPanel.CancelBtn();
+            if (stage != play.GetNowStage()) floor = Floor(stage = play.GetNowStage());
+            Vector2 at = play.m_pChar.transform.position, goal = to();
+            Vector2 d = Vector2.Distance(at, goal) < near ? Vector2.zero : NextStep(floor, at, goal) - at;
+            // held where it stands (a tile pushing against the way): a moment sideways
+            still = d == Vector2.zero || Vector2.Distance(at, last) > 0.002f ? Math.Min(still, 0) : still + 1;
+            if (still > 20) still = -30;
+            if (still < 0) { d = new Vector2(-d.y, d.x); still++; }
+            last = at;
+            if (play.m_pJoyStick.GetJoyStickVector() == Vector2.zero)
+            {
+                Input.SetMouse(centre, true);
+                play.m_pJoyStick.Press();
+            }
+            Input.SetMouse(centre + (Vector3)(d.normalized * 120f), true);
+            return false;
+        }, frames);
+        Input.SetMouse(centre, false);
+        Game.RunUntil(() => false, 2);
+        return ok;
+    }
+
+    // the stage's cells that the explorer can cross: inside its walls, no tile pushing it, nothing solid standing there
+    static HashSet<(int, int)> Floor(PlayScene_Controller.Stage stage)
+    {
+        PlayScene_MapGenerator map = stage.m_pMapGenerator;
+        return new HashSet<(int, int)>(from x in Enumerable.Range(0, map.m_iMapWidthSellSzie) from y in Enumerable.Range(0, map.m_iMapHeightSellSize)
+            where map.m_pMap.Tilemaps[0].GetTile(x, y).paramContainer.GetIntParam("Type", 0) <= 1
+            && !Physics2D.OverlapBoxAll(new Vector2(x + 0.5f, y + 0.5f), new Vector2(0.8f, 0.8f), 0).Any(c => !c.isTrigger && c.attachedRigidbody == null)
+            select (x, y));
+    }
+
+    // the centre of the next cell on the shortest way over the floor, or the point itself from its own cell or where no way leads
+    static Vector2 NextStep(HashSet<(int, int)> floor, Vector2 from, Vector2 to)
+    {
+        (int, int) start = ((int)Math.Floor(from.x), (int)Math.Floor(from.y)), goal = ((int)Math.Floor(to.x), (int)Math.Floor(to.y));
+        var came = new Dictionary<(int, int), (int, int)> { [start] = start };
+        var open = new Queue<(int, int)>(new[] { start });
+        while (open.Count > 0 && !came.ContainsKey(goal))
+        {
+            var (x, y) = open.Dequeue();
+            foreach (var n in new[] { (x + 1, y), (x - 1, y), (x, y + 1), (x, y - 1) })
+                if ((floor.Contains(n) || n == goal) && came.TryAdd(n, (x, y))) open.Enqueue(n);
+        }
+        if (!came.ContainsKey(goal) || goal == start) return to;
+        var step = goal;
+        while (came[step] != start) step = came[step];
+        return new Vector2(step.Item1 + 0.5f, step.Item2 + 0.5f);
+    }
+
+    static Vector2 At(Component c) => c.transform.position;
+
+    // a point kept off the stage's edges, where the doors are
+    static Vector2 Inside(PlayScene_MapGenerator map, Vector2 p) =>
+        new Vector2(Mathf.Clamp(p.x, 0.5f, map.m_iMapWidthSellSzie - 0.5f), Mathf.Clamp(p.y, 0.5f, map.m_iMapHeightSellSize - 0.5f));
+
+    [Fact]
+    public void ExploreRunFromTheEntryDoorToTheLastExitBringsItsHaulHome()
+    {
+        // the citizen carries a bot (its only attack) and is strong, as earlier play left it
+        LobbyScene_Controller lobby = Game.Seeded("Runner", p => { foreach (var ch in p.Chars) { ch["itemBotId"] = 402; ch["con"] = 10; ch["exp"] = 2000; GameServer.Refill(ch); } });
+        PlayScene_Controller play = InPlay(lobby);
+        Game.RunUntil(() => false, 30);
+        Character ch = play.m_pChar;
+        CharacterManager.CharacterOwn c = ch.m_pCharacterOwn;
         int gold = PlayerManager.GetInst().GetGold();
-        play.GetGold(30);
-        play.GetItemList()[101] = 2;
-        play.KillMonster(1);
+
+        // the level: the map's stages built from map_stages' pieces, the explorer at the entry door, not yet started
+        Assert.Equal(MapManager.GetInst().GetNowSelectMap().m_aStageData.Length, play.GetStageMap().Count);
+        PlayScene_Controller.Stage stage = play.GetNowStage();
+        PlayScene_MapGenerator map = stage.m_pMapGenerator;
+        Assert.NotNull(map.m_pStartTile);
+        Assert.NotNull(map.m_pEndTile);
+        stage.GetStartPos(out float sx, out float sy);
+        Assert.Equal(new Vector2(sx, sy), At(ch));
+        Assert.False(play.IsStart());
+
+        int buffs = ch.m_lBuffList.Count;
+        // into the map: leaving the entry door starts the run; its timer runs and the air eats RP
+        var middle = new Vector2(map.m_iMapWidthSellSzie / 2f, map.m_iMapHeightSellSize / 2f);
+        Assert.True(Walk(play, () => middle, () => play.IsStart()));
+        float rp = ch.GetRp();
+        Game.RunUntil(() => false, 150);
+        Assert.True(play.m_fGameTimer > 2f);
+        Assert.True(ch.GetRp() < rp);
+
+        // a buff lying in the level is picked up
+        BuffObj buff = stage.m_pBuffObjs.First();
+        Assert.True(Walk(play, () => At(buff), () => !buff));
+        Assert.True(ch.m_lBuffList.Count > buffs);
+
+        // the monsters: they detect the explorer and come, the HP drops; the bot's missiles kill them and the stage is cleared
+        float hp = ch.GetHp(), lowest = hp;
+        Assert.True(Walk(play, () => Inside(map, At((Component)stage.m_pMonsters.Where(m => m.GetUnitState() != UnitBase.UnitState.Dead).OrderBy(m => Vector2.Distance(At(m), At(ch))).FirstOrDefault() ?? ch)),
+            () => { lowest = Math.Min(lowest, ch.GetHp()); return stage.m_isClear && lowest < hp; }, 7200));
+        Monster killed = stage.m_pMonsters.First(m => m.GetUnitState() == UnitBase.UnitState.Dead);
+        Assert.Contains(killed.GetId(), play.m_lKillMonsterList);
+
+        // a side with no door: at its edge the wall stops the explorer half its width from the wall
+        var side = new[] { PlayScene_MapGenerator.Direction.Left, PlayScene_MapGenerator.Direction.Right, PlayScene_MapGenerator.Direction.Bottom, PlayScene_MapGenerator.Direction.Top }
+            .First(d => d != map.m_ePrevEdgePos && d != map.m_eNextEdgePos);
+        Vector2 push = side == PlayScene_MapGenerator.Direction.Left ? Vector2.left : side == PlayScene_MapGenerator.Direction.Right ? Vector2.right
+            : side == PlayScene_MapGenerator.Direction.Bottom ? Vector2.down : Vector2.up;
+        Vector2 edge = Floor(stage).Select(f => new Vector2(f.Item1 + 0.5f, f.Item2 + 0.5f))
+            .Where(f => { Vector2 o = f + push; return o.x < 0 || o.y < 0 || o.x > map.m_iMapWidthSellSzie || o.y > map.m_iMapHeightSellSize; })
+            .OrderBy(f => Vector2.Distance(f, At(ch))).First();
+        Assert.True(Walk(play, () => edge, () => Vector2.Distance(At(ch), edge) < 0.1f));
+        Walk(play, () => edge + push * 5, () => false, 120);
+        Assert.Equal(0.3f, Vector2.Dot(edge + push * 0.5f - At(ch), push), 0.02f);
+
+        // the box is dug open; what lies on the floor is picked up: gold and items
+        BoxObj box = stage.m_pItemBoxObjs.First(b => b.m_eType == BoxObj.Type.Item);
+        Assert.True(Walk(play, () => At(box), () => play.m_iGetBoxCnt > 0, near: 0.2f));
+        Func<ItemObj> drop = () => UnityEngine.Object.FindObjectsOfType<ItemObj>().OrderBy(i => Vector2.Distance(At(i), At(ch))).FirstOrDefault();
+        Assert.True(Walk(play, () => Inside(map, At(drop())), () => drop() == null));
+        Assert.True(play.m_iGetGold > 0);
+        Assert.NotEmpty(play.GetItemList());
+
+        // a citizen waiting to be rescued is picked up
+        CharacterObj survivor = stage.m_pCharacterObjs.First();
+        Assert.True(Walk(play, () => At(survivor), () => play.GetCharacterList().Count > 0, near: 0.7f));
+
+        // a trap hurts; a safe tile keeps the air off
+        TrapObj trap = map.m_pMap.Tilemaps[1].GetComponentsInChildren<TrapObj>().First();
+        Vector2 off = Floor(stage).Select(f => new Vector2(f.Item1 + 0.5f, f.Item2 + 0.5f)).Where(f => Vector2.Distance(f, At(trap)) > 1.5f).OrderBy(f => Vector2.Distance(f, At(trap))).First();
+        hp = ch.GetHp();
+        // the citizen's avoid rate may dodge a step: it steps off and on again
+        for (int i = 0; i < 8 && ch.GetHp() >= hp; i++)
+        {
+            Assert.True(Walk(play, () => off, () => Vector2.Distance(At(ch), off) < 0.2f));
+            Assert.True(Walk(play, () => At(trap), () => ch.GetHp() < hp || Vector2.Distance(At(ch), At(trap)) < 0.1f));
+        }
+        Assert.True(ch.GetHp() < hp);
+        STETilemap ground = map.m_pMap.Tilemaps[0];
+        Vector2 safe = (from x in Enumerable.Range(0, map.m_iMapWidthSellSzie) from y in Enumerable.Range(0, map.m_iMapHeightSellSize)
+                        where ground.GetTile(x, y).paramContainer.GetIntParam("Type", 0) == 1 select new Vector2(x + 0.5f, y + 0.5f)).First();
+        Assert.True(Walk(play, () => safe, () => ch.GetTileState() == Character.TileState.Safe));
+
+        // the exit door leads to the next stage; the last stage's exit ends the run
+        Assert.True(Walk(play, () => At(map.m_pEndTile), () => play.GetNowStageNum() == 2));
+        stage = play.GetNowStage();
+        Assert.True(Walk(play, () => At(stage.m_pMapGenerator.m_pEndTile), () => play.m_pResultPanel.activeSelf, 4800));
+        int pickedGold = play.m_iGetGold;
+        var items = new Dictionary<int, int>(play.GetItemList());
         play.ResultOk();
         Assert.True(Game.RunUntil(() => Game.InScene("LobbyScene"), 3000));
         Game.RunUntil(() => false, 60);
-        Assert.Equal(gold + 30, PlayerManager.GetInst().GetGold());
-        Assert.Equal(gold + 30, Game.Saved["gold"]);
+
+        // home: the lobby and the server show the same haul
+        Assert.Equal(gold + pickedGold, PlayerManager.GetInst().GetGold());
+        Assert.Equal(gold + pickedGold, Game.Saved["gold"]);
+        foreach (var kv in items)
+        {
+            Assert.Equal(kv.Value, c.m_lHaveItem.Single(i => i.m_iId == kv.Key).m_iCount);
+            Assert.Equal(kv.Value, Game.Saved.Count(c.m_iId, kv.Key));
+        }
+        Assert.True(MonsterManager.GetInst().GetMonsterData(killed.GetId()).m_isKill);
+        Assert.Contains(Game.Saved.Chars, x => x.I("ownerSrl") == c.m_iId);
         Assert.Contains(c, PlayerManager.GetInst().m_lExploreWaitList);
-        Assert.Equal(2, c.m_lHaveItem.Single(i => i.m_iId == 101).m_iCount);
-        Assert.Equal(2, Game.Saved.Count(c.m_iId, 101));
-        Assert.True(MonsterManager.GetInst().GetMonsterData(1).m_isKill);
         Assert.True(PlayerManager.GetInst().m_isEndExplore);
     }
 
     [Fact]
     public void FallenExplorerIsRevivedForRubiesOrComesHomeEmptyHanded()
     {
-        PlayScene_Controller play = InPlay("Faller");
+        PlayScene_Controller play = InPlay(Game.NewPlayerInLobby("Faller"));
+        PlayScene_MapGenerator map = play.GetNowStage().m_pMapGenerator;
+        Assert.True(Walk(play, () => new Vector2(map.m_iMapWidthSellSzie / 2f, map.m_iMapHeightSellSize / 2f), () => play.IsStart()));
         CharacterManager.CharacterOwn c = play.m_pChar.m_pCharacterOwn;
         play.GetItemList()[101] = 1;
         play.m_pChar.SetHp(0);

@@ -41,6 +41,15 @@ public static class Player
                     lobby.m_pDecomposeItemListTable = lobby.m_pBasicPanel.parent.Find("DecomposeItemList/Scroll View/Table").GetComponent<UITable>();
                     lobby.m_pItemRecipeListTable = lobby.m_pBasicPanel.parent.Find("ItemRecipeList/Scroll View/Table").GetComponent<UITable>();
                 }
+                else if (root == "UI Root" && sceneController.GetComponent<PlayScene_Controller>() is PlayScene_Controller play)
+                {
+                    // the explorer and the pick-ups that the editor linked, and the rows of the explore log
+                    play.m_pCharRes = Resources.Load<GameObject>("Obj/Character/Character");
+                    play.m_pInGameItem = Resources.Load<GameObject>("Obj/Etc/InGameItem");
+                    play.m_pInGameBuff = Resources.Load<GameObject>("Obj/Etc/InGameBuff");
+                    play.m_pMessageGrid = EngineLoop.CreatePlaceholder(root).transform.Find("InGamePanel/MessageGrid").GetComponent<UIGrid>();
+                    for (int i = 0; i < 3; i++) play.m_pMessageGrid.transform.Find("Message" + i).gameObject.AddComponent<PlayScene_ExploreInfoContent>();
+                }
                 else EngineLoop.CreatePlaceholder(root);
             // the editor linked these controllers to each other
             foreach (Component c in linked)

@@ -216,7 +216,7 @@ namespace UnityEngine
 
         static void Send(string msg, Collider2D self, object arg)
         {
-            if (!self || !self.gameObject.activeInHierarchy && !msg.EndsWith("Exit2D")) return;
+            if (!self || !self.gameObject.activeInHierarchy) return;
             self.gameObject.SendMessage(msg, arg, SendMessageOptions.DontRequireReceiver);
             Rigidbody2D rb = self.attachedRigidbody;
             if (rb != null && rb.gameObject != self.gameObject) rb.gameObject.SendMessage(msg, arg, SendMessageOptions.DontRequireReceiver);
