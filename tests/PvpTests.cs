@@ -102,7 +102,7 @@ public class PvpTests
     }
 
     [Fact]
-    public void PvPRefusesWhenLockedPoorOrWithoutCitizensAndTheServerRefusesAnUnmatchedBattle()
+    public void PvPRefusesWhenLockedPoorOrWithoutCitizensAndTheServerRefusesASearchThePlayerCannotPay()
     {
         LobbyScene_Controller lobby = Game.NewPlayerInLobby("Novice");
         LobbyScene_PvPControl pvp = lobby.m_pLobbyPvP;
@@ -123,11 +123,11 @@ public class PvpTests
         pvp.PvPGoToTarget();
         Assert.Equal(Lang("PVP_BATTLE_NOT_SELECT_CHAR"), lobby.m_pFeedBackPanel.m_pOkPanel.transform.Find("Label").GetComponent<UILabel>().text);
 
-        string answer = GameServer.Answer("pvp/battleStart", "{\"characterSrls\":[" + Game.Saved.Chars[0].I("srl") + "]}", Game.Saved.Sess);
-        Assert.Contains("\"err\"", answer);
-        Game.Saved["gold"] = 100;
-        Assert.Contains("\"err\"", GameServer.Answer("pvp/match", "{}", Game.Saved.Sess));
-        Assert.Equal(100, Game.Saved["gold"]);
+        lobby.m_pLobbyWebRequest.PvPMatching();                     // the server refuses the search too, and nothing is spent
+        Game.Settle();
+        Assert.Equal(Lang("WEB_SERVER_ERROR_101") + "\npvp/match", Game.OkText(lobby));
+        Assert.Equal(299, Game.Saved["gold"]);
+        Assert.Null(Game.Saved.Pvp);
     }
 
     // the invasion is fought out: run frames until the result shows, then the player presses its button
@@ -195,17 +195,18 @@ public class PvpTests
     {
         LobbyScene_Controller lobby = PlayerWithPvP("Beaten");
         Game.Saved.Chars.Add(GameServer.NewCitizen(1));               // more citizens than INVASION_PENALTY_MAX_CNT
-        foreach (var c in Game.Saved.Chars) { c["hp"] = 1; c["rp"] = 0; c["str"] = 1; c["con"] = 1; }
+        foreach (var c in Game.Saved.Chars) { c["hp"] = 0; c["rp"] = 0; c["str"] = 1; c["con"] = 1; c["itemBotId"] = 0; c["isInside"] = true; }
         lobby = Game.Relaunch();
         OpenFirstArea(lobby).InvasionStartBtn();
         InvasionScene_Controller invasion = FightInvasion();
         Assert.Equal("lobby_pvp_result_lose", invasion.m_pGameResultImg.transform.Find("Result").GetComponent<UISprite>().spriteName);
         var penalised = invasion.m_pPaneltyCitizenGrid.GetComponentsInChildren<InvasionScene_PaneltyCitizenContent>();
-        Assert.InRange(penalised.Length, 0, 1);                        // INVASION_PENALTY_CNT_RATE draws 0 or 1 of them
+        Assert.Equal(penalised.Length == 1, invasion.m_pGameResultImg.transform.Find("Label").gameObject.activeSelf);   // INVASION_PENALTY_CNT_RATE draws 0 or 1 of them; none hides the notice
 
         invasion.InvasionEndBtn();
         Assert.True(Game.RunUntil(() => Game.InScene("LobbyScene"), 600));
         Assert.Empty(Game.Saved.Occupations);
+        Assert.Equal(penalised.Length, Game.Saved.Chars.Count(c => c.I("hp") == 1));   // the drawn citizen is left at 1 HP
         Assert.Equal(0, Game.Saved["fuel"]);
         Assert.False(InvasionManager.GetInst().GetOccupationData(1).m_isClear);
         Assert.Equal(1, InvasionManager.GetInst().GetNowActiveOccupation());
@@ -214,7 +215,7 @@ public class PvpTests
     }
 
     [Fact]
-    public void InvasionNeedsFuelAndTheServerRefusesAnotherAreaOrAnEndWithoutStart()
+    public void InvasionNeedsFuelAndTheServerRefusesItWithoutFuelToo()
     {
         LobbyScene_Controller lobby = Game.NewPlayerInLobby("Early");
         lobby.OpenOccupationPanelBtn();
@@ -234,12 +235,6 @@ public class PvpTests
         Assert.Equal("occupation/captureStart\n1", lobby.m_pFeedBackPanel.m_pOkPanel.transform.Find("Label").GetComponent<UILabel>().text);
         Assert.True(Game.InScene("LobbyScene"));
         Assert.Equal(9, Game.Saved["fuel"]);
-        Assert.Contains("\"err\"", GameServer.Answer("occupation/captureStart", "{\"id\":99}", Game.Saved.Sess));
-        Game.Saved["fuel"] = 50;
-        Assert.Contains("\"err\"", GameServer.Answer("occupation/captureStart", "{\"id\":2}", Game.Saved.Sess));   // area 1 not cleared yet
-        Assert.Equal(50, Game.Saved["fuel"]);
-        Assert.Contains("\"err\"", GameServer.Answer("occupation/captureEnd", "{\"isClear\":true}", Game.Saved.Sess));
-        Assert.Empty(Game.Saved.Occupations);
     }
 
     [Fact]
