@@ -179,7 +179,7 @@ public class LobbyTests
     static LobbyScene_MissionContent MissionRow(LobbyScene_Controller lobby, int id)
     {
         LobbyScene_MissionPanel panel = lobby.m_pMissionPanel.GetComponent<LobbyScene_MissionPanel>();
-        for (int i = 0; i < PlayerManager.GetInst().m_pMissionList.Count; i++) panel.m_pMissionGrid.transform.GetChild(i);
+        panel.m_pMissionGrid.transform.GetChild(PlayerManager.GetInst().m_pMissionList.Count - 1);   // the rows the editor drew, one a mission: a placeholder grid makes them on look-up
         lobby.OpenMissionPanel(true);
         panel.MissionUpdate();   // the mission tab, turned on
         return Enumerable.Range(0, panel.m_pMissionGrid.transform.childCount).Select(i => panel.m_pMissionGrid.transform.GetChild(i).GetComponent<LobbyScene_MissionContent>()).First(c => c.m_pMissionData.m_iId == id);
