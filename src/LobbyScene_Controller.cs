@@ -275,7 +275,7 @@ public class LobbyScene_Controller : MonoBehaviour
         {
             if (Social.localUser.authenticated)
             {
-                ShowLeaderBoardRank("YOUR_LEADERBOARD_ID");
+                ShowLeaderBoardRank("LEADERBOARD_ID_CREATE_GOLD_POINT");
             }
             else
             {

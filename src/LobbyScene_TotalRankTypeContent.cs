@@ -17,13 +17,13 @@ public class LobbyScene_TotalRankTypeContent : MonoBehaviour {
     void OnClick() {
         string id = string.Empty;
         if (m_eTotalRankType.Equals(LobbyScene_TotalRankTypeContent.Type.BestCreateGold)) {
-            id = "YOUR_LEADERBOARD_ID_BEST_CREATE_GOLD";
+            id = "LEADERBOARD_ID_CREATE_GOLD_POINT";
         } else if (m_eTotalRankType.Equals(LobbyScene_TotalRankTypeContent.Type.BestBattlePoint)) {
-            id = "YOUR_LEADERBOARD_ID_BEST_BATTLE_POINT";
+            id = "LEADERBOARD_ID_PVP_BATTLE_POINT";
         } else if (m_eTotalRankType.Equals(LobbyScene_TotalRankTypeContent.Type.Ap)) {
-            id = "YOUR_LEADERBOARD_ID_AP";
+            id = "LEADERBOARD_ID_ALL_AP_POINT";
         } else if (m_eTotalRankType.Equals(LobbyScene_TotalRankTypeContent.Type.Dp)) {
-            id = "YOUR_LEADERBOARD_ID_DP";
+            id = "LEADERBOARD_ID_ALL_DP_POINT";
         }
 
         // Skip the request when the panel already shows this leaderboard, so a repeated tap does

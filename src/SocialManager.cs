@@ -31,10 +31,10 @@ public class SocialManager
 		m_dAndroidMap.Add("Achievement_5", "ACHIEVEMENT_5_ID");
 		m_dAndroidMap.Add("Achievement_7", "ACHIEVEMENT_7_ID");
 		
-		m_dAndroidMap.Add("Leaderboard_1", "LEADERBOARD_1_ID");
-		m_dAndroidMap.Add("Leaderboard_2", "LEADERBOARD_2_ID");
-		m_dAndroidMap.Add("Leaderboard_3", "LEADERBOARD_3_ID");
-		m_dAndroidMap.Add("Leaderboard_4", "LEADERBOARD_4_ID");
+		m_dAndroidMap.Add("Leaderboard_1", "LEADERBOARD_ID_CREATE_GOLD_POINT");
+		m_dAndroidMap.Add("Leaderboard_2", "LEADERBOARD_ID_PVP_BATTLE_POINT");
+		m_dAndroidMap.Add("Leaderboard_3", "LEADERBOARD_ID_ALL_AP_POINT");
+		m_dAndroidMap.Add("Leaderboard_4", "LEADERBOARD_ID_ALL_DP_POINT");
 	}
 
 	public static SocialManager GetInst()

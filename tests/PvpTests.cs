@@ -277,11 +277,17 @@ public class PvpTests
         try
         {
             Social.localUser.Authenticate((bool ok) => Assert.True(ok));
-            lobby.ShowLeaderBoardRank("YOUR_LEADERBOARD_ID_AP");      // the AP tab of the ranking
+            AutoFade.LoadLevel("LobbyScene");                          // the lobby entered signed in reports the total AP and DP
+            Assert.True(Game.RunUntil(() => Game.InScene("LobbyScene") && Game.Controller<LobbyScene_Controller>() != lobby, 600));
+            Game.RunUntil(() => false, 120);
+            lobby = Game.Controller<LobbyScene_Controller>();
+            LobbyScene_TotalRankTypeContent tab = lobby.m_pTotalRankPanel.transform.Find("FilterTypeListPanel/Ap").GetComponent<LobbyScene_TotalRankTypeContent>();
+            tab.m_eTotalRankType = LobbyScene_TotalRankTypeContent.Type.Ap;
+            tab.SendMessage("OnClick");                                // the AP tab of the ranking
             Assert.True(Game.RunUntil(() => lobby.m_pTotalRankPanel.activeSelf, 300));
             LobbyScene_TotalRankPanel rank = lobby.m_pTotalRankPanel.GetComponent<LobbyScene_TotalRankPanel>();
-            Assert.Equal("YOUR_LEADERBOARD_ID_AP", rank.m_strLeaderBoardId);
-            Assert.Equal(PlayerManager.GetInst().m_lTopRankList.Count, rank.m_pTopRankGrid.transform.childCount);
+            Assert.Equal(Lang("TOP_ALL_AP_POINT"), rank.transform.Find("NowFilterType").GetComponent<UILabel>().text);
+            Assert.Equal(PlayerManager.GetInst().GetTotalAp().ToString(), rank.m_pTopRankGrid.transform.GetChild(0).Find("Value").GetComponent<UILabel>().text);
             Assert.Equal(PlayerManager.GetInst().m_pMyRankData.m_iRank == 0, rank.transform.Find("NoneMyRankBack").gameObject.activeSelf);
             rank.ClosePanel();
             Assert.False(lobby.m_pTotalRankPanel.activeSelf);
