@@ -152,11 +152,11 @@ public class LobbyScene_CitizenListPanel : MonoBehaviour
                         isPass = false;
                     }
                     // Unlike the slot states, being in a room does not exclude a citizen here.
-                    // Only a room of type CombatPractice does.
+                    // Only the train room (type 6) does.
                     if(RoomManager.GetInst().GetIsCharacterFloorData(newCharacter.m_iId) != null)
                     {
                         RoomManager.RoomFloorData floorData = RoomManager.GetInst().GetIsCharacterFloorData(newCharacter.m_iId);
-                        if(RoomManager.GetInst().GetRoomData(floorData.m_iShelterRoomId).m_iType == (int)RoomManager.ShelterRoomType.eBattle)
+                        if(RoomManager.GetInst().GetRoomData(floorData.m_iShelterRoomId).m_iType == 6)
                         {
                             isPass = false;
                         }
@@ -198,7 +198,7 @@ public class LobbyScene_CitizenListPanel : MonoBehaviour
                     if (RoomManager.GetInst().GetIsCharacterFloorData(newCharacter.m_iId) != null)
                     {
                         RoomManager.RoomFloorData floorData = RoomManager.GetInst().GetIsCharacterFloorData(newCharacter.m_iId);
-                        if (RoomManager.GetInst().GetRoomData(floorData.m_iShelterRoomId).m_iType == (int)RoomManager.ShelterRoomType.eBattle)
+                        if (RoomManager.GetInst().GetRoomData(floorData.m_iShelterRoomId).m_iType == 6)
                         {
                             isPass = false;
                         }

@@ -18,7 +18,7 @@ public class RoomManager
 	public enum ShelterRoomType
 	{
 		eRest = 1,		// 휴식 방
-		eBattle = 6,	// 훈련실
+		eBattle = 4,	// 게이트
 	}
 
 	public class RoomsData

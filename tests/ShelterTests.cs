@@ -358,6 +358,8 @@ public class ShelterTests
         Game.NewPlayerInLobby("Crowded");
         int first = Game.Saved.Chars[0].I("srl"), second = Game.Saved.Chars[1].I("srl");
         LobbyScene_Controller lobby = Relaunch(p => Working(p.Char(first), Gate, 1, 0));
+        Assert.Equal(LobbyScene_CharacterUnit.NextPos.DestinationType.GateSlotEntry,           // the gate's worker waits at its door
+            lobby.m_lCharacterUnitList.Single(u => u.m_pCharacterOwn.m_iId == first).GetNextPos().m_eMoveState);
         lobby.m_pSelectRoom = lobby.GetRoomById(Gate);
         foreach (var (srl, slot) in new[] { (second, 1), (first, 2) })
         {
