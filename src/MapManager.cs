@@ -216,11 +216,11 @@ public class MapManager {
     }
 
     /// <summary>
-    /// Walks the chain starting from map 100 and returns the furthest map reachable before the
-    /// first locked one. Map 100 must exist in the table.
+    /// Walks the chain starting from map 1 and returns the furthest map reachable before the
+    /// first locked one. Map 1 must exist in the table.
     /// </summary>
     public MapData GetLastOpenMapData() {
-        return GetNextMapData(GetMapData(100));
+        return GetNextMapData(GetMapData(1));
     }
 
     /// <summary>

@@ -234,10 +234,10 @@ public class TutorialManager : MonoBehaviour
 
                 m_iNextStep = 550;
                 break;
-            // Map 100 is forced as the exploration target so the sample data and the later faked
+            // Map 1 is forced as the exploration target so the sample data and the later faked
             // server replies line up.
             case 550:
-                MapManager.GetInst().SetNowSelectMap(100);
+                MapManager.GetInst().SetNowSelectMap(1);
 
                 m_iNextStep = 575;
                 NextStep();

@@ -11,11 +11,10 @@ public class ExploreTests
         Enumerable.Range(0, grid.transform.childCount).Select(i => grid.transform.GetChild(i).gameObject)
             .Where(g => g.activeSelf).Select(g => g.GetComponent<LobbyScene_CitizenListContent>()).Where(c => c != null).ToList();
 
-    // map select, the first map, a normal explore: the citizen list's rows to pick from
+    // map select, which opens on the first map (map 1), a normal explore: the citizen list's rows to pick from
     static System.Collections.Generic.List<LobbyScene_CitizenListContent> ExploreRows(LobbyScene_Controller lobby)
     {
         var maps = MapSelect(lobby);
-        PickMap(maps, 100);
         maps.NormalExploreBtn();
         return Rows(lobby.m_pCitizenListPanel.GetComponent<LobbyScene_CitizenListPanel>().m_pReuseGrid);
     }
@@ -51,12 +50,12 @@ public class ExploreTests
         info.GameStartBtn();
         Assert.True(Game.RunUntil(() => AutoFade.m_strNextScene == "PlayScene", 2000));
         Assert.Same(c, PlayerManager.GetInst().m_pSelectCharacter);
-        Assert.Equal(100, PlayerManager.GetInst().m_iLastQuestId);
+        Assert.Equal(1, PlayerManager.GetInst().m_iLastQuestId);
         Assert.False(PlayerManager.GetInst().m_isChallengeExplore);
         Assert.Contains(c, PlayerManager.GetInst().m_lExploreWaitList);
         var saved = Game.Saved.Char(c.m_iId);
         Assert.True(saved["isExplore"].GetValue<bool>());
-        Assert.Equal(100, saved.I("lastExploreMapId"));
+        Assert.Equal(1, saved.I("lastExploreMapId"));
         Assert.Equal(0, saved.I("shelterFloorId"));
     }
 
@@ -317,7 +316,7 @@ public class ExploreTests
         geared["itemMaskId"] = 301; geared["itemSuitId"] = 201; geared["itemBotId"] = 401;
         LobbyScene_Controller lobby = Game.Relaunch();
         var maps = MapSelect(lobby);
-        PickMap(maps, 100);
+        PickMap(maps, 1);
         maps.OpenExploreTypeSelectPanel();
         Assert.True(maps.m_pExploreTypeSelectPanel.transform.Find("ChallengeReadyBtn").gameObject.activeSelf);
         maps.ChallengeExploreBtn();
@@ -396,7 +395,7 @@ public class ExploreTests
         ResourcesManager.GetInst().GetMapPieceMap()["MapPiece_2"] = Piece("Piece2", 12, 6, 1, ts).gameObject;
     }
 
-    // a new player's first citizen sets out on map 100 and the play scene is running
+    // a new player's first citizen sets out on map 1 and the play scene is running
     static PlayScene_Controller InPlay(string nick)
     {
         LobbyScene_Controller lobby = Game.NewPlayerInLobby(nick);

@@ -14,7 +14,7 @@ public class TablesTests
         Assert.NotNull(ItemManager.GetInst().GetMaskItemDataByItemId(301));
         Assert.NotNull(ItemManager.GetInst().GetBotItemDataByItemId(401));
         Assert.NotEmpty(ItemManager.GetInst().m_lItemRecipeDataList);
-        Assert.Equal(1, MapManager.GetInst().GetMapData(100).m_iThemaId);
+        Assert.Equal(1, MapManager.GetInst().GetMapData(1).m_iThemaId);
         Assert.Equal(2, MapManager.GetInst().GetMapData(200).m_iThemaId);
         Assert.NotNull(MapManager.GetInst().GetMapThemaData(2));
         Assert.Equal(RoomManager.eROOM_TYPE_GATE, RoomManager.GetInst().GetRoomData(RoomManager.GetInst().GetRoomFloorDataByFloor(1).m_iShelterRoomId).m_iType);
