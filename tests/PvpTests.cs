@@ -188,6 +188,16 @@ public class PvpTests
         lobby.m_pBoxRewardInfoPanel.GetComponent<LobbyScene_BoxRewardInfoPanel>().OkBtn();
         lobby.m_pRewardResultPanel.GetComponent<LobbyScene_RewardResultPanel>().UpdateRewardResult();
         Assert.True(Game.RunUntil(() => PlayerManager.GetInst().GetGold() == Game.Saved["gold"], 600));
+
+        // area 2 the next day: its supply box is drawn among the rewards
+        Game.Saved["fuel"] = 20;
+        lobby = Game.Relaunch();
+        lobby.OpenOccupationPanelBtn();
+        lobby.m_pOccupationSelectPanel.GetComponent<LobbyScene_OccupationPanel>().m_pOccupationGrid.GetComponentsInChildren<LobbyScene_OccupationContent>()[1].SendMessage("OnClick");
+        lobby.m_pOccupationInfoPanel.GetComponent<LobbyScene_OccupationInfoPanel>().InvasionStartBtn();
+        invasion = FightInvasion();
+        Assert.Equal("lobby_pvp_result_win", invasion.m_pGameResultImg.transform.Find("Result").GetComponent<UISprite>().spriteName);
+        Assert.Equal(Lang("REWARD_GACHA_NAME_1"), invasion.m_pRewardGrid.transform.GetChild(1).Find("Name").GetComponent<UILabel>().text);
     }
 
     [Fact]
