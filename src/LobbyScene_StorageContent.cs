@@ -150,7 +150,7 @@ public class LobbyScene_StorageContent : MonoBehaviour {
                     transform.Find("ItemImg").Find("Img").GetComponent<UISprite>().spriteName = "lobby_icon_list_cha";
                     break;
                 case RewardManager.Type.Item:
-                    // Item icons come from the item atlas only for Item type; every other item
+                    // Item icons come from the item atlas only for Material type; every other item
                     // type uses the inventory atlas, matching the prefix chosen further down.
                     ItemManager.ItemData itemData = ItemManager.GetInst().GetItemData(refId);
                     if (itemData.m_iType == ItemManager.Type.Material.GetHashCode()) {

@@ -166,7 +166,7 @@ public class MissileObj : MonoBehaviour {
         }
     }
     public void CharacterDamage() {
-        // Only Idle or Dig states take damage, and nothing happens before the run has started or
+        // Only Normal or Dig states take damage, and nothing happens before the run has started or
         // while invincible.
         if (m_pPlayScene.m_pChar.GetUnitState() == UnitBase.UnitState.Normal || m_pPlayScene.m_pChar.GetUnitState() == UnitBase.UnitState.Dig) {
             if (!m_pPlayScene.m_pChar.m_pPlayScene.IsStart() || m_pPlayScene.m_pChar.m_isInvincible) { }

@@ -5,7 +5,7 @@ public class PollutionObj : MonoBehaviour
     public int m_iAttackPower;
 
     /// <summary>
-    /// Damage applies only on entry, only in Idle or Dig, not while invincible, and only once the
+    /// Damage applies only on entry, only in Normal or Dig, not while invincible, and only once the
     /// run has started.
     /// </summary>
     void OnTriggerEnter2D (Collider2D col) {

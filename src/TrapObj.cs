@@ -5,7 +5,7 @@ public class TrapObj : MonoBehaviour
     public int m_iDamage;
     void OnTriggerEnter2D(Collider2D col) {
         if (col.CompareTag("Character")) {
-            // Only the Idle state takes trap damage, unlike hazard zones, which also hit in Dig.
+            // Only the Normal state takes trap damage, unlike hazard zones, which also hit in Dig.
             if (col.GetComponent<Character>().GetUnitState() == UnitBase.UnitState.Normal) {
                 // The "on" animation plays only when damage is dealt; it is never set back here.
                 transform.GetChild(0).GetComponent<SkeletonAnimation>().AnimationName = "on";
