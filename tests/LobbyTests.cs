@@ -437,6 +437,7 @@ public class LobbyTests
     {
         LobbyScene_Controller lobby = Game.LobbyAfterTutorialOffer("Lang 1");
         lobby.OpenSettingPanel();
+        Assert.Equal("Lang 1's shelter", lobby.m_pSettingPanel.transform.Find("MyNickName").GetComponent<UILabel>().text);
         lobby.m_pSettingPanel.GetComponent<LobbyScene_SettingPanel>().LanguageBtn();
         Assert.True(lobby.m_pLanguagePanel.activeSelf);
         lobby.m_pLanguagePanel.GetComponent<LobbyScene_LanguagePanel>().GermanBtn();
@@ -446,6 +447,7 @@ public class LobbyTests
         Assert.Equal("German", LanguageManager.GetInst().GetBaseLanguage());
         lobby.OpenSettingPanel();
         Assert.Equal("Deutsch", lobby.m_pSettingPanel.transform.Find("MenuGrid2/LanguageBtn/Language").GetComponent<UILabel>().text);
+        Assert.Equal("Bunker von Lang 1", lobby.m_pSettingPanel.transform.Find("MyNickName").GetComponent<UILabel>().text);
     }
 
     [Fact]
