@@ -188,6 +188,16 @@ public class PvpTests
         lobby.m_pBoxRewardInfoPanel.GetComponent<LobbyScene_BoxRewardInfoPanel>().OkBtn();
         lobby.m_pRewardResultPanel.GetComponent<LobbyScene_RewardResultPanel>().UpdateRewardResult();
         Assert.True(Game.RunUntil(() => PlayerManager.GetInst().GetGold() == Game.Saved["gold"], 600));
+
+        // area 2 the next day: its supply box is drawn among the rewards
+        Game.Saved["fuel"] = 20;
+        lobby = Game.Relaunch();
+        lobby.OpenOccupationPanelBtn();
+        lobby.m_pOccupationSelectPanel.GetComponent<LobbyScene_OccupationPanel>().m_pOccupationGrid.GetComponentsInChildren<LobbyScene_OccupationContent>()[1].SendMessage("OnClick");
+        lobby.m_pOccupationInfoPanel.GetComponent<LobbyScene_OccupationInfoPanel>().InvasionStartBtn();
+        invasion = FightInvasion();
+        Assert.Equal("lobby_pvp_result_win", invasion.m_pGameResultImg.transform.Find("Result").GetComponent<UISprite>().spriteName);
+        Assert.Equal(Lang("REWARD_GACHA_NAME_1"), invasion.m_pRewardGrid.transform.GetChild(1).Find("Name").GetComponent<UILabel>().text);
     }
 
     [Fact]
@@ -272,11 +282,17 @@ public class PvpTests
         try
         {
             Social.localUser.Authenticate((bool ok) => Assert.True(ok));
-            lobby.ShowLeaderBoardRank("YOUR_LEADERBOARD_ID_AP");      // the AP tab of the ranking
+            AutoFade.LoadLevel("LobbyScene");                          // the lobby entered signed in reports the total AP and DP
+            Assert.True(Game.RunUntil(() => Game.InScene("LobbyScene") && Game.Controller<LobbyScene_Controller>() != lobby, 600));
+            Game.RunUntil(() => false, 120);
+            lobby = Game.Controller<LobbyScene_Controller>();
+            LobbyScene_TotalRankTypeContent tab = lobby.m_pTotalRankPanel.transform.Find("FilterTypeListPanel/Ap").GetComponent<LobbyScene_TotalRankTypeContent>();
+            tab.m_eTotalRankType = LobbyScene_TotalRankTypeContent.Type.Ap;
+            tab.SendMessage("OnClick");                                // the AP tab of the ranking
             Assert.True(Game.RunUntil(() => lobby.m_pTotalRankPanel.activeSelf, 300));
             LobbyScene_TotalRankPanel rank = lobby.m_pTotalRankPanel.GetComponent<LobbyScene_TotalRankPanel>();
-            Assert.Equal("YOUR_LEADERBOARD_ID_AP", rank.m_strLeaderBoardId);
-            Assert.Equal(PlayerManager.GetInst().m_lTopRankList.Count, rank.m_pTopRankGrid.transform.childCount);
+            Assert.Equal(Lang("TOP_ALL_AP_POINT"), rank.transform.Find("NowFilterType").GetComponent<UILabel>().text);
+            Assert.Equal(PlayerManager.GetInst().GetTotalAp().ToString(), rank.m_pTopRankGrid.transform.GetChild(0).Find("Value").GetComponent<UILabel>().text);
             Assert.Equal(PlayerManager.GetInst().m_pMyRankData.m_iRank == 0, rank.transform.Find("NoneMyRankBack").gameObject.activeSelf);
             rank.ClosePanel();
             Assert.False(lobby.m_pTotalRankPanel.activeSelf);
