@@ -430,6 +430,23 @@ public class ExploreTests
         Assert.Equal(2, Game.Saved.Count(c.m_iId, 101));
         Assert.True(MonsterManager.GetInst().GetMonsterData(1).m_isKill);
         Assert.True(PlayerManager.GetInst().m_isEndExplore);
+
+        // with a survivor it rescued on the report too, the haul is sold from the report
+        var survivor = GameServer.NewCitizen(1);
+        survivor["ownerSrl"] = c.m_iId;
+        Game.Saved.Chars.Add(survivor);
+        LobbyScene_Controller lobby = Game.Relaunch();
+        lobby.m_pSelectCharacter = PlayerManager.GetInst().m_lExploreWaitList.Single(x => x.m_iId == c.m_iId);
+        lobby.OpenExploreFindListPanel(true, LobbyScene_ExploreReturnPanel.Type.Normal, LobbyScene_ExploreReturnPanel.PanelState.DirectSelect);
+        var report = lobby.m_pExploreReturnPanel.GetComponent<LobbyScene_ExploreReturnPanel>();
+        Assert.NotNull(report.m_pExploreReturnListTable.transform.GetChild(1).GetComponent<LobbyScene_MutationWaitListContent>());
+        report.BundleSellBtn();
+        report.AllSelectBtn();
+        report.BundleOkBtn();
+        Game.Settle();
+        Assert.Equal(gold + 30 + 2 * 10, Game.Saved["gold"]);        // item 101 sells for its grade's 10 gold
+        Assert.Equal(Game.Saved["gold"], PlayerManager.GetInst().GetGold());
+        Assert.Equal(0, Game.Saved.Count(c.m_iId, 101));
     }
 
     [Fact]

@@ -75,7 +75,7 @@ namespace UnityEngine
         internal readonly List<Component> m_Components = new List<Component>();
         internal readonly Transform m_Transform;
         internal bool m_Active = true;
-        internal bool m_Placeholder, m_Asset;
+        internal bool m_Placeholder, m_Asset, m_Copy;
         internal int m_Scene;
         internal int m_PhDepth;
         internal List<Component> m_PhChain;
@@ -188,6 +188,8 @@ namespace UnityEngine
         internal Component AutoAdd(Type t)
         {
             if (!m_Placeholder || t.IsInterface || t.IsAbstract || !typeof(Component).IsAssignableFrom(t)) return null;
+            // a copy of a blank prefab that already carries a game script is that script's prefab: another game script is not on it
+            if (m_Copy && Cloner.IsGameScript(t) && m_Components.Exists(c => Cloner.IsGameScript(c.GetType()))) return null;
             return AddComponent(t);
         }
 

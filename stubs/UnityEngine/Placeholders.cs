@@ -113,11 +113,13 @@ namespace UnityEngine
             t.IsClass && !t.IsAbstract && t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t) && !typeof(Object).IsAssignableFrom(t)
             && t.Assembly != typeof(object).Assembly && !(t.Namespace ?? "").StartsWith("System") && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
 
+        internal static bool IsGameScript(Type t) => t.Assembly.GetName().Name == "Assembly-CSharp";
+
         // Game scripts copy their serialized fields as Unity does; other stand-ins keep all their plain state.
         static FieldInfo[] CopyFields(Type t)
         {
             if (s_Copy.TryGetValue(t, out FieldInfo[] a)) return a;
-            bool all = t.Assembly.GetName().Name != "Assembly-CSharp";
+            bool all = !IsGameScript(t);
             var list = new List<FieldInfo>();
             foreach (FieldInfo f in Fields(t))
                 if (all || IsSerialized(f)) list.Add(f);
@@ -197,7 +199,7 @@ namespace UnityEngine
         {
             var g = new GameObject(s.name, false)
             {
-                m_Active = s.m_Active, m_Placeholder = s.m_Placeholder, m_PhDepth = s.m_PhDepth, m_PhChain = s.m_PhChain,
+                m_Active = s.m_Active, m_Placeholder = s.m_Placeholder, m_Copy = true, m_PhDepth = s.m_PhDepth, m_PhChain = s.m_PhChain,
                 layer = s.layer, tag = s.tag,
             };
             Transform t = g.m_Transform, st = s.m_Transform;
