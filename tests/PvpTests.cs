@@ -52,6 +52,7 @@ public class PvpTests
     {
         LobbyScene_Controller lobby = PlayerWithPvP("Raider");
         foreach (var c in Game.Saved.Chars) c["str"] = 10;
+        Game.Saved.Chars.Add(GameServer.NewCitizen(1));          // waiting outside: no part of the fee
         lobby = Game.Relaunch();
         LobbyScene_PvPControl pvp = lobby.m_pLobbyPvP;
         int gold = PlayerManager.GetInst().GetGold();

@@ -41,10 +41,10 @@ public static partial class GameServer
 
     static void AddPvp()
     {
-        // Costs PVP_MATCHING_BASE_PRICE gold per citizen; not enough gold answers a message.
+        // Costs PVP_MATCHING_BASE_PRICE gold per citizen inside; not enough gold answers a message.
         Apis["pvp/match"] = r =>
         {
-            int price = T.Const("PVP_MATCHING_BASE_PRICE") * r.P.Chars.Count(c => c.I("grade") == 2);
+            int price = T.Const("PVP_MATCHING_BASE_PRICE") * r.P.Chars.Count(c => c.I("grade") == 2 && c.I("isInside") != 0);
             if (!r.P.U["isMatchAllow"].GetValue<bool>() || r.P["gold"] < price) throw new Fail(Normal, "pvp/match");
             r.P.Pay("gold", price);
             r.P.Pvp = Opponent(r.P);
