@@ -48,6 +48,7 @@ public class ExploreTests
         CharacterManager.CharacterOwn c = lobby.m_pSelectCharacter;
         var info = lobby.m_pCitizenInfoPanel.GetComponent<LobbyScene_CitizenInfoPanel>();
         Assert.True(info.m_pExploreBack.activeSelf);
+        int calls = IgaworksUnityAOS.IgaworksUnityPluginAOS.Calls.Count;
         info.GameStartBtn();
         Assert.True(Game.RunUntil(() => AutoFade.m_strNextScene == "PlayScene", 2000));
         Assert.Same(c, PlayerManager.GetInst().m_pSelectCharacter);
@@ -58,6 +59,9 @@ public class ExploreTests
         Assert.True(saved["isExplore"].GetValue<bool>());
         Assert.Equal(100, saved.I("lastExploreMapId"));
         Assert.Equal(0, saved.I("shelterFloorId"));
+        // the guide's first step, start an exploration, is cleared
+        Assert.True(PlayerManager.GetInst().m_isGuideClear);
+        Assert.Contains("Adbrix.firstTimeExperience(SurvivalGuide1Complete)", IgaworksUnityAOS.IgaworksUnityPluginAOS.Calls.Skip(calls));
     }
 
     [Fact]

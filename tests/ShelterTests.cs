@@ -131,9 +131,11 @@ public class ShelterTests
     {
         Game.NewPlayerInLobby("Leaver");
         int srl = Game.Saved.Chars[0].I("srl");
-        LobbyScene_Controller lobby = Relaunch(p => p.Char(srl)["hp"] = 10);
+        LobbyScene_Controller lobby = Relaunch(p => { p.Char(srl)["hp"] = 10; p["tutorialDepth"] = 3; });   // the guide at "heal a citizen"
         CharacterManager.CharacterOwn c = Me.m_lCharacterList.Single(x => x.m_iId == srl);
+        Assert.False(Me.m_isGuideClear);
         Enter(lobby, Rest, LobbyScene_RoomPanel.PanelState.Live, 1, c);
+        Assert.True(Me.m_isGuideClear);
         Assert.Same(c, Rooms.GetRoomFloorData(Rest).m_dWorkSlotList[1]);
         LobbyScene_CharacterUnit unit = lobby.m_lCharacterUnitList.Single(u => u.m_pCharacterOwn == c);
         Assert.True(Game.RunUntil(() => unit.GetUnitState() == LobbyScene_CharacterUnit.CharacterMoveState.SlotEntry, 6000));

@@ -9,6 +9,12 @@ public static partial class GameServer
 {
     static readonly HashSet<string> s_PromoCodes = new HashSet<string>();
 
+    // The player did an action (an api answered; a room's entry adds ':' and the room type): it clears the current guide step whose clearAction it is.
+    static void GuideAction(Req r, string action)
+    {
+        if (r.P["tutorialReward"] == 0 && T.Row("guide_steps", "id", r.P["tutorialDepth"])?["clearAction"] == action) { r.P["tutorialReward"] = 1; r.User.Add("tutorialReward"); }
+    }
+
     static void AddLobby()
     {
         // buyType 2 pays rubies, 3 gold (the price column); in-app sales (1) need the receipt the billing stand-in gives.

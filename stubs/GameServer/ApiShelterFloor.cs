@@ -85,6 +85,7 @@ public static partial class GameServer
             if (!RoomLevel(id, f.I("level")).Ints("slots").Contains(slot) || r.P.Chars.Any(x => x.I("shelterFloorId") == id && x.I("shelterRoomSlot") == slot)
                 || c.I("shelterFloorId") != 0 || Is(c, "isExplore") || c.I("grade") != (shelter ? 1 : 2) || Is(c, "isInside") == shelter) throw new Fail(1);
             c["shelterFloorId"] = id; c["shelterRoomSlot"] = slot; c["shelterRoomTaskStartTs"] = Now; c["isInside"] = true;
+            GuideAction(r, "shelterFloor/entry:" + RoomRow(id).Int("type"));
             return Obj(("onEntryCharacter", Obj(("srl", c.I("srl")), ("data", Part(c, "shelterFloorId", "shelterRoomSlot", "shelterRoomTaskStartTs")))));
         };
         // Leaving the rest room cures hp by the time spent (or fully with onAccelIfEffect, for rubies); a production room gives its experience;

@@ -74,6 +74,7 @@ public static partial class GameServer
                 if (!Apis.TryGetValue(api, out var handler)) throw new Fail(Normal, "unknown api " + api);
                 if (sessId != null) r.P = Players.FirstOrDefault(x => x.Sess == sessId) ?? throw new Fail(Restart);
                 var ret = handler(r) ?? new JsonObject();
+                if (r.P != null) GuideAction(r, api);
                 var answer = Obj(("ret", ret));
                 var gp = r.P ?? Players.FirstOrDefault(x => x.Sess != null && x.Sess == ret["sessId"]?.ToString());   // login/regist: the player signed in
                 if (gp != null)
