@@ -24,6 +24,28 @@ public class PaidTests
         Assert.Equal(ruby + sale.m_iRewardRef, PlayerManager.GetInst().GetRuby());
         Assert.Equal(Game.Saved["ruby"], PlayerManager.GetInst().GetRuby());
         Assert.Equal(1, sale.m_iNowBuyCnt);
+
+        // paid again while the server can't be reached: the next start re-sends it, and it is booked into the post box
+        string hosts = System.Environment.GetEnvironmentVariable("STUB_HOSTS");
+        System.Environment.SetEnvironmentVariable("STUB_HOSTS", "");
+        lobby.OpenMarketPanel();
+        UnityEngine.Purchasing.StandardPurchasingModule.TestPayNext();
+        lobby.m_pMarketPanel.GetComponent<LobbyScene_MarketPanel>().BuyProduct(sale);
+        Game.RunUntil(() => false, 60);
+        Game.Settle();
+        System.Environment.SetEnvironmentVariable("STUB_HOSTS", hosts);
+        Assert.Equal(1, Game.Saved.OnceMarketSales.Single()["cnt"].GetValue<int>());
+        lobby = Game.Relaunch();
+        Assert.Equal(LanguageManager.GetInst().GetText("INAPP_FAIL_ITEM_STORAGE_GET"), Game.OkText(lobby));
+        Assert.Equal(2, Game.Saved.OnceMarketSales.Single()["cnt"].GetValue<int>());
+        Assert.Equal(2, MarketManager.GetInst().GetMarketSaleData(sale.m_iId).m_iNowBuyCnt);
+        lobby.m_pLobbyWebRequest.StorageGet();
+        Game.Settle();
+        lobby.m_pStorageListPanel.GetComponentsInChildren<LobbyScene_StorageContent>().Single(x => x.m_pStorageData.m_iStorageType == (int)StorageManager.Type.ItemBuyFail).OkBtn();
+        Game.Settle();
+        Game.OpenRewards(lobby);
+        Assert.Equal(ruby + 2 * sale.m_iRewardRef, PlayerManager.GetInst().GetRuby());
+        Assert.Equal(Game.Saved["ruby"], PlayerManager.GetInst().GetRuby());
     }
 
     [Fact]

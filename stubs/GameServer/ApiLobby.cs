@@ -9,6 +9,16 @@ public static partial class GameServer
 {
     static readonly HashSet<string> s_PromoCodes = new HashSet<string>();
 
+    // Counts one purchase of a sale: its {marketSaleId, cnt, regTs}.
+    static JsonObject CountSale(Player p, int id)
+    {
+        var once = p.OnceMarketSales.FirstOrDefault(o => o.I("marketSaleId") == id);
+        if (once == null) p.OnceMarketSales.Add(once = Obj(("marketSaleId", id), ("cnt", 0), ("regTs", Now)));
+        once["cnt"] = once.I("cnt") + 1;
+        return once;
+    }
+    static (int, int, int) SaleReward(Dictionary<string, string> sale) => (sale.Int("rewardType"), sale.Int("rewardRefId"), sale.Int("rewardRef") + sale.Int("bonus"));
+
     // The player did an action (an api answered; a room's entry adds ':' and the room type): it clears the current guide step whose clearAction it is.
     static void GuideAction(Req r, string action)
     {
@@ -25,14 +35,25 @@ public static partial class GameServer
             if (sale.Int("buyType") == 2) r.P.Pay("ruby", price);
             else if (sale.Int("buyType") == 3) r.P.Pay("gold", price);
             else if (string.IsNullOrEmpty(r.S("inAppPaidObj"))) throw new Fail(1);
-            var once = r.P.OnceMarketSales.FirstOrDefault(o => o.I("marketSaleId") == sale.Int("id"));
-            if (once == null) r.P.OnceMarketSales.Add(once = Obj(("marketSaleId", sale.Int("id")), ("cnt", 0), ("regTs", Now)));
-            once["cnt"] = once.I("cnt") + 1;
-            var rewards = Rewards(r.P, new[] { (sale.Int("rewardType"), sale.Int("rewardRefId"), sale.Int("rewardRef") + sale.Int("bonus")) });
-            return Obj(("rewards", rewards), ("changed", Obj(("cnt", once.I("cnt")), ("regTs", once.I("regTs")))));
+            var once = CountSale(r.P, sale.Int("id"));
+            return Obj(("rewards", Rewards(r.P, new[] { SaleReward(sale) })), ("changed", Obj(("cnt", once.I("cnt")), ("regTs", once.I("regTs")))));
         };
-        // Billing reports nothing paid, so nothing is granted again.
-        Apis["lobby/rePayment"] = r => Obj(("changed", new JsonArray()));
+        // Paid purchases that could not be booked, with their receipts: each is counted and its reward posted (type 5, ref the sale id).
+        Apis["lobby/rePayment"] = r =>
+        {
+            var changed = new JsonArray();
+            foreach (var x in r.A("products"))
+            {
+                var sale = T.Row("market_sales", "id", x.I("id")) ?? throw new Fail(1);
+                if (string.IsNullOrEmpty(x["inAppPaidObj"]?.ToString())) throw new Fail(1);
+                var (type, refId, amount) = SaleReward(sale);
+                r.P.Posts.Add(Obj(("srl", NextSrl()), ("type", (int)StorageManager.Type.ItemBuyFail), ("sendUserSrl", 0), ("sendUserName", null), ("memo", null),
+                    ("reward", Obj(("type", type), ("refId", refId), ("ref", amount))), ("ref", sale.Int("id")), ("regTs", Now)));
+                var once = CountSale(r.P, sale.Int("id"));
+                changed.Add(Obj(("id", sale.Int("id")), ("cnt", once.I("cnt")), ("regTs", once.I("regTs"))));
+            }
+            return Obj(("changed", changed));
+        };
         Apis["lobby/refreshRandomAdTs"] = r => { r.P["lastLobbyRandomAdTs"] = Now; r.User.Add("lastLobbyRandomAdTs"); return null; };
         // An ad watched: one draw of the reward gacha.
         Apis["lobby/rewardAd"] = r =>
