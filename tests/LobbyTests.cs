@@ -350,13 +350,20 @@ public class LobbyTests
     public void ACitizensRandomEventPaysGold()
     {
         LobbyScene_Controller lobby = Game.LobbyAfterTutorialOffer("Event 1");
-        LobbyScene_CharacterUnit unit = lobby.m_lCharacterUnitList[0];
+        int srl = Game.Saved.Chars[0].I("srl"), gold = Game.Saved["gold"];
+        lobby.m_pLobbyWebRequest.RandomEvent(srl);            // the lobby gives no event outside a production room
+        Game.Settle();
+        Assert.Equal(gold, Game.Saved["gold"]);
+
+        ShelterTests.OpenUpTo(Game.Saved, ShelterTests.Gold);
+        ShelterTests.Working(Game.Saved.Char(srl), ShelterTests.Gold, 1, 10);
+        lobby = Game.Relaunch();
+        LobbyScene_CharacterUnit unit = lobby.m_lCharacterUnitList.Single(u => u.m_pCharacterOwn.m_iId == srl);
         unit.m_isRandomEvent = true;
         lobby.m_pSelectCharacter = unit.m_pCharacterOwn;
-        int gold = Game.Saved["gold"];
-        lobby.m_pLobbyWebRequest.RandomEvent(unit.m_pCharacterOwn.m_iId);
+        lobby.m_pLobbyWebRequest.RandomEvent(srl);
         Game.Settle();
-        Assert.True(Game.Saved["gold"] > gold);
+        Assert.Equal(gold + RoomManager.GetInst().GetProductionAmount(RoomManager.GetInst().GetRoomFloorData(ShelterTests.Gold)), Game.Saved["gold"]);   // what the room makes with it
         Assert.Equal(Game.Saved["gold"], PlayerManager.GetInst().GetGold());
         Assert.False(unit.m_isRandomEvent);
         Assert.Equal("+" + (Game.Saved["gold"] - gold) + "N", unit.m_pTextMesh.GetComponent<TextMesh>().text);

@@ -44,22 +44,22 @@ public class ShelterTests
     }
 
     // the floor whose room is of the type (from the floor and room tables)
-    static int FloorOf(int roomType) => GameServer.Tables.Rows("shelter_floors")
+    internal static int FloorOf(int roomType) => GameServer.Tables.Rows("shelter_floors")
         .First(f => GameServer.Tables.Row("shelter_rooms", "id", f.Int("shelterRoomId")).Int("type") == roomType).Int("id");
 
     // every floor up to this one open, as unlocking them one by one leaves them
-    static void OpenUpTo(GameServer.Player p, int floorId)
+    internal static void OpenUpTo(GameServer.Player p, int floorId)
     {
         int top = GameServer.Tables.Row("shelter_floors", "id", floorId).Int("floor");
         foreach (var f in GameServer.Tables.Rows("shelter_floors").Where(f => f.Int("floor") <= top && p.Floor(f.Int("id")) == null))
             p.Floors.Add(GameServer.Obj(("shelterFloorId", f.Int("id")), ("level", 1)));
     }
 
-    static readonly int Cure = FloorOf((int)RoomManager.RoomType.Shelter), Gold = FloorOf(RoomManager.eROOM_TYPE_ITEM_PRODUCTION), Workshop = FloorOf(RoomManager.eROOM_TYPE_PRODUCT_ITEM),
+    internal static readonly int Cure = FloorOf((int)RoomManager.RoomType.Shelter), Gold = FloorOf(RoomManager.eROOM_TYPE_ITEM_PRODUCTION), Workshop = FloorOf(RoomManager.eROOM_TYPE_PRODUCT_ITEM),
         Rest = FloorOf(RoomManager.eROOM_TYPE_HP_CURE), Gate = FloorOf(RoomManager.eROOM_TYPE_GATE);
 
     // a character that has worked in a floor's slot for the given seconds
-    static void Working(System.Text.Json.Nodes.JsonObject c, int floorId, int slot, int seconds)
+    internal static void Working(System.Text.Json.Nodes.JsonObject c, int floorId, int slot, int seconds)
     {
         c["isInside"] = true; c["shelterFloorId"] = floorId; c["shelterRoomSlot"] = slot; c["shelterRoomTaskStartTs"] = GameServer.Now - seconds;
     }

@@ -88,12 +88,15 @@ public static partial class GameServer
             got["challengeReward"].AsArray().Add(id);
             return Obj(("rewards", Rewards(r.P, new[] { (ToInt(reward[2]), ToInt(reward[3]), ToInt(reward[4])) })));
         };
-        // A citizen's random event: the gold its production floor makes at its level (100 elsewhere).
+        // A random event, which the lobby gives only to a worker of a production room (type 2) with experience still to gather:
+        // the gold the room makes with it at its level.
         Apis["lobby/rewardRandomEvent"] = r =>
         {
-            var c = r.P.Char(r.I("characterSrl"));
+            var c = Worker(r, RoomManager.eROOM_TYPE_ITEM_PRODUCTION);
+            if (ExpNow(c) >= LevelRow(c).Int("nextExp")) throw new Fail(1);
             var f = r.P.Floor(c.I("shelterFloorId"));
-            int gold = Math.Max(100, f == null ? 0 : RoomLevel(f.I("shelterFloorId"), f.I("level")).Int("productGold"));
+            var level = RoomLevel(f.I("shelterFloorId"), f.I("level"));
+            int gold = level.Int("productGold") + WorkerGold(c, RoomRow(f.I("shelterFloorId")), level);
             r.P["gold"] += gold;
             return Obj(("rewardGold", gold));
         };
