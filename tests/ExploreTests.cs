@@ -260,10 +260,11 @@ public class ExploreTests
         Assert.Equal((int)AppDefine.CharacterAutoExploreState.Rival, Thema1.m_iAECharacterState);
         Assert.True(panel.m_pButtonState.transform.Find("Rivaval").gameObject.activeSelf);
         ruby = Game.Saved["ruby"];
-        lobby.m_pLobbyWebRequest.AutoExploreRevival(c.m_iId, 1);
+        IronSource.TestMakeAdAvailable();
+        panel.RevivalAdBtn();                                             // revived after a watched ad, for nothing
         Game.Settle();
         Assert.Equal(CharacterManager.GetInst().GetMaxHp(c), c.m_iHp);
-        Assert.Equal(ruby - 5, Game.Saved["ruby"]);
+        Assert.Equal(ruby, Game.Saved["ruby"]);
         Assert.Equal((int)AppDefine.CharacterAutoExploreState.Ready, Thema1.m_iAECharacterState);
 
         panel.GirveUpBtn();

@@ -103,12 +103,11 @@ public static partial class GameServer
             AeEnd(r.P, ae);
             return null;
         };
-        // A fallen citizen is revived for the theme's rivavalRuby and explores on.
+        // A fallen citizen is revived after a watched ad (its only caller), for nothing, and explores on.
         Apis["autoExplore/resurrection"] = r =>
         {
             var ae = Ae(r);
             if (ae.I("characterState") != AeDead) throw new Fail(1);
-            r.P.Pay("ruby", T.Row("map_themas", "id", ae.I("themaId")).Int("rivavalRuby"));
             var c = r.P.Char(ae.I("characterSrl"));
             Refill(c);
             ae["characterState"] = AeExplore; ae["autoExploreRefreshTs"] = Now;
