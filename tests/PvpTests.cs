@@ -312,12 +312,15 @@ public class PvpTests
         Assert.Equal(keeperGold / 10, stolen);
         Assert.Equal(keeperGold - stolen, keeper["gold"]);
         Assert.Equal(1, keeper["pvpLoseCnt"]);
+        int shield = int.Parse(GlobalManager.GetInst().GetConstValue("PVP_PROTECT_SECOND"));   // the raided keeper is shielded
+        Assert.InRange(keeper["expireProtectTs"], GameServer.Now + shield - 5, GameServer.Now + shield);
 
         // the keeper signs in on this device and opens the post box
         PlayerPrefs.SetString("GuestLoginID", keeper.U["channelRefId"].ToString());
         PlayerPrefs.Save();
         lobby = Game.Relaunch();
         Assert.Equal("Keeper", PlayerManager.GetInst().GetNickName());
+        Assert.Equal(keeper["expireProtectTs"], PlayerManager.GetInst().m_iProtectTime);   // the PvP panel shows the shield's time left
         lobby.m_pLobbyWebRequest.StorageGet();
         Assert.True(Game.RunUntil(() => lobby.m_pStorageListPanel.activeSelf, 600));
         LobbyScene_StorageContent report = lobby.m_pStorageListPanel.GetComponentsInChildren<LobbyScene_StorageContent>()

@@ -70,11 +70,11 @@ public static partial class GameServer
             int delta = win ? 10 : -Math.Min(5, r.P["bp"]), gold = win ? enemy["user"].I("gold") / 10 : 0;
             r.P["bp"] += delta; r.P["gold"] += gold; r.P[win ? "pvpWinCnt" : "pvpLoseCnt"]++;
             r.P.Pvp = null;
-            // a real defender pays the gold, its battle points move the other way, and it gets the report to replay
+            // a real defender pays the gold, its battle points move the other way, it is shielded for PVP_PROTECT_SECOND, and it gets the report to replay
             if (Players.FirstOrDefault(x => x != r.P && x["srl"] == enemy["user"].I("srl")) is Player d)
             {
                 int bp = d["bp"], lost = Math.Min(gold, d["gold"]);
-                d["gold"] -= lost; d["bp"] = Math.Max(0, bp - delta); d[win ? "pvpLoseCnt" : "pvpWinCnt"]++;
+                d["gold"] -= lost; d["bp"] = Math.Max(0, bp - delta); d[win ? "pvpLoseCnt" : "pvpWinCnt"]++; d["expireProtectTs"] = Now + T.Const("PVP_PROTECT_SECOND");
                 var report = r.D["report"] as JsonObject ?? new JsonObject();
                 report = (JsonObject)report.DeepClone(); report["rewardGold"] = lost; report["deltaBP"] = d["bp"] - bp;
                 d.Posts.Add(Obj(("srl", NextSrl()), ("type", 3), ("sendUserSrl", r.P["srl"]), ("sendUserName", r.P.U["name"].ToString()), ("memo", null),
