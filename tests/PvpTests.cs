@@ -57,7 +57,15 @@ public class PvpTests
         LobbyScene_PvPControl pvp = lobby.m_pLobbyPvP;
         int gold = PlayerManager.GetInst().GetGold();
 
-        Attack(pvp);
+        System.Environment.SetEnvironmentVariable("STUB_SOCIAL_USER_ID", "g-raider");
+        try
+        {
+            Social.localUser.Authenticate((bool ok) => Assert.True(ok));
+            Attack(pvp);
+            // the win's achievement is kept for the signed-in user
+            GooglePlayGames.PlayGamesPlatform.Instance.LoadAchievements(a => Assert.Equal(100, a.Single(x => x.id == SocialManager.GetInst().m_dAndroidMap["Achievement_5"]).percentCompleted));
+        }
+        finally { System.Environment.SetEnvironmentVariable("STUB_SOCIAL_USER_ID", null); GooglePlayGames.PlayGamesPlatform.Instance.SignOut(); }
         Assert.True(PvPManager.GetInst().m_isWin);
         Assert.Equal(1, Game.Saved["pvpWinCnt"]);
         Assert.Equal(10, Game.Saved["bp"]);

@@ -1,4 +1,4 @@
-// Stand-in for Google Play Games (GooglePlayGames): the Social platform with the env-var sign-in of UnityEngine.SocialPlatforms; leaderboards hold only this session's own scores; no network.
+// Stand-in for Google Play Games (GooglePlayGames): the Social platform with the env-var sign-in of UnityEngine.SocialPlatforms; leaderboards and achievements hold only this session's own reports; no network.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -16,12 +16,21 @@ namespace GooglePlayGames
 
         readonly LocalUser m_pUser = new LocalUser();
         readonly Dictionary<string, PlayGamesScore> m_dBest = new Dictionary<string, PlayGamesScore>();
+        readonly Dictionary<string, Achievement> m_dAchievements = new Dictionary<string, Achievement>();
 
         public static PlayGamesPlatform Activate() { Social.Active = Instance; return Instance; }
 
         public ILocalUser localUser { get { return m_pUser; } }
         public void SignOut() { m_pUser.SetAuthenticated(false); }
-        public void ReportProgress(string achievementID, double progress, Action<bool> callback) { callback?.Invoke(m_pUser.authenticated); }
+        /// <summary>Keeps the signed-in user's highest progress per achievement, for LoadAchievements.</summary>
+        public void ReportProgress(string achievementID, double progress, Action<bool> callback)
+        {
+            if (m_pUser.authenticated && (!m_dAchievements.TryGetValue(achievementID, out Achievement kept) || progress > kept.percentCompleted))
+                m_dAchievements[achievementID] = new Achievement { id = achievementID, percentCompleted = progress };
+            callback?.Invoke(m_pUser.authenticated);
+        }
+        /// <summary>Nothing when signed out; else the achievements reported on this device.</summary>
+        public void LoadAchievements(Action<IAchievement[]> callback) { callback?.Invoke(m_pUser.authenticated ? new List<IAchievement>(m_dAchievements.Values).ToArray() : new IAchievement[0]); }
         public void ShowAchievementsUI() { }
         public void ShowLeaderboardUI() { }
         public void ShowLeaderboardUI(string leaderboardId) { }
