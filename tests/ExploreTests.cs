@@ -47,6 +47,7 @@ public class ExploreTests
         CharacterManager.CharacterOwn c = lobby.m_pSelectCharacter;
         var info = lobby.m_pCitizenInfoPanel.GetComponent<LobbyScene_CitizenInfoPanel>();
         Assert.True(info.m_pExploreBack.activeSelf);
+        int calls = IgaworksUnityAOS.IgaworksUnityPluginAOS.Calls.Count;
         info.GameStartBtn();
         Assert.True(Game.RunUntil(() => AutoFade.m_strNextScene == "PlayScene", 2000));
         Assert.Same(c, PlayerManager.GetInst().m_pSelectCharacter);
@@ -57,6 +58,9 @@ public class ExploreTests
         Assert.True(saved["isExplore"].GetValue<bool>());
         Assert.Equal(1, saved.I("lastExploreMapId"));
         Assert.Equal(0, saved.I("shelterFloorId"));
+        // the guide's first step, start an exploration, is cleared
+        Assert.True(PlayerManager.GetInst().m_isGuideClear);
+        Assert.Contains("Adbrix.firstTimeExperience(SurvivalGuide1Complete)", IgaworksUnityAOS.IgaworksUnityPluginAOS.Calls.Skip(calls));
     }
 
     [Fact]
@@ -255,10 +259,11 @@ public class ExploreTests
         Assert.Equal((int)AppDefine.CharacterAutoExploreState.Rival, Thema1.m_iAECharacterState);
         Assert.True(panel.m_pButtonState.transform.Find("Rivaval").gameObject.activeSelf);
         ruby = Game.Saved["ruby"];
-        lobby.m_pLobbyWebRequest.AutoExploreRevival(c.m_iId, 1);
+        IronSource.TestMakeAdAvailable();
+        panel.RevivalAdBtn();                                             // revived after a watched ad, for nothing
         Game.Settle();
         Assert.Equal(CharacterManager.GetInst().GetMaxHp(c), c.m_iHp);
-        Assert.Equal(ruby - 5, Game.Saved["ruby"]);
+        Assert.Equal(ruby, Game.Saved["ruby"]);
         Assert.Equal((int)AppDefine.CharacterAutoExploreState.Ready, Thema1.m_iAECharacterState);
 
         panel.GirveUpBtn();
@@ -542,6 +547,23 @@ public class ExploreTests
         Assert.Contains(Game.Saved.Chars, x => x.I("ownerSrl") == c.m_iId);
         Assert.Contains(c, PlayerManager.GetInst().m_lExploreWaitList);
         Assert.True(PlayerManager.GetInst().m_isEndExplore);
+
+        // the report lists the rescued survivor beside the haul, and the haul is sold from it at its grades' prices
+        LobbyScene_Controller home = Game.Controller<LobbyScene_Controller>();
+        home.m_pSelectCharacter = c;
+        home.OpenExploreFindListPanel(true, LobbyScene_ExploreReturnPanel.Type.Normal, LobbyScene_ExploreReturnPanel.PanelState.DirectSelect);
+        var report = home.m_pExploreReturnPanel.GetComponent<LobbyScene_ExploreReturnPanel>();
+        Transform rows = report.m_pExploreReturnListTable.transform;
+        Assert.Contains(Enumerable.Range(0, rows.childCount), i => rows.GetChild(i).GetComponent<LobbyScene_MutationWaitListContent>() != null);
+        int price = items.Sum(kv => kv.Value * ItemManager.GetInst().GetItemGrade(ItemManager.GetInst().GetItemData(kv.Key).m_iType,
+            ItemManager.GetInst().GetItemData(kv.Key).m_iGrade, ItemManager.GetInst().GetItemData(kv.Key).m_iGradeLevel).m_iSellGold);
+        report.BundleSellBtn();
+        report.AllSelectBtn();
+        report.BundleOkBtn();
+        Game.Settle();
+        Assert.Equal(gold + pickedGold + price, Game.Saved["gold"]);
+        Assert.Equal(Game.Saved["gold"], PlayerManager.GetInst().GetGold());
+        Assert.DoesNotContain(Game.Saved.Items, i => i.I("characterSrl") == c.m_iId);
     }
 
     [Fact]

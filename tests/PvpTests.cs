@@ -52,11 +52,20 @@ public class PvpTests
     {
         LobbyScene_Controller lobby = PlayerWithPvP("Raider");
         foreach (var c in Game.Saved.Chars) c["str"] = 10;
+        Game.Saved.Chars.Add(GameServer.NewCitizen(1));          // waiting outside: no part of the fee
         lobby = Game.Relaunch();
         LobbyScene_PvPControl pvp = lobby.m_pLobbyPvP;
         int gold = PlayerManager.GetInst().GetGold();
 
-        Attack(pvp);
+        System.Environment.SetEnvironmentVariable("STUB_SOCIAL_USER_ID", "g-raider");
+        try
+        {
+            Social.localUser.Authenticate((bool ok) => Assert.True(ok));
+            Attack(pvp);
+            // the win's achievement is kept for the signed-in user
+            GooglePlayGames.PlayGamesPlatform.Instance.LoadAchievements(a => Assert.Equal(100, a.Single(x => x.id == SocialManager.GetInst().m_dAndroidMap["Achievement_5"]).percentCompleted));
+        }
+        finally { System.Environment.SetEnvironmentVariable("STUB_SOCIAL_USER_ID", null); GooglePlayGames.PlayGamesPlatform.Instance.SignOut(); }
         Assert.True(PvPManager.GetInst().m_isWin);
         Assert.Equal(1, Game.Saved["pvpWinCnt"]);
         Assert.Equal(10, Game.Saved["bp"]);
@@ -322,12 +331,15 @@ public class PvpTests
         Assert.Equal(keeperGold / 10, stolen);
         Assert.Equal(keeperGold - stolen, keeper["gold"]);
         Assert.Equal(1, keeper["pvpLoseCnt"]);
+        int shield = int.Parse(GlobalManager.GetInst().GetConstValue("PVP_PROTECT_SECOND"));   // the raided keeper is shielded
+        Assert.InRange(keeper["expireProtectTs"], GameServer.Now + shield - 5, GameServer.Now + shield);
 
         // the keeper signs in on this device and opens the post box
         PlayerPrefs.SetString("GuestLoginID", keeper.U["channelRefId"].ToString());
         PlayerPrefs.Save();
         lobby = Game.Relaunch();
         Assert.Equal("Keeper", PlayerManager.GetInst().GetNickName());
+        Assert.Equal(keeper["expireProtectTs"], PlayerManager.GetInst().m_iProtectTime);   // the PvP panel shows the shield's time left
         lobby.m_pLobbyWebRequest.StorageGet();
         Assert.True(Game.RunUntil(() => lobby.m_pStorageListPanel.activeSelf, 600));
         LobbyScene_StorageContent report = lobby.m_pStorageListPanel.GetComponentsInChildren<LobbyScene_StorageContent>()
