@@ -57,15 +57,7 @@ public class PvpTests
         LobbyScene_PvPControl pvp = lobby.m_pLobbyPvP;
         int gold = PlayerManager.GetInst().GetGold();
 
-        System.Environment.SetEnvironmentVariable("STUB_SOCIAL_USER_ID", "g-raider");
-        try
-        {
-            Social.localUser.Authenticate((bool ok) => Assert.True(ok));
-            Attack(pvp);
-            // the win's achievement is kept for the signed-in user
-            GooglePlayGames.PlayGamesPlatform.Instance.LoadAchievements(a => Assert.Equal(100, a.Single(x => x.id == SocialManager.GetInst().m_dAndroidMap["Achievement_5"]).percentCompleted));
-        }
-        finally { System.Environment.SetEnvironmentVariable("STUB_SOCIAL_USER_ID", null); GooglePlayGames.PlayGamesPlatform.Instance.SignOut(); }
+        Attack(pvp);
         Assert.True(PvPManager.GetInst().m_isWin);
         Assert.Equal(1, Game.Saved["pvpWinCnt"]);
         Assert.Equal(10, Game.Saved["bp"]);

@@ -16,21 +16,19 @@ namespace GooglePlayGames
 
         readonly LocalUser m_pUser = new LocalUser();
         readonly Dictionary<string, PlayGamesScore> m_dBest = new Dictionary<string, PlayGamesScore>();
-        readonly Dictionary<string, Achievement> m_dAchievements = new Dictionary<string, Achievement>();
+        readonly Dictionary<string, double> m_dAchievements = new Dictionary<string, double>();
 
         public static PlayGamesPlatform Activate() { Social.Active = Instance; return Instance; }
 
         public ILocalUser localUser { get { return m_pUser; } }
         public void SignOut() { m_pUser.SetAuthenticated(false); }
-        /// <summary>Keeps the signed-in user's highest progress per achievement, for LoadAchievements.</summary>
+        /// <summary>Keeps the signed-in user's highest progress per achievement.</summary>
         public void ReportProgress(string achievementID, double progress, Action<bool> callback)
         {
-            if (m_pUser.authenticated && (!m_dAchievements.TryGetValue(achievementID, out Achievement kept) || progress > kept.percentCompleted))
-                m_dAchievements[achievementID] = new Achievement { id = achievementID, percentCompleted = progress };
+            if (m_pUser.authenticated && (!m_dAchievements.TryGetValue(achievementID, out double kept) || progress > kept))
+                m_dAchievements[achievementID] = progress;
             callback?.Invoke(m_pUser.authenticated);
         }
-        /// <summary>Nothing when signed out; else the achievements reported on this device.</summary>
-        public void LoadAchievements(Action<IAchievement[]> callback) { callback?.Invoke(m_pUser.authenticated ? new List<IAchievement>(m_dAchievements.Values).ToArray() : new IAchievement[0]); }
         public void ShowAchievementsUI() { }
         public void ShowLeaderboardUI() { }
         public void ShowLeaderboardUI(string leaderboardId) { }

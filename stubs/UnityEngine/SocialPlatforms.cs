@@ -9,12 +9,6 @@ namespace UnityEngine.SocialPlatforms
         string id { get; }
     }
 
-    public interface IAchievement
-    {
-        string id { get; }
-        double percentCompleted { get; }
-    }
-
     public interface ILocalUser : IUserProfile
     {
         void Authenticate(Action<bool> callback);
@@ -45,12 +39,6 @@ namespace UnityEngine.SocialPlatforms
 
 namespace UnityEngine.SocialPlatforms.Impl
 {
-    public class Achievement : IAchievement
-    {
-        public string id { get; set; }
-        public double percentCompleted { get; set; }
-    }
-
     public class UserProfile : IUserProfile
     {
         public string userName { get; protected set; }
