@@ -381,16 +381,18 @@ public class ExploreTests
     {
         var centre = new Vector3(300, 300, 0);
         PlayScene_Controller.Stage stage = null;
-        HashSet<(int, int)> floor = null;
+        HashSet<(int, int)> floor = null, doors = null;
         Vector2 last = play.m_pChar.transform.position;
         int still = 0;
         bool ok = Game.RunUntil(() =>
         {
             if (done()) return true;
             if (play.m_pFeedBackPanel.m_pOkCancelPanel.gameObject.activeSelf) play.m_pFeedBackPanel.m_pOkCancelPanel.CancelBtn();
-            if (stage != play.GetNowStage()) floor = Floor(stage = play.GetNowStage());
+            if (stage != play.GetNowStage()) { floor = Floor(stage = play.GetNowStage()); doors = Floor(stage, true); }
             Vector2 at = play.m_pChar.transform.position, goal = to();
-            Vector2 d = Vector2.Distance(at, goal) < near ? Vector2.zero : NextStep(floor, at, goal) - at;
+            // out through a door only when the point lies beyond the walls
+            bool beyond = !floor.Contains(((int)Math.Floor(goal.x), (int)Math.Floor(goal.y))) && doors.Contains(((int)Math.Floor(goal.x), (int)Math.Floor(goal.y)));
+            Vector2 d = Vector2.Distance(at, goal) < near ? Vector2.zero : NextStep(beyond ? doors : floor, at, goal) - at;
             // held where it stands (a tile pushing against the way): a moment sideways
             still = d == Vector2.zero || Vector2.Distance(at, last) > 0.002f ? Math.Min(still, 0) : still + 1;
             if (still > 20) still = -30;
@@ -409,12 +411,15 @@ public class ExploreTests
         return ok;
     }
 
-    // the stage's cells that the explorer can cross: inside its walls, no tile pushing it, nothing solid standing there
-    static HashSet<(int, int)> Floor(PlayScene_Controller.Stage stage)
+    // the stage's cells that the explorer can cross: inside its walls (or, with doors, in their openings too), no tile pushing it,
+    // nothing solid standing there
+    static HashSet<(int, int)> Floor(PlayScene_Controller.Stage stage, bool doors = false)
     {
         PlayScene_MapGenerator map = stage.m_pMapGenerator;
-        return new HashSet<(int, int)>(from x in Enumerable.Range(0, map.m_iMapWidthSellSzie) from y in Enumerable.Range(0, map.m_iMapHeightSellSize)
-            where map.m_pMap.Tilemaps[0].GetTile(x, y).paramContainer.GetIntParam("Type", 0) <= 1
+        return new HashSet<(int, int)>(from x in Enumerable.Range(doors ? -1 : 0, map.m_iMapWidthSellSzie + (doors ? 2 : 0))
+            from y in Enumerable.Range(doors ? -1 : 0, map.m_iMapHeightSellSize + (doors ? 2 : 0))
+            let t = map.m_pMap.Tilemaps[0].GetTile(x, y)
+            where t != null && t.collData.type == eTileCollider.None && t.paramContainer.GetIntParam("Type", 0) <= 1
             && !Physics2D.OverlapBoxAll(new Vector2(x + 0.5f, y + 0.5f), new Vector2(0.8f, 0.8f), 0).Any(c => !c.isTrigger && c.attachedRigidbody == null)
             select (x, y));
     }
@@ -435,6 +440,21 @@ public class ExploreTests
         var step = goal;
         while (came[step] != start) step = came[step];
         return new Vector2(step.Item1 + 0.5f, step.Item2 + 0.5f);
+    }
+
+    // onto a thing until done: what it does starts as the explorer steps on it, and a stun or a dodge at that moment lets the
+    // step go by, so the explorer steps off to the nearest floor 1.5 away and on again, and waits there a moment
+    static bool StepOn(PlayScene_Controller play, Component thing, Func<bool> done, float near = 0.1f)
+    {
+        Vector2 to = At(thing);
+        Vector2 off = Floor(play.GetNowStage()).Select(f => new Vector2(f.Item1 + 0.5f, f.Item2 + 0.5f)).Where(f => Vector2.Distance(f, to) > 1.5f).OrderBy(f => Vector2.Distance(f, to)).First();
+        for (int i = 0; i < 8 && !done(); i++)
+        {
+            Walk(play, () => off, () => Vector2.Distance(At(play.m_pChar), off) < 0.2f);
+            Walk(play, () => to, () => done() || Vector2.Distance(At(play.m_pChar), to) < near, 600);
+            Game.RunUntil(done, 180);
+        }
+        return done();
     }
 
     static Vector2 At(Component c) => c.transform.position;
@@ -478,9 +498,11 @@ public class ExploreTests
         Assert.True(Walk(play, () => At(buff), () => !buff));
         Assert.True(ch.m_lBuffList.Count > buffs);
 
-        // the monsters: they detect the explorer and come, the HP drops; the bot's missiles kill them and the stage is cleared
+        // the monsters, those that fire first: they detect the explorer and come or shoot, the HP drops; the bot's missiles kill
+        // them and the stage is cleared
         float hp = ch.GetHp(), lowest = hp;
-        Assert.True(Walk(play, () => Inside(map, At((Component)stage.m_pMonsters.Where(m => m.GetUnitState() != UnitBase.UnitState.Dead).OrderBy(m => Vector2.Distance(At(m), At(ch))).FirstOrDefault() ?? ch)),
+        Assert.True(Walk(play, () => Inside(map, At((Component)stage.m_pMonsters.Where(m => m.GetUnitState() != UnitBase.UnitState.Dead)
+                .OrderBy(m => m.m_eDetectionAfterAction == Monster.Action.None).ThenBy(m => Vector2.Distance(At(m), At(ch))).FirstOrDefault() ?? ch)),
             () => { lowest = Math.Min(lowest, ch.GetHp()); return stage.m_isClear && lowest < hp; }, 7200));
         Monster killed = stage.m_pMonsters.First(m => m.GetUnitState() == UnitBase.UnitState.Dead);
         Assert.Contains(killed.GetId(), play.m_lKillMonsterList);
@@ -499,27 +521,22 @@ public class ExploreTests
 
         // the box is dug open; what lies on the floor is picked up: gold and items
         BoxObj box = stage.m_pItemBoxObjs.First(b => b.m_eType == BoxObj.Type.Item);
-        Assert.True(Walk(play, () => At(box), () => play.m_iGetBoxCnt > 0, near: 0.2f));
-        Func<ItemObj> drop = () => UnityEngine.Object.FindObjectsOfType<ItemObj>().OrderBy(i => Vector2.Distance(At(i), At(ch))).FirstOrDefault();
-        Assert.True(Walk(play, () => Inside(map, At(drop())), () => drop() == null));
+        Assert.True(StepOn(play, box, () => play.m_iGetBoxCnt > 0));
+        var floor = Floor(stage);
+        Func<ItemObj> drop = () => UnityEngine.Object.FindObjectsOfType<ItemObj>().Where(i => floor.Contains(((int)Math.Floor(At(i).x), (int)Math.Floor(At(i).y))))
+            .OrderBy(i => Vector2.Distance(At(i), At(ch))).FirstOrDefault();
+        Assert.True(Walk(play, () => At(drop()), () => drop() == null));
         Assert.True(play.m_iGetGold > 0);
         Assert.NotEmpty(play.GetItemList());
 
         // a citizen waiting to be rescued is picked up
         CharacterObj survivor = stage.m_pCharacterObjs.First();
-        Assert.True(Walk(play, () => At(survivor), () => play.GetCharacterList().Count > 0, near: 0.7f));
+        Assert.True(StepOn(play, survivor, () => play.GetCharacterList().Count > 0, 0.7f));
 
         // a trap hurts; a safe tile keeps the air off
         TrapObj trap = map.m_pMap.Tilemaps[1].GetComponentsInChildren<TrapObj>().First();
-        Vector2 off = Floor(stage).Select(f => new Vector2(f.Item1 + 0.5f, f.Item2 + 0.5f)).Where(f => Vector2.Distance(f, At(trap)) > 1.5f).OrderBy(f => Vector2.Distance(f, At(trap))).First();
         hp = ch.GetHp();
-        // the citizen's avoid rate may dodge a step: it steps off and on again
-        for (int i = 0; i < 8 && ch.GetHp() >= hp; i++)
-        {
-            Assert.True(Walk(play, () => off, () => Vector2.Distance(At(ch), off) < 0.2f));
-            Assert.True(Walk(play, () => At(trap), () => ch.GetHp() < hp || Vector2.Distance(At(ch), At(trap)) < 0.1f));
-        }
-        Assert.True(ch.GetHp() < hp);
+        Assert.True(StepOn(play, trap, () => ch.GetHp() < hp));
         STETilemap ground = map.m_pMap.Tilemaps[0];
         Vector2 safe = (from x in Enumerable.Range(0, map.m_iMapWidthSellSzie) from y in Enumerable.Range(0, map.m_iMapHeightSellSize)
                         where ground.GetTile(x, y).paramContainer.GetIntParam("Type", 0) == 1 select new Vector2(x + 0.5f, y + 0.5f)).First();
