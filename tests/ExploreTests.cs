@@ -375,9 +375,9 @@ public class ExploreTests
         return Game.Controller<PlayScene_Controller>();
     }
 
-    // the thumb on the joystick, steering the explorer cell by cell over the stage's open floor towards a point until done;
-    // within near of the point it rests. Where the game has let go of the stick (a cut-scene), the thumb touches it again.
-    static bool Walk(PlayScene_Controller play, Func<Vector2> to, Func<bool> done, int frames = 3000, float near = 0f)
+    // the thumb on the joystick, steering the explorer cell by cell over the stage's open floor towards a point until done.
+    // Where the game has let go of the stick (a cut-scene), the thumb touches it again.
+    static bool Walk(PlayScene_Controller play, Func<Vector2> to, Func<bool> done, int frames = 3000)
     {
         var centre = new Vector3(300, 300, 0);
         PlayScene_Controller.Stage stage = null;
@@ -392,7 +392,7 @@ public class ExploreTests
             Vector2 at = play.m_pChar.transform.position, goal = to();
             // out through a door only when the point lies beyond the walls
             bool beyond = !floor.Contains(((int)Math.Floor(goal.x), (int)Math.Floor(goal.y))) && doors.Contains(((int)Math.Floor(goal.x), (int)Math.Floor(goal.y)));
-            Vector2 d = Vector2.Distance(at, goal) < near ? Vector2.zero : NextStep(beyond ? doors : floor, at, goal) - at;
+            Vector2 d = NextStep(beyond ? doors : floor, at, goal) - at;
             // held where it stands (a tile pushing against the way): a moment sideways
             still = d == Vector2.zero || Vector2.Distance(at, last) > 0.002f ? Math.Min(still, 0) : still + 1;
             if (still > 20) still = -30;
