@@ -162,7 +162,7 @@ public class ShelterTests
         Enter(lobby, Cure, LobbyScene_RoomPanel.PanelState.Cure, 1, c);
         Assert.Contains(c, Me.m_lCharacterList);
         Assert.Same(c, Rooms.GetRoomFloorData(Cure).m_dWorkSlotList[1]);
-        c.m_iSlotStartTime -= 60; Game.Saved.Char(c.m_iId)["shelterRoomTaskStartTs"] = c.m_iSlotStartTime;   // the first step's minute
+        c.m_iSlotStartTime -= 61; Game.Saved.Char(c.m_iId)["shelterRoomTaskStartTs"] = c.m_iSlotStartTime;   // the first step's minute, and a second to spare: the client knows the server's clock to the second
         Cell<LobbyScene_MutationListContent>(OpenRoom(lobby, Cure, LobbyScene_RoomPanel.PanelState.Cure).m_pMutationReuseGrid, c).Cure();
         Game.Settle();
         Assert.Null(Game.OkText(lobby));
