@@ -391,7 +391,7 @@ public class ExploreTests
             if (stage != play.GetNowStage()) { floor = Floor(stage = play.GetNowStage()); doors = Floor(stage, true); }
             Vector2 at = play.m_pChar.transform.position, goal = to();
             // out through a door only when the point lies beyond the walls
-            bool beyond = !floor.Contains(((int)Math.Floor(goal.x), (int)Math.Floor(goal.y))) && doors.Contains(((int)Math.Floor(goal.x), (int)Math.Floor(goal.y)));
+            bool beyond = !floor.Contains(Cell(goal)) && doors.Contains(Cell(goal));
             Vector2 d = NextStep(beyond ? doors : floor, at, goal) - at;
             // held where it stands (a tile pushing against the way): a moment sideways
             still = d == Vector2.zero || Vector2.Distance(at, last) > 0.002f ? Math.Min(still, 0) : still + 1;
@@ -424,18 +424,29 @@ public class ExploreTests
             select (x, y));
     }
 
-    // the centre of the next cell on the shortest way over the floor, or the point itself from its own cell or where no way leads
-    static Vector2 NextStep(HashSet<(int, int)> floor, Vector2 from, Vector2 to)
+    static (int, int) Cell(Vector2 p) => ((int)Math.Floor(p.x), (int)Math.Floor(p.y));
+
+    // the shortest ways over the floor from a point (up to a goal cell, which may lie off the floor): each cell reached, with
+    // the cell it is reached from
+    static Dictionary<(int, int), (int, int)> Ways(HashSet<(int, int)> floor, Vector2 from, (int, int)? goal = null)
     {
-        (int, int) start = ((int)Math.Floor(from.x), (int)Math.Floor(from.y)), goal = ((int)Math.Floor(to.x), (int)Math.Floor(to.y));
+        var start = Cell(from);
         var came = new Dictionary<(int, int), (int, int)> { [start] = start };
         var open = new Queue<(int, int)>(new[] { start });
-        while (open.Count > 0 && !came.ContainsKey(goal))
+        while (open.Count > 0 && !(goal.HasValue && came.ContainsKey(goal.Value)))
         {
             var (x, y) = open.Dequeue();
             foreach (var n in new[] { (x + 1, y), (x - 1, y), (x, y + 1), (x, y - 1) })
                 if ((floor.Contains(n) || n == goal) && came.TryAdd(n, (x, y))) open.Enqueue(n);
         }
+        return came;
+    }
+
+    // the centre of the next cell on the shortest way over the floor, or the point itself from its own cell or where no way leads
+    static Vector2 NextStep(HashSet<(int, int)> floor, Vector2 from, Vector2 to)
+    {
+        (int, int) start = Cell(from), goal = Cell(to);
+        var came = Ways(floor, from, goal);
         if (!came.ContainsKey(goal) || goal == start) return to;
         var step = goal;
         while (came[step] != start) step = came[step];
@@ -447,7 +458,8 @@ public class ExploreTests
     static bool StepOn(PlayScene_Controller play, Component thing, Func<bool> done, float near = 0.1f)
     {
         Vector2 to = At(thing);
-        Vector2 off = Floor(play.GetNowStage()).Select(f => new Vector2(f.Item1 + 0.5f, f.Item2 + 0.5f)).Where(f => Vector2.Distance(f, to) > 1.5f).OrderBy(f => Vector2.Distance(f, to)).First();
+        Vector2 off = Ways(Floor(play.GetNowStage()), At(play.m_pChar)).Keys.Select(f => new Vector2(f.Item1 + 0.5f, f.Item2 + 0.5f))
+            .Where(f => Vector2.Distance(f, to) > 1.5f).OrderBy(f => Vector2.Distance(f, to)).First();
         for (int i = 0; i < 8 && !done(); i++)
         {
             Walk(play, () => off, () => Vector2.Distance(At(play.m_pChar), off) < 0.2f);
@@ -512,7 +524,7 @@ public class ExploreTests
             .First(d => d != map.m_ePrevEdgePos && d != map.m_eNextEdgePos);
         Vector2 push = side == PlayScene_MapGenerator.Direction.Left ? Vector2.left : side == PlayScene_MapGenerator.Direction.Right ? Vector2.right
             : side == PlayScene_MapGenerator.Direction.Bottom ? Vector2.down : Vector2.up;
-        Vector2 edge = Floor(stage).Select(f => new Vector2(f.Item1 + 0.5f, f.Item2 + 0.5f))
+        Vector2 edge = Ways(Floor(stage), At(ch)).Keys.Select(f => new Vector2(f.Item1 + 0.5f, f.Item2 + 0.5f))
             .Where(f => { Vector2 o = f + push; return o.x < 0 || o.y < 0 || o.x > map.m_iMapWidthSellSzie || o.y > map.m_iMapHeightSellSize; })
             .OrderBy(f => Vector2.Distance(f, At(ch))).First();
         Assert.True(Walk(play, () => edge, () => Vector2.Distance(At(ch), edge) < 0.1f));
@@ -522,8 +534,8 @@ public class ExploreTests
         // the box is dug open; what lies on the floor is picked up: gold and items
         BoxObj box = stage.m_pItemBoxObjs.First(b => b.m_eType == BoxObj.Type.Item);
         Assert.True(StepOn(play, box, () => play.m_iGetBoxCnt > 0));
-        var floor = Floor(stage);
-        Func<ItemObj> drop = () => UnityEngine.Object.FindObjectsOfType<ItemObj>().Where(i => floor.Contains(((int)Math.Floor(At(i).x), (int)Math.Floor(At(i).y))))
+        var reach = Ways(Floor(stage), At(ch));
+        Func<ItemObj> drop = () => UnityEngine.Object.FindObjectsOfType<ItemObj>().Where(i => reach.ContainsKey(Cell(At(i))))
             .OrderBy(i => Vector2.Distance(At(i), At(ch))).FirstOrDefault();
         Assert.True(Walk(play, () => At(drop()), () => drop() == null));
         Assert.True(play.m_iGetGold > 0);
