@@ -395,7 +395,7 @@ public class ExploreTests
             Vector2 d = NextStep(beyond ? doors : floor, at, goal) - at;
             // held where it stands (a tile pushing against the way): a moment sideways
             still = d == Vector2.zero || Vector2.Distance(at, last) > 0.002f ? Math.Min(still, 0) : still + 1;
-            if (still > 20) still = -30;
+            if (still > 20 && Vector2.Distance(at, goal) > 1f) still = -30;
             if (still < 0) { d = new Vector2(-d.y, d.x); still++; }
             last = at;
             if (play.m_pJoyStick.GetJoyStickVector() == Vector2.zero)
@@ -453,9 +453,9 @@ public class ExploreTests
         return new Vector2(step.Item1 + 0.5f, step.Item2 + 0.5f);
     }
 
-    // onto a thing until done: what it does starts as the explorer steps on it, and a stun or a dodge at that moment lets the
-    // step go by, so the explorer steps off to the nearest floor 1.5 away and on again, and waits there a moment
-    static bool StepOn(PlayScene_Controller play, Component thing, Func<bool> done, float near = 0.1f)
+    // onto a thing and held there (against a tile pushing it away) until done: what it does starts as the explorer steps on it,
+    // and a stun or a dodge at that moment lets the step go by, so the explorer steps off to the nearest floor 1.5 away and on again
+    static bool StepOn(PlayScene_Controller play, Component thing, Func<bool> done)
     {
         Vector2 to = At(thing);
         Vector2 off = Ways(Floor(play.GetNowStage()), At(play.m_pChar)).Keys.Select(f => new Vector2(f.Item1 + 0.5f, f.Item2 + 0.5f))
@@ -463,8 +463,7 @@ public class ExploreTests
         for (int i = 0; i < 8 && !done(); i++)
         {
             Walk(play, () => off, () => Vector2.Distance(At(play.m_pChar), off) < 0.2f);
-            Walk(play, () => to, () => done() || Vector2.Distance(At(play.m_pChar), to) < near, 600);
-            Game.RunUntil(done, 180);
+            Walk(play, () => to, done, 300);
         }
         return done();
     }
@@ -543,7 +542,7 @@ public class ExploreTests
 
         // a citizen waiting to be rescued is picked up
         CharacterObj survivor = stage.m_pCharacterObjs.First();
-        Assert.True(StepOn(play, survivor, () => play.GetCharacterList().Count > 0, 0.7f));
+        Assert.True(StepOn(play, survivor, () => play.GetCharacterList().Count > 0));
 
         // a trap hurts; a safe tile keeps the air off
         TrapObj trap = map.m_pMap.Tilemaps[1].GetComponentsInChildren<TrapObj>().First();
@@ -589,6 +588,8 @@ public class ExploreTests
         report.BundleSellBtn();
         report.AllSelectBtn();
         report.BundleOkBtn();
+        // a rare item is sold once its warning is confirmed
+        if (home.m_pFeedBackPanel.m_pOkCancelPanel.gameObject.activeSelf) home.m_pFeedBackPanel.m_pOkCancelPanel.OkBtn();
         Game.Settle();
         Assert.Equal(gold + pickedGold + price, Game.Saved["gold"]);
         Assert.Equal(Game.Saved["gold"], PlayerManager.GetInst().GetGold());
