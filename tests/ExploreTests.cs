@@ -147,15 +147,20 @@ public class ExploreTests
         return lobby;
     }
 
-    // the theme card's auto-explore button, a citizen picked in the list, and the start button of its info panel
-    static CharacterManager.CharacterOwn StartAuto(LobbyScene_Controller lobby)
+    // map select, and the auto-explore button on the first theme's card
+    static void ThemaAutoExploreBtn(LobbyScene_Controller lobby)
     {
         MapSelect(lobby);
-        GameObject card = EngineLoop.CreatePlaceholder("Thema1");
-        var thema = card.AddComponent<LobbyScene_MapThemaContent>();
+        var thema = EngineLoop.CreatePlaceholder("Thema1").AddComponent<LobbyScene_MapThemaContent>();
         thema.m_iMapThemaId = 1;
         thema.InitContent();
         thema.AutoExploreBtn();
+    }
+
+    // the theme card's auto-explore button, a citizen picked in the list, and the start button of its info panel
+    static CharacterManager.CharacterOwn StartAuto(LobbyScene_Controller lobby)
+    {
+        ThemaAutoExploreBtn(lobby);
         var list = lobby.m_pAutoExploreCitizenListPanel.GetComponent<LobbyScene_AutoExploreCitizenListPanel>();
         Rows(list.m_pReuseGrid).First().gameObject.SendMessage("OnClick");
         CharacterManager.CharacterOwn c = lobby.m_pSelectCharacter;
@@ -281,23 +286,14 @@ public class ExploreTests
     public void AutoExploreNeedsClearedThemeFullHpAndFuel()
     {
         LobbyScene_Controller lobby = Game.NewPlayerInLobby("Early");
-        MapSelect(lobby);
-        GameObject card = EngineLoop.CreatePlaceholder("Thema1");
-        var thema = card.AddComponent<LobbyScene_MapThemaContent>();
-        thema.m_iMapThemaId = 1;
-        thema.InitContent();
-        thema.AutoExploreBtn();
+        ThemaAutoExploreBtn(lobby);
         Assert.False(lobby.m_pAutoExploreCitizenListPanel.activeSelf);
         Assert.NotNull(Game.OkText(lobby));
 
         lobby = ThemeCleared();
         PlayerManager.GetInst().SetFuel(10);
         Game.Saved["fuel"] = 10;
-        MapSelect(lobby);
-        thema = EngineLoop.CreatePlaceholder("Thema1").AddComponent<LobbyScene_MapThemaContent>();
-        thema.m_iMapThemaId = 1;
-        thema.InitContent();
-        thema.AutoExploreBtn();
+        ThemaAutoExploreBtn(lobby);
         Rows(lobby.m_pAutoExploreCitizenListPanel.GetComponent<LobbyScene_AutoExploreCitizenListPanel>().m_pReuseGrid).First().gameObject.SendMessage("OnClick");
         lobby.m_pCitizenInfoPanel.GetComponent<LobbyScene_CitizenInfoPanel>().AutoExploreStart();
         Game.Settle();
