@@ -450,14 +450,16 @@ public class ExploreTests
     }
 
     // onto a thing and held there (against a tile pushing it away) until done: what it does starts as the explorer steps on it,
-    // and a stun or a dodge at that moment lets the step go by, so the explorer steps off to the nearest floor 1.5 away and on again
+    // and a stun or a dodge at that moment, or a neighbour's trigger entered in the same step, lets the step go by, so the
+    // explorer steps off to one of the three nearest floor cells 1.5 away, in turn, and on again from another side
     static bool StepOn(PlayScene_Controller play, Component thing, Func<bool> done)
     {
         Vector2 to = At(thing);
-        Vector2 off = Ways(Floor(play.GetNowStage()), At(play.m_pChar)).Keys.Select(f => new Vector2(f.Item1 + 0.5f, f.Item2 + 0.5f))
-            .Where(f => Vector2.Distance(f, to) > 1.5f).OrderBy(f => Vector2.Distance(f, to)).First();
+        var offs = Ways(Floor(play.GetNowStage()), At(play.m_pChar)).Keys.Select(f => new Vector2(f.Item1 + 0.5f, f.Item2 + 0.5f))
+            .Where(f => Vector2.Distance(f, to) > 1.5f).OrderBy(f => Vector2.Distance(f, to)).Take(3).ToList();
         for (int i = 0; i < 8 && !done(); i++)
         {
+            Vector2 off = offs[i % offs.Count];
             Walk(play, () => off, () => Vector2.Distance(At(play.m_pChar), off) < 0.2f);
             Walk(play, () => to, done, 300);
         }
