@@ -475,8 +475,9 @@ public class ExploreTests
     [Fact]
     public void ExploreRunFromTheEntryDoorToTheLastExitBringsItsHaulHome()
     {
-        // the citizen carries a bot (its only attack) and is strong, as earlier play left it
-        LobbyScene_Controller lobby = Game.Seeded("Runner", p => { foreach (var ch in p.Chars) { ch["itemBotId"] = 402; ch["con"] = 10; ch["exp"] = 2000; GameServer.Refill(ch); } });
+        // the citizen carries the first bot (its only attack, slow enough that the monsters get to strike, as the explorer dodges
+        // some strikes) and is strong, as earlier play left it
+        LobbyScene_Controller lobby = Game.Seeded("Runner", p => { foreach (var ch in p.Chars) { ch["itemBotId"] = 401; ch["con"] = 10; ch["exp"] = 2000; GameServer.Refill(ch); } });
         PlayScene_Controller play = InPlay(lobby);
         Game.RunUntil(() => false, 30);
         Character ch = play.m_pChar;
@@ -494,6 +495,7 @@ public class ExploreTests
         Assert.False(play.IsStart());
 
         int buffs = ch.m_lBuffList.Count;
+        float hp = ch.GetHp(), lowest = hp;
         // into the map: leaving the entry door starts the run; its timer runs and the air eats RP
         var middle = new Vector2(map.m_iMapWidthSellSzie / 2f, map.m_iMapHeightSellSize / 2f);
         Assert.True(Walk(play, () => middle, () => play.IsStart()));
@@ -507,14 +509,15 @@ public class ExploreTests
         Assert.True(Walk(play, () => At(buff), () => !buff));
         Assert.True(ch.m_lBuffList.Count > buffs);
 
-        // the monsters, those that fire first: they detect the explorer and come or shoot, the HP drops; the bot's missiles kill
-        // them and the stage is cleared
-        float hp = ch.GetHp(), lowest = hp;
+        // the monsters, those that fire first: they detect the explorer and come or shoot, the HP drops below what it was at the
+        // start (some may have hit it on its way to the buff already); the bot's missiles kill them and the stage is cleared
         Assert.True(Walk(play, () => Inside(map, At((Component)stage.m_pMonsters.Where(m => m.GetUnitState() != UnitBase.UnitState.Dead)
                 .OrderBy(m => m.m_eDetectionAfterAction == Monster.Action.None).ThenBy(m => Vector2.Distance(At(m), At(ch))).FirstOrDefault() ?? ch)),
             () => { lowest = Math.Min(lowest, ch.GetHp()); return stage.m_isClear && lowest < hp; }, 7200));
         Monster killed = stage.m_pMonsters.First(m => m.GetUnitState() == UnitBase.UnitState.Dead);
         Assert.Contains(killed.GetId(), play.m_lKillMonsterList);
+        // the camera shows the exit door opening and hands the stick back
+        Assert.True(Game.RunUntil(() => play.m_pJoyStick.gameObject.activeSelf, 600));
 
         // a side with no door: at its edge the wall stops the explorer half its width from the wall
         var side = new[] { PlayScene_MapGenerator.Direction.Left, PlayScene_MapGenerator.Direction.Right, PlayScene_MapGenerator.Direction.Bottom, PlayScene_MapGenerator.Direction.Top }
@@ -542,10 +545,10 @@ public class ExploreTests
         CharacterObj survivor = stage.m_pCharacterObjs.First();
         Assert.True(StepOn(play, survivor, () => play.GetCharacterList().Count > 0));
 
-        // a trap hurts; a safe tile keeps the air off
+        // a trap hurts (HP below the highest it has been, as the explorer may heal on its way); a safe tile keeps the air off
         TrapObj trap = map.m_pMap.Tilemaps[1].GetComponentsInChildren<TrapObj>().First();
         hp = ch.GetHp();
-        Assert.True(StepOn(play, trap, () => ch.GetHp() < hp));
+        Assert.True(StepOn(play, trap, () => (hp = Math.Max(hp, ch.GetHp())) > ch.GetHp()));
         STETilemap ground = map.m_pMap.Tilemaps[0];
         Vector2 safe = (from x in Enumerable.Range(0, map.m_iMapWidthSellSzie) from y in Enumerable.Range(0, map.m_iMapHeightSellSize)
                         where ground.GetTile(x, y).paramContainer.GetIntParam("Type", 0) == 1 select new Vector2(x + 0.5f, y + 0.5f)).First();
