@@ -534,6 +534,9 @@ public class ExploreTests
         // the box is dug open; what lies on the floor is picked up: gold and items
         BoxObj box = stage.m_pItemBoxObjs.First(b => b.m_eType == BoxObj.Type.Item);
         Assert.True(StepOn(play, box, () => play.m_iGetBoxCnt > 0));
+        // the drops fly out for half a second and can't be picked up on the way: the explorer lets them land before it walks
+        // to them, rather than chasing them at full tilt (out through the exit door, where the box stands beside it)
+        Game.RunUntil(() => false, 40);
         var reach = Ways(Floor(stage), At(ch));
         Func<ItemObj> drop = () => UnityEngine.Object.FindObjectsOfType<ItemObj>().Where(i => reach.ContainsKey(Cell(At(i))))
             .OrderBy(i => Vector2.Distance(At(i), At(ch))).FirstOrDefault();
