@@ -34,6 +34,7 @@ public class AdManager : MonoBehaviour
     static AdManager m_Instance = null;
 
     bool m_isGetReward = false;
+    bool m_isClosed = false;
 
     /// <summary>
     /// Event handlers are attached here, so every AdManager instance adds its own set. A second
@@ -91,8 +92,8 @@ public class AdManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The reward is granted on close, not in RewardedVideoAdRewardedEvent, so closing the video
-    /// always triggers EndAd for the stored state.
+    /// The reward is granted once both the close and the rewarded event have arrived, in either
+    /// order, so a video closed before it finished grants nothing.
     /// </summary>
     void RewardedVideoAdClosedEvent()
     {
@@ -100,7 +101,16 @@ public class AdManager : MonoBehaviour
         //Your activity will now regain its focus.
         SubUtill.ShowLog("iron reward video close");
 
-        EndAd();
+        if (m_isGetReward)
+        {
+            m_isGetReward = false;
+            EndAd();
+        }
+        else
+        {
+            m_isClosed = true;
+            CloseLoadingPanel();
+        }
     }
 
     void RewardedVideoAvailabilityChangedEvent(bool available)
@@ -132,6 +142,15 @@ public class AdManager : MonoBehaviour
         //If using server-to-server callbacks you may ignore this events and wait for the callback from the ironSource server.
         //@param - placement - the Placement object which contains the reward data
         SubUtill.ShowLog("iron reward video reward, placementName : " + placement.getPlacementName() + ", rewardName : " + placement.getRewardName() + ", rewardAmount: " + placement.getRewardAmount());
+        if (m_isClosed)
+        {
+            m_isClosed = false;
+            EndAd();
+        }
+        else
+        {
+            m_isGetReward = true;
+        }
     }
    
     void RewardedVideoAdShowFailedEvent(IronSourceError error)
@@ -286,6 +305,8 @@ public class AdManager : MonoBehaviour
         {
             if (IsReady())
             {
+                m_isGetReward = false;
+                m_isClosed = false;
                 IronSource.Agent.showRewardedVideo();
             }
             else
