@@ -1059,7 +1059,7 @@ public class CharacterManager
         int maskItemId = 0;
         if (mutationGenData.m_aMaskId.Length != 0)
         {
-            maskItemId = mutationGenData.m_aMaskId[Random.Range(0, mutationGenData.m_aMaskId.Length-1)];
+            maskItemId = mutationGenData.m_aMaskId[Random.Range(0, mutationGenData.m_aMaskId.Length)];
         }
         // An id of 0 means no mask. The mask is equipped only for a nonzero pick.
         if (maskItemId != 0)
@@ -1073,7 +1073,7 @@ public class CharacterManager
         int suitItemId = 0;
         if (mutationGenData.m_aSuitId.Length != 0)
         {
-            suitItemId = mutationGenData.m_aSuitId[Random.Range(0, mutationGenData.m_aSuitId.Length - 1)];
+            suitItemId = mutationGenData.m_aSuitId[Random.Range(0, mutationGenData.m_aSuitId.Length)];
         }
         if (suitItemId != 0)
         {
@@ -1104,7 +1104,7 @@ public class CharacterManager
         int maskItemId = 0;
         if (citizenGenData.m_aMaskId.Length != 0)
         {
-            maskItemId = citizenGenData.m_aMaskId[Random.Range(0, citizenGenData.m_aMaskId.Length - 1)];
+            maskItemId = citizenGenData.m_aMaskId[Random.Range(0, citizenGenData.m_aMaskId.Length)];
         }
         if (maskItemId != 0)
         {
@@ -1117,7 +1117,7 @@ public class CharacterManager
         int suitItemId = 0;
         if (citizenGenData.m_aSuitId.Length != 0)
         {
-            suitItemId = citizenGenData.m_aSuitId[Random.Range(0, citizenGenData.m_aSuitId.Length - 1)];
+            suitItemId = citizenGenData.m_aSuitId[Random.Range(0, citizenGenData.m_aSuitId.Length)];
         }
         if (suitItemId != 0)
         {
@@ -1130,7 +1130,7 @@ public class CharacterManager
         int botItemId = 0;
         if (citizenGenData.m_aBotId.Length != 0)
         {
-            botItemId = citizenGenData.m_aBotId[Random.Range(0, citizenGenData.m_aBotId.Length - 1)];
+            botItemId = citizenGenData.m_aBotId[Random.Range(0, citizenGenData.m_aBotId.Length)];
         }
         if (botItemId != 0)
         {
