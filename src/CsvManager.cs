@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class CsvManager
 {
@@ -207,7 +208,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 			   continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -240,7 +241,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -270,7 +271,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -306,7 +307,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -337,7 +338,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -401,7 +402,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -464,7 +465,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -529,7 +530,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -593,7 +594,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -625,18 +626,18 @@ public class CsvManager
 			data.m_iMinGold = int.Parse(data_arr[field_line["minGold"]]);
 			data.m_iMaxGold = int.Parse(data_arr[field_line["maxGold"]]);
 			// Ruby rate is parsed as float while gold rate is int. The column must hold a number
-			// that float.Parse accepts under the current culture's decimal separator.
-			data.m_fRubyRate = float.Parse(data_arr[field_line["isRubyRate"]]);
+			// that float.Parse accepts under the invariant culture, with a dot as decimal separator.
+			data.m_fRubyRate = float.Parse(data_arr[field_line["isRubyRate"]], CultureInfo.InvariantCulture);
 			data.m_iMinRuby = int.Parse(data_arr[field_line["minRuby"]]);
 			data.m_iMaxRuby = int.Parse(data_arr[field_line["maxRuby"]]);
 			data.m_aMapPieces = SubUtill.GetIntOneArrayStr(data_arr[field_line["mapPieces"]]);
-			data.m_fSufferDamageTime = float.Parse(data_arr[field_line["sufferDamageTime"]]);
-			data.m_fSufferDamage = float.Parse(data_arr[field_line["sufferDamage"]]);
+			data.m_fSufferDamageTime = float.Parse(data_arr[field_line["sufferDamageTime"]], CultureInfo.InvariantCulture);
+			data.m_fSufferDamage = float.Parse(data_arr[field_line["sufferDamage"]], CultureInfo.InvariantCulture);
 			data.m_iRescueExp = int.Parse(data_arr[field_line["rescueExp"]]);
 			data.m_iBoxExp = int.Parse(data_arr[field_line["boxExp"]]);
-			data.m_fBuffBoxOpenTime = float.Parse(data_arr[field_line["buffBoxOpenTime"]]);
-			data.m_fItemBoxOpenTime = float.Parse(data_arr[field_line["itemBoxOpenTime"]]);
-			data.m_fRescueTime = float.Parse(data_arr[field_line["rescueTime"]]);
+			data.m_fBuffBoxOpenTime = float.Parse(data_arr[field_line["buffBoxOpenTime"]], CultureInfo.InvariantCulture);
+			data.m_fItemBoxOpenTime = float.Parse(data_arr[field_line["itemBoxOpenTime"]], CultureInfo.InvariantCulture);
+			data.m_fRescueTime = float.Parse(data_arr[field_line["rescueTime"]], CultureInfo.InvariantCulture);
 			data.m_iRevivalRuby = int.Parse(data_arr[field_line["revivalRuby"]]);
 			
 			StageManager.GetInst().m_lStageDataList.Add(data);
@@ -660,7 +661,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -694,7 +695,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -732,7 +733,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -781,7 +782,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -830,7 +831,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -869,7 +870,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -907,7 +908,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -941,7 +942,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -983,7 +984,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -1020,7 +1021,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -1057,7 +1058,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -1098,7 +1099,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -1136,7 +1137,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -1146,9 +1147,9 @@ public class CsvManager
 			// 해당 인덱스 가져오기
 			data.m_iId = int.Parse(data_arr[field_line["id"]]);
 			data.m_iBotItemId = int.Parse(data_arr[field_line["botItemId"]]);
-			data.m_fDetectRagne = float.Parse(data_arr[field_line["detectRange"]]);
+			data.m_fDetectRagne = float.Parse(data_arr[field_line["detectRange"]], CultureInfo.InvariantCulture);
 			data.m_iAttackDamage = int.Parse(data_arr[field_line["attackDamage"]]);
-			data.m_fAttackDelay = float.Parse(data_arr[field_line["attackDelay"]]);
+			data.m_fAttackDelay = float.Parse(data_arr[field_line["attackDelay"]], CultureInfo.InvariantCulture);
 			data.m_iMissileId = int.Parse(data_arr[field_line["missileId"]]);
 			
 			ItemManager.GetInst().m_lItemBotDataList.Add(data);
@@ -1176,7 +1177,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -1208,7 +1209,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -1242,7 +1243,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -1277,7 +1278,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -1312,7 +1313,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -1348,7 +1349,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -1382,7 +1383,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -1417,7 +1418,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -1449,7 +1450,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -1481,7 +1482,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -1522,7 +1523,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -1555,7 +1556,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -1604,7 +1605,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -1636,7 +1637,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -1668,7 +1669,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -1700,7 +1701,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -1738,7 +1739,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -1772,7 +1773,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -1806,7 +1807,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -1843,7 +1844,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -1875,7 +1876,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -1903,7 +1904,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -1929,7 +1930,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -1944,7 +1945,7 @@ public class CsvManager
 			data.m_iConsumeType = int.Parse(data_arr[field_line["consumeType"]]);
 			data.m_iConsumeValue = int.Parse(data_arr[field_line["consumeValue"]]);
 			data.m_iConsumeAccrueType = int.Parse(data_arr[field_line["consumeAccrueType"]]);
-			data.m_fValue = float.Parse(data_arr[field_line["value"]]);
+			data.m_fValue = float.Parse(data_arr[field_line["value"]], CultureInfo.InvariantCulture);
 			data.m_isValueAccrue = bool.Parse(data_arr[field_line["isValueAccrue"]]);
 			data.m_isDebuff = bool.Parse(data_arr[field_line["isDebuff"]]);
 			data.m_isGetEffectShow = bool.Parse(data_arr[field_line["isGetEffectShow"]]);
@@ -1974,7 +1975,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -2010,7 +2011,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -2029,7 +2030,7 @@ public class CsvManager
 			data.m_strShowName = data_arr[field_line["showName"]];
 			data.m_iLongAttackMissileId = int.Parse(data_arr[field_line["longAttackMissileId"]]);
 			data.m_iLongAttackDamage = int.Parse(data_arr[field_line["longAttackDamage"]]);
-			data.m_fLongAttackDelay = float.Parse(data_arr[field_line["longAttackDelay"]]);
+			data.m_fLongAttackDelay = float.Parse(data_arr[field_line["longAttackDelay"]], CultureInfo.InvariantCulture);
 			data.m_iPollutionDamage = int.Parse(data_arr[field_line["pollutionDamage"]]);
 			data.m_isKill = false;
 			
@@ -2055,7 +2056,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -2114,7 +2115,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -2165,7 +2166,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -2214,7 +2215,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -2247,7 +2248,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -2257,12 +2258,12 @@ public class CsvManager
 			// 해당 인덱스 가져오기
 			data.m_iId = int.Parse(data_arr[field_line["id"]]);
 			data.m_iMoveType = int.Parse(data_arr[field_line["moveType"]]);
-			data.m_fAttackRange = float.Parse(data_arr[field_line["attackRange"]]);
+			data.m_fAttackRange = float.Parse(data_arr[field_line["attackRange"]], CultureInfo.InvariantCulture);
 			data.m_iBuffId = int.Parse(data_arr[field_line["buffId"]]);
-			data.m_fSpeed = float.Parse(data_arr[field_line["speed"]]);
+			data.m_fSpeed = float.Parse(data_arr[field_line["speed"]], CultureInfo.InvariantCulture);
 			data.m_iExplosionId = int.Parse(data_arr[field_line["explosionId"]]);
-			data.m_fExplosionRange = float.Parse(data_arr[field_line["explosionRange"]]);
-			data.m_fKnockbackPower = float.Parse(data_arr[field_line["knockbackPower"]]);
+			data.m_fExplosionRange = float.Parse(data_arr[field_line["explosionRange"]], CultureInfo.InvariantCulture);
+			data.m_fKnockbackPower = float.Parse(data_arr[field_line["knockbackPower"]], CultureInfo.InvariantCulture);
 			// resName is read with '\r' stripped, even though it is absent from the header sample
 			// above. A header without it throws on lookup.
 			data.m_strResName = data_arr[field_line["resName"]].Replace("\r", string.Empty);
@@ -2289,7 +2290,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -2334,7 +2335,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -2367,7 +2368,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -2400,7 +2401,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -2453,7 +2454,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -2486,7 +2487,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -2519,7 +2520,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -2553,7 +2554,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -2599,7 +2600,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -2632,7 +2633,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -2667,7 +2668,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}
@@ -2700,7 +2701,7 @@ public class CsvManager
 			if (data_arr.Length == 0 || data_arr[0].CompareTo(string.Empty) == 0)
 				continue;
 			
-			if (data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
+			if (data_arr[data_arr.Length - 1].Length > 0 && data_arr[data_arr.Length - 1][data_arr[data_arr.Length - 1].Length - 1] == '\n')
 			{
 				data_arr[data_arr.Length - 1] = data_arr[data_arr.Length - 1].Substring(0, data_arr[data_arr.Length - 1].Length - 1);
 			}

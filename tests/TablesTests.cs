@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using Xunit;
 
@@ -36,5 +37,26 @@ public class TablesTests
         Assert.NotEmpty(CharacterManager.GetInst().m_lFirstNameList);
         Assert.Equal("10", GlobalManager.GetInst().GetConstValue("ABILITY_CON_MAX"));
         Assert.Equal("Crawler", LanguageManager.GetInst().GetText("MONSTER_1"));
+    }
+
+    // a phone whose language writes a decimal comma reads the tables' dot decimals as they are
+    [Fact]
+    public void TablesReadTheirDecimalsAlikeWhereTheDeviceWritesADecimalComma()
+    {
+        CultureInfo device = CultureInfo.CurrentCulture;
+        CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        comma.NumberFormat.NumberGroupSeparator = ".";
+        CultureInfo.CurrentCulture = comma;
+        try
+        {
+            Game.NewPlayerInLobby("Komma");
+            Assert.Equal(0.5f, MissileManager.GetInst().GetMissileData(1).m_fKnockbackPower);
+            Assert.Equal(1.5f, MissileManager.GetInst().GetMissileData(3).m_fExplosionRange);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = device;
+        }
     }
 }
