@@ -177,9 +177,9 @@ public class InvasionScene_Unit : MonoBehaviour
             m_fStunTimer += Time.deltaTime;
             if (m_fStunTimer >= m_fStunTime)
             {
-                // Picking a target runs SetUnitState, which ends the stun; m_eStunBeforeState is
-                // never used.
-                SelectTarget();
+                // Going back to TargetMove picks a new target and ends the stun; m_eStunBeforeState
+                // is never used.
+                SetUnitState(UnitState.TargetMove);
             }
         }
     }
