@@ -1295,9 +1295,9 @@ public class LobbyScene_CitizenInfoPanel : MonoBehaviour
     /// </summary>
     public void UpdateLevelUpInfoCount(bool isResult)
     {
-        if (m_pBackGroundBack.transform.Find("LevelUpBack/CureEffect(Clone)") != null)
+        if (m_pLevelUpBack.transform.Find("CitizenImg/CureEffect(Clone)") != null)
         {// 혹시 몰라 지움
-            Destroy(m_pBackGroundBack.transform.Find("LevelUpBack/CureEffect(Clone)").gameObject);
+            Destroy(m_pLevelUpBack.transform.Find("CitizenImg/CureEffect(Clone)").gameObject);
         }
         m_pLevelUpBack.transform.Find("Info").gameObject.SetActive(false);
         m_pLevelUpBack.transform.Find("Result").gameObject.SetActive(false);
