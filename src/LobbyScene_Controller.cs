@@ -2149,8 +2149,12 @@ public class LobbyScene_Controller : MonoBehaviour
                         // assigned.
                         pCharacterDesireList.Add(charOwn.m_iId.ToString(), desireData.m_iId);
                         // This returns null if the character has no unit in the lobby. The icon
-                        // update relies on every eligible grade 2 citizen having a unit.
-                        GetCharacterUnitByCharOwn(charOwn).m_pDesireIcon.SetActive(true);
+                        // is updated only when a unit exists.
+                        LobbyScene_CharacterUnit desireUnit = GetCharacterUnitByCharOwn(charOwn);
+                        if (desireUnit != null)
+                        {
+                            desireUnit.m_pDesireIcon.SetActive(true);
+                        }
                     }
                 }
             }
