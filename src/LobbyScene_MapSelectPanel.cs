@@ -263,16 +263,20 @@ public class LobbyScene_MapSelectPanel : MonoBehaviour
                     Transform child = m_pMaterialGrid.transform.GetChild(0);
                     Object.DestroyImmediate(child.gameObject);
                 }
-                // Items are sorted by ascending grade. Because equal grades return -1 rather than
-                // 0, the order within a grade is not stable.
+                // Items are sorted by ascending grade. Equal grades return 0, and the order within
+                // a grade is not stable.
                 itemIdList.Sort((a,b) => {
                     if(ItemManager.GetInst().GetItemData(a).m_iGrade > ItemManager.GetInst().GetItemData(b).m_iGrade)
                     {
                         return 1;
                     }
-                    else
+                    else if(ItemManager.GetInst().GetItemData(a).m_iGrade < ItemManager.GetInst().GetItemData(b).m_iGrade)
                     {
                         return -1;
+                    }
+                    else
+                    {
+                        return 0;
                     }
                 });
                 for (int i = 0; i < itemIdList.Count; i++)
