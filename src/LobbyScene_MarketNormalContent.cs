@@ -101,7 +101,7 @@ public class LobbyScene_MarketNormalContent : MonoBehaviour {
 	{
             if (m_pMarketSaleData.m_iRewardType == 5)
             {
-                GameObject.Find("SceneController").GetComponent<LobbyScene_Controller>().m_pMarketPanel.GetComponent<LobbyScene_MarketPanel>().OpenBuyFeedBackPanel(m_pMarketSaleData);
+                m_pMarketPanel.OpenBuyFeedBackPanel(m_pMarketSaleData);
             }
             else
             {
