@@ -36,7 +36,7 @@ public class LobbyScene_OccupationContent : MonoBehaviour {
 				GetComponent<UISprite>().spriteName = "invasion_map_lock";
 			}
 			else {
-				GetComponent<UISprite>().spriteName = "invasion_maph_lock ";
+				GetComponent<UISprite>().spriteName = "invasion_maph_lock";
 			}
 		}
 	}

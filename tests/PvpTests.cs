@@ -160,7 +160,7 @@ public class PvpTests
         lobby.OpenOccupationPanelBtn();
         Assert.True(lobby.m_pOccupationSelectPanel.activeSelf);
         var areas = lobby.m_pOccupationSelectPanel.GetComponent<LobbyScene_OccupationPanel>().m_pOccupationGrid.GetComponentsInChildren<LobbyScene_OccupationContent>();
-        Assert.Equal(new[] { "invasion_map_open", "invasion_maph_lock " }, areas.Select(a => a.GetComponent<UISprite>().spriteName));
+        Assert.Equal(new[] { "invasion_map_open", "invasion_maph_lock" }, areas.Select(a => a.GetComponent<UISprite>().spriteName));
 
         // the open area's information, then the raid
         areas[0].SendMessage("OnClick");
