@@ -199,9 +199,8 @@ public class LobbyScene_TotalRankPanel : MonoBehaviour
     /// </summary>
     public void LeaderBoarBtn()
     {
-        // The leaderboard id is fixed here and does not follow m_strLeaderBoardId, so this always
-        // shows the gold-production board.
-        GooglePlayGames.PlayGamesPlatform.Instance.ShowLeaderboardUI("LEADERBOARD_ID_CREATE_GOLD_POINT");
+        // The leaderboard id follows m_strLeaderBoardId, so this shows the board opened in the panel.
+        GooglePlayGames.PlayGamesPlatform.Instance.ShowLeaderboardUI(m_strLeaderBoardId);
     }
     
     /// <summary>
