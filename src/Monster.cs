@@ -144,7 +144,6 @@ public class Monster : UnitBase {
                     if (m_lBuffList[i].m_pBuffData.m_iConsumeAccrueType == BuffManager.ConsumeAccrueType.Lock)
                         break;
 
-                    m_lBuffList[i].m_pBuffData = buffData;
                     m_lBuffList[i].m_isActive = false;
 
                     if (buffData.m_iConsumeValue == 0) {
@@ -164,6 +163,7 @@ public class Monster : UnitBase {
                         m_lBuffList[i].m_fNowConsumeValue = 0.0f;
                     }
 
+                    m_lBuffList[i].m_pBuffData = buffData;
                     m_lBuffList[i].m_fValue = buffData.m_fValue;
                     m_lBuffList[i].m_isActive = false;
                     break;
@@ -237,6 +237,8 @@ public class Monster : UnitBase {
                     DetectAfterMove();
                     break;
             }
+        } else if (m_isJumping && GetUnitState() == UnitState.Etc) {
+            DetectAfterMove();
         } else {
             SetVelocity();
         }
@@ -591,8 +593,10 @@ public class Monster : UnitBase {
             // A suicide sets HP to 0 through SetHp, which kills the monster at once. m_isSuicide
             // is set first so that no rewards are given.
             case CollisionAction.Suicide:
-                m_isSuicide = true;
-                SetHp(0);
+                if (GetUnitState() != UnitState.Dead) {
+                    m_isSuicide = true;
+                    SetHp(0);
+                }
                 break;
         }
     }
