@@ -719,8 +719,7 @@ public class PlayScene_MapGenerator : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Copies every cell, empty cells included, so a piece also clears whatever lay under its empty
-	/// parts.
+	/// Copies only the piece's filled cells, so whatever lay under its empty parts is kept.
 	/// </summary>
 	private void SetMapPiece(TilemapGroup piece, int xPos, int yPos)
 	{
@@ -730,14 +729,15 @@ public class PlayScene_MapGenerator : MonoBehaviour
 		    {
 		        for (int k = 0; k < piece.Tilemaps[i].GridHeight; ++k)
 		        {
-		            m_pMap.Tilemaps[i].SetTileData(xPos + j, yPos + k, piece.Tilemaps[i].GetTileData(j, k));
+		            if (piece.Tilemaps[i].GetTileData(j, k) != EMPTY_BLOCK)
+		                m_pMap.Tilemaps[i].SetTileData(xPos + j, yPos + k, piece.Tilemaps[i].GetTileData(j, k));
 		        }
 		    }
         }
 	}
 	
 	/// <summary>
-	/// Clears the piece's whole bounding box on every layer, not only its filled cells.
+	/// Clears only the cells the piece fills on each layer, not its whole bounding box.
 	/// </summary>
 	private void DeleteMapPiece(TilemapGroup piece, int xPos, int yPos)
 	{
@@ -747,7 +747,8 @@ public class PlayScene_MapGenerator : MonoBehaviour
 		    {
 		        for (int k = 0; k < piece.Tilemaps[i].GridHeight; ++k)
 		        {
-		            m_pMap.Tilemaps[i].SetTileData(xPos + j, yPos + k, EMPTY_BLOCK);
+		            if (piece.Tilemaps[i].GetTileData(j, k) != EMPTY_BLOCK)
+		                m_pMap.Tilemaps[i].SetTileData(xPos + j, yPos + k, EMPTY_BLOCK);
 		        }
 		    }
         }
