@@ -189,7 +189,7 @@ public class WebServer : MonoBehaviour
     //dispose web request data
     void DesposeWebRequest()
     {
-        if (m_pNowRequestData.m_strApi.Equals("explore/start") == false)
+        if (m_pNowRequestData.m_strApi.Equals("explore/start") == false || m_pNowRequestData.m_pUnityWebRequest.responseCode != 200L || m_pNowRequestData.m_pUnityWebRequest.error != null)
         {
             CloseLoadingPanel();
         }
@@ -471,7 +471,10 @@ public class WebServer : MonoBehaviour
             if (user["productCnt"] != null)
             {
                 //업적(재료물건 누적 10만)
-                SocialManager.GetInst().ReportProgress("Achievement_2", 100f, null);
+                if (int.Parse(user["productCnt"].GetValue().ToString()) >= 100000)
+                {
+                    SocialManager.GetInst().ReportProgress("Achievement_2", 100f, null);
+                }
                 
                 PlayerManager.GetInst().m_iCreateGoldCount = int.Parse(user["productCnt"].GetValue().ToString());
             }
