@@ -139,7 +139,7 @@ public class LoginScene_Controller : MonoBehaviour {
 			string[] temp = strArray[i].Split(';');
 			if(temp.Length == 0 || temp[0].CompareTo(string.Empty) == 0) continue;
 			
-			if(temp[temp.Length - 1][temp[temp.Length - 1].Length - 1] == '\n') {
+			if(temp[temp.Length - 1].Length > 0 && temp[temp.Length - 1][temp[temp.Length - 1].Length - 1] == '\n') {
 				temp[temp.Length - 1] = temp[temp.Length - 1].Substring(0, temp[temp.Length - 1].Length - 1);
 			}
 
@@ -166,7 +166,7 @@ public class LoginScene_Controller : MonoBehaviour {
 			
 			if(temp.Length == 0 || temp[0].CompareTo(string.Empty) == 0) continue;
 			
-			if(temp[temp.Length - 1][temp[temp.Length - 1].Length - 1] == '\n') {
+			if(temp[temp.Length - 1].Length > 0 && temp[temp.Length - 1][temp[temp.Length - 1].Length - 1] == '\n') {
 				temp[temp.Length - 1] = temp[temp.Length - 1].Substring(0, temp[temp.Length - 1].Length - 1);
 			}
 			
