@@ -4120,7 +4120,7 @@ public class PlayScene_Controller : MonoBehaviour
 
         if(iLevel > 0)
         {
-            fMinusRate = iLevel * float.Parse(GlobalManager.GetInst().GetConstValue("EXPLORE_RUBY_MINUS_RATE"));
+            fMinusRate = iLevel * float.Parse(GlobalManager.GetInst().GetConstValue("EXPLORE_RUBY_MINUS_RATE"), System.Globalization.CultureInfo.InvariantCulture);
         }
 
         float fRudyRate = StageManager.GetInst().GetStageById(m_pNowStage.m_iId).m_fRubyRate - fMinusRate;
