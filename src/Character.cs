@@ -285,7 +285,6 @@ public class Character : UnitBase
                         {
                             break;
                         }
-                        m_lBuffList[i].m_pBuffData = buffData;
                         m_lBuffList[i].m_isActive = false;
                         if (buffData.m_iConsumeValue == 0)
                         {
@@ -294,8 +293,6 @@ public class Character : UnitBase
                         }
                         else
                         {
-                            // m_pBuffData was replaced with the new data just above, so this test
-                            // and the one below read the new data's values, not the old buff's.
                             if (m_lBuffList[i].m_pBuffData.m_iConsumeValue == 0)
                             {
                                 m_lBuffList[i].m_iConsumeValue = buffData.m_iConsumeValue;
@@ -316,6 +313,7 @@ public class Character : UnitBase
                                 }
                             }
                         }
+                        m_lBuffList[i].m_pBuffData = buffData;
                         m_lBuffList[i].m_fValue = buffData.m_fValue;
                         m_lBuffList[i].m_isActive = false;
                         if (m_lBuffList[i].m_pBuffData != null)
