@@ -1,5 +1,5 @@
 using UnityEngine;
-using ChemiJson;
+using System.Net.Json;
 using System;
 
 

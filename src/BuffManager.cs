@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ChemiJson;
+using System.Net.Json;
 
 /// <summary>
 /// Lazy singleton catalogue of buff definitions, buff packs and owned preparation buff counts.

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ChemiJson;
+using System.Net.Json;
 using Spine.Unity;
 using UnityEngine;
 
@@ -2011,7 +2011,7 @@ public class CharacterManager
                 {
                     JsonTextParser parser = new JsonTextParser();
                     // The request object is serialized with MiniJSON and parsed again with
-                    // ChemiJson, so it can be read as a JsonArrayCollection.
+                    // System.Net.Json, so it can be read as a JsonArrayCollection.
                     JsonArrayCollection pickupItems = (JsonArrayCollection)parser.Parse(MiniJSON.Json.Serialize(request["pickupItems"]));
 
                     for (int j = 0; j < pickupItems.Count; ++j)

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ChemiJson;
+using System.Net.Json;
 
 /// <summary>
 /// Singleton holding guide image data, guide step rewards and which lobby tutorial steps are

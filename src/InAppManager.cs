@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.Purchasing;
 using System.Collections.Generic;
-using ChemiJson;
+using System.Net.Json;
 using MiniJSON;
 using System.Text;
 using System;

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ChemiJson;
+using System.Net.Json;
 
 /// <summary>
 /// Singleton holding occupation stage data, the selected stage and whether the last battle gave

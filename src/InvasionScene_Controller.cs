@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using DG.Tweening;
 using Spine.Unity;
-using ChemiJson;
+using System.Net.Json;
 
 public class InvasionScene_Controller : MonoBehaviour
 {
@@ -947,7 +947,7 @@ public class InvasionScene_Controller : MonoBehaviour
     m_pFeedBackPanel.OpenOkPanel(str, state);
   }
 
-  public void OpenOkCancelPanel(string str, UI_OkCancel.State state, bool isImg, ChemiJson.JsonObjectCollection jsonData = null)
+  public void OpenOkCancelPanel(string str, UI_OkCancel.State state, bool isImg, System.Net.Json.JsonObjectCollection jsonData = null)
   {
     m_pFeedBackPanel.gameObject.SetActive(true);
     m_pFeedBackPanel.OpenOkCancelPanel(str, state, isImg, jsonData);

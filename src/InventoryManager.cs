@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ChemiJson;
+using System.Net.Json;
 
 /** 인벤토리 매니져.
  * 

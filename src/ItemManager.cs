@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ChemiJson;
+using System.Net.Json;
 
 /** 아이템 관련 매니저.*/
 public class ItemManager

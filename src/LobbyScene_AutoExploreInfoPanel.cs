@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ChemiJson;
+using System.Net.Json;
 using Spine;
 using Spine.Unity;
 
@@ -757,10 +757,10 @@ public class LobbyScene_AutoExploreInfoPanel : MonoBehaviour
         m_isSecondUpdateLock        = true;
 
         // 광고 재생.
-        JsonObjectCollection param  = new ChemiJson.JsonObjectCollection();
+        JsonObjectCollection param  = new System.Net.Json.JsonObjectCollection();
         // The ad manager carries these values through to the revival after the ad.
-        param.Add( new ChemiJson.JsonNumericValue( "characterSrl", m_pThemaData.m_iAECharacterSrl));
-        param.Add( new ChemiJson.JsonNumericValue( "themaId", m_pThemaData.m_iId));
+        param.Add( new System.Net.Json.JsonNumericValue( "characterSrl", m_pThemaData.m_iAECharacterSrl));
+        param.Add( new System.Net.Json.JsonNumericValue( "themaId", m_pThemaData.m_iId));
         AdManager.Instance.PlayAd( AdManager.State.AdAutoExploreRevival, param);
     }
 
@@ -780,9 +780,9 @@ public class LobbyScene_AutoExploreInfoPanel : MonoBehaviour
 
         // 로비 씬을 가져온다.
         lobbyScene              = GameObject.Find( "SceneController").GetComponent<LobbyScene_Controller>();
-        JsonObjectCollection    param  = new ChemiJson.JsonObjectCollection();
-        param.Add( new ChemiJson.JsonNumericValue( "characterSrl", m_pThemaData.m_iAECharacterSrl));
-        param.Add( new ChemiJson.JsonNumericValue( "themaId", m_pThemaData.m_iId));
+        JsonObjectCollection    param  = new System.Net.Json.JsonObjectCollection();
+        param.Add( new System.Net.Json.JsonNumericValue( "characterSrl", m_pThemaData.m_iAECharacterSrl));
+        param.Add( new System.Net.Json.JsonNumericValue( "themaId", m_pThemaData.m_iId));
         // This only opens a confirmation. The give-up itself is left to the OkCancel panel with
         // these values.
         lobbyScene.OpenOkCancelPanel( LanguageManager.GetInst().GetText("AUTO_EXPLORE_GIVEUP"), UI_OkCancel.State.AutoExploreGiveup, true, param);

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using DG.Tweening;
-using ChemiJson;
+using System.Net.Json;
 
 public class LobbyScene_CitizenInfoPanel : MonoBehaviour
 {

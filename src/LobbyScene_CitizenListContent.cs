@@ -227,10 +227,10 @@ public class LobbyScene_CitizenListContent : UIReuseScrollViewCell
             }
             else
             {
-                ChemiJson.JsonObjectCollection pJson = new ChemiJson.JsonObjectCollection();
+                System.Net.Json.JsonObjectCollection pJson = new System.Net.Json.JsonObjectCollection();
                 // The originating state is passed along with the market dialog, so the market flow
                 // knows which list it came from.
-                pJson.Add(new ChemiJson.JsonStringValue("State", "RpCureList"));
+                pJson.Add(new System.Net.Json.JsonStringValue("State", "RpCureList"));
                 pController.OpenOkCancelPanel( LanguageManager.GetInst().GetText("LACK_GOLD_GO_MARKET"), UI_OkCancel.State.GoMarket, true, pJson );
             }
         }
@@ -946,10 +946,10 @@ public class LobbyScene_CitizenListContent : UIReuseScrollViewCell
             if(!CharacterManager.GetInst().isLockCitizen(m_pCellData.m_pCharacterOwn.m_iId))
             {
                 pController.m_pSelectCharacter = m_pCellData.m_pCharacterOwn;
-                ChemiJson.JsonObjectCollection pJson = new ChemiJson.JsonObjectCollection();
+                System.Net.Json.JsonObjectCollection pJson = new System.Net.Json.JsonObjectCollection();
                 // The isListKick flag marks the banish as coming from the list, for the dialog's
                 // handler.
-                pJson.Add(new ChemiJson.JsonBooleanValue("isListKick", true));
+                pJson.Add(new System.Net.Json.JsonBooleanValue("isListKick", true));
                 int iBanishPoint = CharacterManager.GetInst().GetCharacterBanishPoint(pController.m_pSelectCharacter);
                 pController.m_pFeedBackPanel.OpenBanishOkCancelPanel( LanguageManager.GetInst().GetText("CITIZEN_BANISH_1"), LanguageManager.GetInst().GetText("GET_BANISH_POINT", iBanishPoint.ToString()), UI_BanishOkCancel.State.CitizenKick, pJson);
             }
@@ -969,8 +969,8 @@ public class LobbyScene_CitizenListContent : UIReuseScrollViewCell
         LobbyScene_Controller pController = GameObject.Find("SceneController").GetComponent<LobbyScene_Controller>();
         pController.m_pSelectCharacter = m_pCellData.m_pCharacterOwn;
 
-        ChemiJson.JsonObjectCollection pJson = new ChemiJson.JsonObjectCollection();
-        pJson.Add(new ChemiJson.JsonBooleanValue("isListKick", true));
+        System.Net.Json.JsonObjectCollection pJson = new System.Net.Json.JsonObjectCollection();
+        pJson.Add(new System.Net.Json.JsonBooleanValue("isListKick", true));
         int iBanishPoint = CharacterManager.GetInst().GetCharacterBanishPoint(pController.m_pSelectCharacter);
         pController.m_pFeedBackPanel.OpenBanishOkCancelPanel( LanguageManager.GetInst().GetText("CITIZEN_BANISH_1"), LanguageManager.GetInst().GetText("GET_BANISH_POINT", iBanishPoint.ToString()), UI_BanishOkCancel.State.WaitCitizenKick, pJson);
     }

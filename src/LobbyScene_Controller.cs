@@ -378,8 +378,8 @@ public class LobbyScene_Controller : MonoBehaviour
 
                             if (!jsonTemp.Equals(string.Empty))
                             {
-                                ChemiJson.JsonTextParser jsonParser = new ChemiJson.JsonTextParser();
-                                ChemiJson.JsonObjectCollection jsonObject = (ChemiJson.JsonObjectCollection)jsonParser.Parse(jsonTemp);
+                                System.Net.Json.JsonTextParser jsonParser = new System.Net.Json.JsonTextParser();
+                                System.Net.Json.JsonObjectCollection jsonObject = (System.Net.Json.JsonObjectCollection)jsonParser.Parse(jsonTemp);
 
                                 rankData.m_strNickName = SubUtill.Base64Decoding(jsonObject["name"].GetValue().ToString());
                                 rankData.m_iNationCode = int.Parse(jsonObject["nationCode"].GetValue().ToString());
@@ -3385,7 +3385,7 @@ public class LobbyScene_Controller : MonoBehaviour
         m_pFeedBackPanel.OpenOkPanel(str, state);
     }
 
-    public void OpenOkCancelPanel(string str, UI_OkCancel.State state, bool isImg, ChemiJson.JsonObjectCollection jsonData = null)
+    public void OpenOkCancelPanel(string str, UI_OkCancel.State state, bool isImg, System.Net.Json.JsonObjectCollection jsonData = null)
     {
         m_pFeedBackPanel.gameObject.SetActive(true);
         m_pFeedBackPanel.OpenOkCancelPanel(str, state, isImg, jsonData);

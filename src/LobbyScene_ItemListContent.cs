@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ChemiJson;
+using System.Net.Json;
 
 /// <summary>
 /// One inventory row. m_eListState decides which controls show: equip, sell count, fuel count or

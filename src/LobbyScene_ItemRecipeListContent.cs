@@ -326,8 +326,8 @@ public class LobbyScene_ItemRecipeListContent : MonoBehaviour
 	    else
 	    {
 		// The "State" tag tells the OK/Cancel panel which screen the GoMarket prompt came from.
-		ChemiJson.JsonObjectCollection pJsonData = new ChemiJson.JsonObjectCollection();
-		pJsonData.Add(new ChemiJson.JsonStringValue("State", "ProductItem"));
+		System.Net.Json.JsonObjectCollection pJsonData = new System.Net.Json.JsonObjectCollection();
+		pJsonData.Add(new System.Net.Json.JsonStringValue("State", "ProductItem"));
 
 		controller.OpenOkCancelPanel(LanguageManager.GetInst().GetText("LACK_GOLD_GO_MARKET"), UI_OkCancel.State.GoMarket, true, pJsonData);
 		

@@ -1,4 +1,4 @@
-using ChemiJson;
+using System.Net.Json;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;

@@ -105,8 +105,8 @@ public class LobbyScene_MarketNormalContent : MonoBehaviour {
             }
             else
             {
-                ChemiJson.JsonObjectCollection pJsonData = new ChemiJson.JsonObjectCollection();
-                pJsonData.Add(new ChemiJson.JsonNumericValue("id", m_pMarketSaleData.m_iId));
+                System.Net.Json.JsonObjectCollection pJsonData = new System.Net.Json.JsonObjectCollection();
+                pJsonData.Add(new System.Net.Json.JsonNumericValue("id", m_pMarketSaleData.m_iId));
 
                 if (m_pMarketSaleData.m_iBuyType == 1)
                 {

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ChemiJson;
+using System.Net.Json;
 
 /// <summary>
 /// Shop tile for one sale bundle: lists its rewards, refreshes buy state once per second and routes

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using ChemiJson;
+using System.Net.Json;
 
 /// <summary>
 /// Mission list entry: shows progress and reward, and handles changing or completing the mission.

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ChemiJson;
+using System.Net.Json;
 
 /// <summary>
 /// Lists the waiting characters whose grade is 1, sorted by the chosen key, and draws them in a

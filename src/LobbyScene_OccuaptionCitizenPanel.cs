@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using DG.Tweening;
-using ChemiJson;
+using System.Net.Json;
 
 /// <summary>
 /// Shows the player's grade 2 characters for the occupation flow, with group attack and defence

@@ -1,5 +1,5 @@
 using UnityEngine;
-using ChemiJson;
+using System.Net.Json;
 
 /// <summary>
 /// One prepare buff slot in the citizen info panel's explore view.

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using ChemiJson;
+using System.Net.Json;
 using UnityEngine;
 using Spine.Unity;
 
@@ -566,7 +566,7 @@ public class LobbyScene_RewardResultPanel : MonoBehaviour
             case RewardManager.Type.Character:
                 m_pRewardContent.transform.Find( "Character" ).gameObject.SetActive( true );
 
-                ChemiJson.JsonTextParser jsonParser = new ChemiJson.JsonTextParser();
+                System.Net.Json.JsonTextParser jsonParser = new System.Net.Json.JsonTextParser();
 
                 // For character rewards, m_strRef holds a JSON object describing the owned
                 // character, and it is built into a CharacterOwn here.

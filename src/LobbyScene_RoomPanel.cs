@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ChemiJson;
+using System.Net.Json;
 
 public class LobbyScene_RoomPanel : MonoBehaviour {
     public enum PanelState

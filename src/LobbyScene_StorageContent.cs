@@ -1,5 +1,5 @@
 using UnityEngine;
-using ChemiJson;
+using System.Net.Json;
 
 /// <summary>
 /// One row of the lobby storage (mailbox) list; Init fills title, message, icon and button text

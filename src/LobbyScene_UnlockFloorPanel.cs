@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using UnityEngine.SceneManagement;
-using ChemiJson;
+using System.Net.Json;
 
 public class LobbyScene_UnlockFloorPanel : MonoBehaviour
 {

@@ -1,4 +1,4 @@
-using ChemiJson;
+using System.Net.Json;
 using DG.Tweening;
 using System.Collections.Generic;
 using UnityEngine;

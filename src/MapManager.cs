@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ChemiJson;
+using System.Net.Json;
 
 /// <summary>
 /// Lazily created singleton holding map, theme, unlock-condition and ad-box tables, plus the

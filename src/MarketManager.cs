@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ChemiJson;
+using System.Net.Json;
 
 /// <summary>
 /// Singleton holding shop products and per-product purchase counts and refresh times.

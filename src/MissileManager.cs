@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ChemiJson;
+using System.Net.Json;
 
 /// <summary>
 /// Lazily created singleton holding the missile definitions table.

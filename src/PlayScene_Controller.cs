@@ -4418,7 +4418,7 @@ public class PlayScene_Controller : MonoBehaviour
         m_pFeedBackPanel.OpenOkPanel(str, state);
     }
 
-    public void OpenOkCancelPanel(string str, UI_OkCancel.State state, bool isImg, ChemiJson.JsonObjectCollection jsonData = null)
+    public void OpenOkCancelPanel(string str, UI_OkCancel.State state, bool isImg, System.Net.Json.JsonObjectCollection jsonData = null)
     {
         m_pFeedBackPanel.gameObject.SetActive(true);
         m_pFeedBackPanel.OpenOkCancelPanel(str, state, isImg, jsonData);

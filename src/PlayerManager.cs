@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ChemiJson;
+using System.Net.Json;
 public class PlayerManager {
 
     #region PRIVATE_VARIABLE

@@ -1,6 +1,6 @@
 using UnityEngine;
 using MiniJSON;
-using ChemiJson;
+using System.Net.Json;
 using System.Collections.Generic;
 
 public class PvPManager
@@ -212,7 +212,7 @@ public class PvPManager
 		EnemyInfoJson.Add(enemyCharacterList["shelterFloors"]);
 		EnemyInfoJson.Add(new JsonNumericValue("gateHp", m_iGateHp));
 
-		// The ChemiJson object is turned to text and re-read by MiniJSON, so m_pEnemyData holds
+		// The System.Net.Json object is turned to text and re-read by MiniJSON, so m_pEnemyData holds
 		// plain dictionaries and lists.
 		m_pEnemyData 						= (Dictionary<string, object>)Json.Deserialize(((JsonObject)EnemyInfoJson).ToString());
 

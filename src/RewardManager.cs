@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using MiniJSON;
-using ChemiJson;
+using System.Net.Json;
 
 /// <summary>
 /// 리워드를 함축된 정보의 데이터로 돌려준다.

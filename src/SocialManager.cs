@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using System.Collections.Generic;
 using GooglePlayGames;
-using ChemiJson;
+using System.Net.Json;
 
 public class SocialManager
 {

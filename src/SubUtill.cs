@@ -314,8 +314,8 @@ public class SubUtill
 
     public static float[] GetFloatOneArrayStr(string strArray)
     {
-        ChemiJson.JsonTextParser parser = new ChemiJson.JsonTextParser();
-        ChemiJson.JsonArrayCollection obj = parser.Parse(strArray) as ChemiJson.JsonArrayCollection;
+        System.Net.Json.JsonTextParser parser = new System.Net.Json.JsonTextParser();
+        System.Net.Json.JsonArrayCollection obj = parser.Parse(strArray) as System.Net.Json.JsonArrayCollection;
         float[] arrValue = new float[obj.Count];
         for (int j = 0; j < obj.Count; j++)
         {
@@ -327,8 +327,8 @@ public class SubUtill
 
     public static int[] GetIntOneArrayStr(string strArray)
     {
-        ChemiJson.JsonTextParser parser = new ChemiJson.JsonTextParser();
-        ChemiJson.JsonArrayCollection obj = parser.Parse(strArray) as ChemiJson.JsonArrayCollection;
+        System.Net.Json.JsonTextParser parser = new System.Net.Json.JsonTextParser();
+        System.Net.Json.JsonArrayCollection obj = parser.Parse(strArray) as System.Net.Json.JsonArrayCollection;
         int[] arrValue = new int[obj.Count];
         for (int j = 0; j < obj.Count; j++)
         {
@@ -340,12 +340,12 @@ public class SubUtill
 
     public static int[,] GetIntTwoArrayStr(string strArray, int size)
     {
-        ChemiJson.JsonTextParser parser = new ChemiJson.JsonTextParser();
-        ChemiJson.JsonArrayCollection obj = parser.Parse(strArray) as ChemiJson.JsonArrayCollection;
+        System.Net.Json.JsonTextParser parser = new System.Net.Json.JsonTextParser();
+        System.Net.Json.JsonArrayCollection obj = parser.Parse(strArray) as System.Net.Json.JsonArrayCollection;
         int[,] arrValue = new int[obj.Count, size];
         for (int j = 0; j < obj.Count; j++)
         {
-            ChemiJson.JsonArrayCollection col = (ChemiJson.JsonArrayCollection)obj[j];
+            System.Net.Json.JsonArrayCollection col = (System.Net.Json.JsonArrayCollection)obj[j];
             for (int i = 0; i < col.Count; i++)
             {
                 arrValue[j, i] = (int.Parse(col[i].GetValue().ToString()));

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using ChemiJson;
+using System.Net.Json;
 
 public class TutorialManager : MonoBehaviour
 {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using ChemiJson;
+using System.Net.Json;
 
 /// <summary>
 /// Host for the shared dialogs. Each Open shows the dark backdrop and this object before showing

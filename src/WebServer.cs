@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Networking;
-using ChemiJson;
+using System.Net.Json;
 using System;
 
 public class WebServer : MonoBehaviour

@@ -283,8 +283,8 @@ public class LobbyTests
     public void AnAdForAnExplorePickIsMissingAndTheBuffIsGivenAfterOk()
     {
         LobbyScene_Controller lobby = Game.LobbyAfterTutorialOffer("Ads 3");
-        var data = new ChemiJson.JsonObjectCollection();
-        data.Add(new ChemiJson.JsonNumericValue("id", 1));
+        var data = new System.Net.Json.JsonObjectCollection();
+        data.Add(new System.Net.Json.JsonNumericValue("id", 1));
         AdManager.Instance.PlayAd(AdManager.State.VideoPrepare, data);
         Assert.Equal(T("AD_ERROR"), Game.OkText(lobby));
         lobby.m_pFeedBackPanel.m_pOkPanel.OkBtn();

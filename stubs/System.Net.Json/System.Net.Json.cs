@@ -1,4 +1,4 @@
-// Stand-in for the ChemiJson library: a JSON tree of named values, read and written through System.Text.Json.
+// Stand-in for the System.Net.Json library: a JSON tree of named values, read and written through System.Text.Json.
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
@@ -6,7 +6,7 @@ using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
 
-namespace ChemiJson
+namespace System.Net.Json
 {
     /// <summary>Base of every value. ToString gives the value's JSON text (its name is written only as a member key of its parent).</summary>
     public abstract class JsonObject
