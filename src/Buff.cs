@@ -40,7 +40,7 @@ public class Buff {
             ActiveBuff();
             // Consume type 1 is a one-shot buff: its effect is applied once and it ends in the
             // same call.
-            if (m_pBuffData.m_iConsumeType == 1) EndBuff();
+            if (m_pBuffData.m_iConsumeType == BuffManager.ConsumeType.Condition) EndBuff();
         }
         // Consume type 2 is timed: the consumed value counts seconds, and a zero consume value
         // makes it run without ending.

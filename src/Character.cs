@@ -275,13 +275,13 @@ public class Character : UnitBase
             {
                 if (m_lBuffList[i].m_pBuffData.m_eType == buffData.m_eType)
                 {
-                    if (m_lBuffList[i].m_pBuffData.m_iConsumeType != 1)
+                    if (m_lBuffList[i].m_pBuffData.m_iConsumeType != BuffManager.ConsumeType.Condition)
                     {
                         isAccure = true;
 
                         // Consume-accrue type 3 keeps the existing buff untouched, but it still
                         // counts as merged, so no second copy is added.
-                        if (m_lBuffList[i].m_pBuffData.m_iConsumeAccrueType == 3)
+                        if (m_lBuffList[i].m_pBuffData.m_iConsumeAccrueType == BuffManager.ConsumeAccrueType.Lock)
                         {
                             break;
                         }
@@ -302,7 +302,7 @@ public class Character : UnitBase
                             {
                                 // Accrue type 2 extends the remaining consume amount while keeping
                                 // progress. Any other type restarts it from zero.
-                                if (buffData.m_iConsumeAccrueType == 2 && buffData.m_iConsumeType == m_lBuffList[i].m_pBuffData.m_iConsumeType)
+                                if (buffData.m_iConsumeAccrueType == BuffManager.ConsumeAccrueType.Accrue && buffData.m_iConsumeType == m_lBuffList[i].m_pBuffData.m_iConsumeType)
                                 {
                                     m_lBuffList[i].m_iConsumeValue += buffData.m_iConsumeValue;
                                 }
@@ -350,7 +350,7 @@ public class Character : UnitBase
             addBuff.m_isLock = false;
             addBuff.m_pBuffUiObj = null;
             addBuff.m_pUnitBase = this;
-            if (buffData.m_iConsumeType != 1)
+            if (buffData.m_iConsumeType != BuffManager.ConsumeType.Condition)
             {
                 addBuff.m_pBuffUiObj = GameObject.Instantiate(m_pPlayScene.m_pBuffContent, m_pPlayScene.m_pBuffGrid.transform);
                 addBuff.m_pBuffUiObj.GetComponent<PlayScene_BuffListContent>().Init(addBuff);
@@ -360,7 +360,7 @@ public class Character : UnitBase
 
             // Debuff icons are shown only for debuffs that also get a list row, meaning consume
             // type other than 1.
-            if (buffData.m_isDebuff && buffData.m_iConsumeType != 1)
+            if (buffData.m_isDebuff && buffData.m_iConsumeType != BuffManager.ConsumeType.Condition)
             {
                 GameObject debuffUi = NGUITools.AddChild(m_pDebuffGrid.gameObject, m_pPlayScene.m_pDebuffIcon);
                 debuffUi.GetComponent<DebuffIcon>().Init(buffData);
