@@ -1447,7 +1447,7 @@ public class CharacterManager
 
     public int GetAvoid(CharacterOwn character)
     {
-        return int.Parse(GlobalManager.GetInst().GetConstValue("DEFAULT_MAX_ITEM")) + GetDexData(character.GetLuck()).m_iAvoidRate;
+        return GetDexData(character.GetDex()).m_iAvoidRate;
     }
 
     //  현재 등급의 노동자/변종체 수

@@ -476,13 +476,15 @@ public class ExploreTests
     public void ExploreRunFromTheEntryDoorToTheLastExitBringsItsHaulHome()
     {
         // the citizen carries the first bot (its only attack, slow enough that the monsters get to strike, as the explorer dodges
-        // some strikes) and is strong, as earlier play left it
-        LobbyScene_Controller lobby = Game.Seeded("Runner", p => { foreach (var ch in p.Chars) { ch["itemBotId"] = 401; ch["con"] = 10; ch["exp"] = 2000; GameServer.Refill(ch); } });
+        // some strikes) and is strong, its dexterity and luck apart, as earlier play left it
+        LobbyScene_Controller lobby = Game.Seeded("Runner", p => { foreach (var ch in p.Chars) { ch["itemBotId"] = 401; ch["con"] = 10; ch["dex"] = 2; ch["luck"] = 5; ch["exp"] = 2000; GameServer.Refill(ch); } });
         PlayScene_Controller play = InPlay(lobby);
         Game.RunUntil(() => false, 30);
         Character ch = play.m_pChar;
         CharacterManager.CharacterOwn c = ch.m_pCharacterOwn;
         int gold = PlayerManager.GetInst().GetGold();
+        // the explorer dodges a strike by its dexterity: the avoid rate of its dex row
+        Assert.Equal(CharacterManager.GetInst().GetDexData(c.GetDex()).m_iAvoidRate, CharacterManager.GetInst().GetAvoid(c));
 
         // the level: the map's stages built from map_stages' pieces, the explorer at the entry door, not yet started
         Assert.Equal(MapManager.GetInst().GetNowSelectMap().m_aStageData.Length, play.GetStageMap().Count);
