@@ -31,10 +31,8 @@ public class ObjPoolManager{
         m_pInst = null;
     }
 
-    public void LoadPool(ObjPool pool, int count, UnityEngine.Object obj)
+    public void LoadPool(ref ObjPool pool, int count, UnityEngine.Object obj)
     {
-        // Only the parameter copy is reassigned here, so the caller's pool reference is left
-        // unchanged by this call.
         pool = new ObjPool(
            count,
            () =>
